@@ -1,0 +1,166 @@
+// The host's API: one game run on the engine stand-in. The program and the tests drive it the same way.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public sealed class HostOptions
+    {
+        public string PrefsFolder = Path.Combine(Path.GetTempPath(), "puzzle-prefs");
+        public int Seed = 1;
+        public string Scene = "Intro";
+        /// <summary>Where log lines are written as they come; null keeps them in Log only.</summary>
+        public TextWriter Output;
+    }
+
+    public sealed class GameHost : IDisposable
+    {
+        public const string Help = "wait SECONDS | screen | click PATH | call OBJECT.Method [args] | key escape | pause | resume | quit";
+
+        /// <summary>Every line the game and the stand-ins printed.</summary>
+        public readonly List<string> Log = new List<string>();
+        public bool Quitted { get; private set; }
+
+        public GameHost(HostOptions options)
+        {
+            Statics.Restore();
+            Engine.Reset();
+            Engine.Output = line =>
+            {
+                Log.Add(line);
+                options.Output?.WriteLine(line);
+            };
+            Engine.QuitHandler = () => Quitted = true;
+            Engine.SceneBuilder = Scenes.Build;
+            PlayerPrefs.Folder = options.PrefsFolder;
+            UnityEngine.Random.InitState(options.Seed);
+            Engine.LoadNow(options.Scene);
+        }
+
+        public void Dispose() => Engine.Reset();
+
+        /// <summary>Runs one typed command and answers what the player would see of it.</summary>
+        public string Execute(string command)
+        {
+            string[] words = command.Trim().Split(' ', 2);
+            string arg = words.Length > 1 ? words[1].Trim() : "";
+            try
+            {
+                switch (words[0])
+                {
+                    case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
+                    case "screen": return Screen();
+                    case "click": Click(arg); return "";
+                    case "call": return Call(arg);
+                    case "key": Key(arg); return "";
+                    case "pause": Engine.Broadcast("OnApplicationPause", true); return "";
+                    case "resume": Engine.Broadcast("OnApplicationPause", false); return "";
+                    case "quit": Application.Quit(); return "";
+                    default: return "unknown command; " + Help;
+                }
+            }
+            catch (HostException ex) { return ex.Message; }
+        }
+
+        public void Wait(float seconds) => Engine.Run(seconds);
+
+        public void Key(string name)
+        {
+            if (!Enum.TryParse(name, true, out KeyCode key)) throw new HostException("unknown key " + name);
+            Input.Press(key);
+        }
+
+        /// <summary>The active object at this path of names from a root.</summary>
+        public GameObject Find(string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            foreach (GameObject root in Engine.Roots().Where(r => r.activeSelf && r.name == parts[0]))
+            {
+                Transform t = root.transform;
+                for (int i = 1; i < parts.Length && t != null; i++)
+                    t = t.Cast<Transform>().FirstOrDefault(c => c.name == parts[i] && c.gameObject.activeSelf);
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        public void Click(string path)
+        {
+            GameObject go = Find(path) ?? throw new HostException("nothing active at " + path);
+            Button button = go.GetComponents<Button>().FirstOrDefault();
+            if (button == null) throw new HostException("no button at " + path);
+            if (button.interactable && button.enabled) button.onClick.Invoke();
+            Engine.Step();
+        }
+
+        /// <summary>Calls a handler on the first live script of that type name, as a button wired in the scene would.</summary>
+        public string Call(string spec)
+        {
+            string[] words = spec.Split(' ', 2);
+            int dot = words[0].LastIndexOf('.');
+            if (dot < 0) throw new HostException("call OBJECT.Method [args]");
+            string typeName = words[0].Substring(0, dot), method = words[0].Substring(dot + 1);
+            MonoBehaviour target = Engine.LiveObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1)
+                .SelectMany(g => g.GetComponents<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == typeName);
+            if (target == null) throw new HostException("no " + typeName + " in the scene");
+            MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(x => x.Name == method) ?? throw new HostException(typeName + " has no " + method);
+            string[] raw = words.Length > 1 ? words[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : Array.Empty<string>();
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = ps.Select((p, i) => i < raw.Length ? Convert(raw[i], p.ParameterType) : p.DefaultValue).ToArray();
+            object result = Engine.CallMessage(target, method, args);
+            Engine.Step();
+            return result == null ? "" : result.ToString();
+        }
+
+        static object Convert(string text, Type type)
+        {
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(string)) return text;
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+                return Engine.LiveObjects().FirstOrDefault(g => g.name == text)?.GetComponent(type);
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The active objects as a tree of paths, with their texts, sprites and buttons.</summary>
+        public string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject root in Engine.Roots().Where(r => r.activeSelf)) Describe(root.transform, root.name, 0, sb);
+            return sb.ToString().TrimEnd();
+        }
+
+        static void Describe(Transform t, string path, int depth, StringBuilder sb)
+        {
+            sb.Append(new string(' ', depth * 2)).Append(path);
+            foreach (Component c in t.gameObject.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case Text text when text.enabled: sb.Append(" [text \"").Append(text.text).Append("\"]"); break;
+                    case Image image when image.enabled && image.sprite != null: sb.Append(" [image ").Append(image.sprite.name).Append(']'); break;
+                    case SpriteRenderer sr when sr.enabled && sr.sprite != null: sb.Append(" [sprite ").Append(sr.sprite.name).Append(']'); break;
+                    case Button button: sb.Append(button.interactable ? " [button]" : " [button off]"); break;
+                    case Animator anim when anim.state != "": sb.Append(" [anim ").Append(anim.state).Append(']'); break;
+                    case AudioSource audio when audio.isPlaying: sb.Append(" [playing]"); break;
+                }
+            }
+            sb.AppendLine();
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf) Describe(child, path + "/" + child.name, depth + 1, sb);
+        }
+    }
+
+    public sealed class HostException : Exception
+    {
+        public HostException(string message) : base(message) { }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for TextMeshPro: its text components behave like UnityEngine.UI.Text (state only).
+using UnityEngine;
+
+namespace TMPro
+{
+    public class TMP_Text : UnityEngine.UI.Text { }
+    public class TextMeshProUGUI : TMP_Text { }
+    public class TextMeshPro : TMP_Text { }
+}

@@ -1,0 +1,92 @@
+// Stand-in for Unity's assets (Sprite, Texture2D, AudioClip, Font, Material, animation controllers) and Resources:
+// blank assets that carry their name; Resources.Load answers a blank asset named after its path.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public int width { get; set; } = 64;
+        public int height { get; set; } = 64;
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
+        public void Apply() { }
+    }
+
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; internal set; }
+        public Rect rect { get; internal set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
+            new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+
+    public class Font : Object { }
+    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+
+    public class Material : Object
+    {
+        public Material() { }
+        public Material(Material source) { name = source?.name ?? ""; color = source?.color ?? Color.white; }
+        public Material(Shader shader) { name = shader?.name ?? ""; }
+        public Color color { get; set; } = Color.white;
+        public Shader shader { get; set; }
+        public void SetFloat(string property, float value) { }
+        public void SetColor(string property, Color value) { if (property == "_Color") color = value; }
+    }
+
+    public class TextAsset : Object
+    {
+        public string text { get; set; } = "";
+        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
+    }
+
+    public class AnimationClip : Object
+    {
+        /// <summary>A placeholder clip's fixed short length, in seconds.</summary>
+        public const float PlaceholderLength = 0.5f;
+        public float length { get; set; } = PlaceholderLength;
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        internal readonly List<AnimationClip> _clips = new List<AnimationClip>();
+        public AnimationClip[] animationClips => _clips.ToArray();
+
+        /// <summary>A blank controller has a clip for every state it is asked to play.</summary>
+        internal void Ensure(string state)
+        {
+            if (!_clips.Exists(c => c.name == state)) _clips.Add(new AnimationClip { name = state });
+        }
+    }
+
+    public static class Resources
+    {
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path, Type type)
+        {
+            Object asset;
+            if (type == typeof(GameObject) || type == typeof(Object)) asset = StandIn.Engine.Asset(path);
+            else asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = path;
+            return asset;
+        }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+    }
+}

@@ -1,0 +1,78 @@
+// Stand-in for Unity's built-in components the game calls: renderers, Animator, AudioSource, Camera, colliders.
+// State only, no drawing or sound; an Animator's state lasts the length of its clip.
+using System;
+using System.Collections.Generic;
+using StandIn;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        bool _enabled = true;
+        public bool enabled { get => _enabled; set => _enabled = value; }
+        public Material material { get; set; } = new Material();
+        public Material sharedMaterial { get => material; set => material = value; }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public bool isVisible => _enabled && gameObject.activeInHierarchy;
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class Animator : Behaviour
+    {
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
+        public float speed { get; set; } = 1f;
+        /// <summary>The state last played, for the host's screen.</summary>
+        public string state { get; private set; } = "";
+        readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
+
+        public void Play(string stateName) => Play(stateName, -1, 0f);
+        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            state = stateName;
+            runtimeAnimatorController?.Ensure(stateName);
+        }
+        public void SetTrigger(string name) => _parameters[name] = true;
+        public void ResetTrigger(string name) => _parameters.Remove(name);
+        public void SetBool(string name, bool value) => _parameters[name] = value;
+        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
+        public void SetInteger(string name, int value) => _parameters[name] = value;
+        public int GetInteger(string name) => _parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+        public void SetFloat(string name, float value) => _parameters[name] = value;
+        public float GetFloat(string name) => _parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool mute { get; set; }
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Play(ulong delay) => Play();
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void UnPause() { isPlaying = true; }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}

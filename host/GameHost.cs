@@ -17,6 +17,8 @@ namespace Host
         public string PrefsFolder = Path.Combine(Path.GetTempPath(), "puzzle-prefs");
         public int Seed = 1;
         public string Scene = "Intro";
+        /// <summary>The game server's address; null starts the stand-in server on a free loopback port.</summary>
+        public string Server;
         /// <summary>Where log lines are written as they come; null keeps them in Log only.</summary>
         public TextWriter Output;
     }
@@ -28,6 +30,8 @@ namespace Host
         /// <summary>Every line the game and the stand-ins printed.</summary>
         public readonly List<string> Log = new List<string>();
         public bool Quitted { get; private set; }
+        /// <summary>The stand-in game server this run started, if any.</summary>
+        public readonly GameServer.Server Server;
 
         public GameHost(HostOptions options)
         {
@@ -39,13 +43,23 @@ namespace Host
                 options.Output?.WriteLine(line);
             };
             Engine.QuitHandler = () => Quitted = true;
+            if (options.Server == null)
+            {
+                Server = new GameServer.Server { Log = line => Engine.Output(line) };
+                options.Server = Server.Url;
+            }
+            Environment.SetEnvironmentVariable("GAME_SERVER", options.Server);
             Engine.SceneBuilder = Scenes.Build;
             PlayerPrefs.Folder = options.PrefsFolder;
             UnityEngine.Random.InitState(options.Seed);
             Engine.LoadNow(options.Scene);
         }
 
-        public void Dispose() => Engine.Reset();
+        public void Dispose()
+        {
+            Engine.Reset();
+            Server?.Dispose();
+        }
 
         /// <summary>Runs one typed command and answers what the player would see of it.</summary>
         public string Execute(string command)
@@ -146,7 +160,7 @@ namespace Host
                 switch (c)
                 {
                     case Text text when text.enabled: sb.Append(" [text \"").Append(text.text).Append("\"]"); break;
-                    case Image image when image.enabled && image.sprite != null: sb.Append(" [image ").Append(image.sprite.name).Append(']'); break;
+                    case Image image when image.enabled: sb.Append(" [image").Append(image.sprite != null ? " " + image.sprite.name : "").Append(']'); break;
                     case SpriteRenderer sr when sr.enabled && sr.sprite != null: sb.Append(" [sprite ").Append(sr.sprite.name).Append(']'); break;
                     case Button button: sb.Append(button.interactable ? " [button]" : " [button off]"); break;
                     case Animator anim when anim.state != "": sb.Append(" [anim ").Append(anim.state).Append(']'); break;

@@ -15,6 +15,7 @@ namespace Host
                     case "--prefs": options.PrefsFolder = args[i + 1]; break;
                     case "--seed": options.Seed = int.Parse(args[i + 1]); break;
                     case "--scene": options.Scene = args[i + 1]; break;
+                    case "--server": options.Server = args[i + 1]; break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
                 }
             }

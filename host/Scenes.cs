@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -14,6 +16,7 @@ namespace Host
         {
             ["Intro"] = Intro,
             ["LoadScene"] = LoadScene,
+            ["MapScene"] = () => { },
         };
 
         static Scenes()
@@ -41,6 +44,9 @@ namespace Host
         static void Hide(params Component[] objects) { foreach (Component c in objects) c.gameObject.SetActive(false); }
         static void Hide(params GameObject[] objects) { foreach (GameObject go in objects) go.SetActive(false); }
 
+        /// <summary>A button's onClick wired to a handler, as the scene does in the inspector.</summary>
+        static void Wire(GameObject button, UnityAction handler) => button.GetComponent<Button>().onClick.AddListener(handler);
+
         static void Intro()
         {
             Add<MainScript>("PreLoadPrefab");
@@ -55,6 +61,12 @@ namespace Host
             GameObject ui = Root("UILayer");
             LoadUIObject objects = ui.AddComponent<LoadUIObject>();
             Hide(objects._btnGuest, objects._btnFacebook, objects._btnPlay, objects._btnGameService, objects._panelExit);
+            Hide(objects._loadingBar);
+            LoadUIEvent events = ui.AddComponent<LoadUIEvent>();
+            Wire(objects._btnGuest, events.OnLoginGuest);
+            Wire(objects._btnFacebook, events.OnLoginFacebook);
+            Wire(objects._btnPlay, events.OnPlay);
+            Wire(objects._btnGameService, events.OnAchievements);
             var loading = new GameObject("Loading");
             Engine.MakePlaceholder(loading);
             loading.transform.SetParent(ui.transform, false);

@@ -1,11 +1,289 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's shared state between scenes.
+/// The game's shared state between scenes, and the saved user data.
 /// </summary>
 public static class StaticValues
 {
 	public static bool _isIpadMini = false;
 
 	public static GravityType _gravityType = GravityType.Top;
+
+	#region User
+	public static UserData _user;
+	public static LoginUserData _loginUser;
+	public static List<FriendData> _friends = new List<FriendData>();
+	public static List<StageClearData> _stages = new List<StageClearData>();
+	public static List<int> _stageFailedCount = new List<int>();
+	public static List<MailClass> _mailInGame = new List<MailClass>();
+	public static List<bool> _achieveReceivedRewards = new List<bool>();
+
+	/// <summary>
+	/// "Guest", or the Facebook id whose record the data is saved under.
+	/// </summary>
+	public static string _facebookId = "Guest";
+
+	public static bool _isFromIntro = true;
+	public static bool _isLoggingInFB = false;
+	public static int _isCanceledGameCenter = 0;
+
+	/// <summary>
+	/// Seconds for one heart to refill.
+	/// </summary>
+	public static int _refillTime = 1800;
+	public static int _maxMapIndex = 1;
+	#endregion
+
+	#region Time
+	static long _bootTime;
+
+	/// <summary>
+	/// Unix seconds of the device clock: the clock at start-up plus the time the game has run.
+	/// </summary>
+	public static long nowTime()
+	{
+		if (_bootTime == 0)
+			_bootTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
+		return _bootTime + (long)Time.realtimeSinceStartup;
+	}
+
+	public static DateTime nowDate()
+	{
+		return DateTimeOffset.FromUnixTimeSeconds(nowTime()).LocalDateTime;
+	}
+
+	/// <summary>
+	/// Seconds from now until the given time of day, the given number of days from today.
+	/// </summary>
+	public static long GetDelayTimeByTime(int hour, int minute, int second, int days)
+	{
+		DateTime now = nowDate();
+		DateTime target = now.Date.AddDays(days).AddHours(hour).AddMinutes(minute).AddSeconds(second);
+		return (long)(target - now).TotalSeconds;
+	}
+
+	public static bool InternetStatus()
+	{
+		return Application.internetReachability != NetworkReachability.NotReachable;
+	}
+	#endregion
+
+	#region Save
+	// The top record "UserData" holds the guest's data, or only the id of the Facebook user whose records are
+	// saved under keys named by the id. Every record is Base64 of JSON.
+	const string UserKey = "UserData";
+
+	static string RecordKey(string name)
+	{
+		return _facebookId == "Guest" ? name : _facebookId + "_" + name;
+	}
+
+	static JSONObject ReadRecord(string key)
+	{
+		string text = PlayerPrefs.GetString(key, string.Empty);
+		if (text == string.Empty)
+			return null;
+		JSONObject json = new JSONObject(DGMisc.DecodeBase64(text));
+		return json ? json : null;
+	}
+
+	static void WriteRecord(string key, JSONObject json)
+	{
+		PlayerPrefs.SetString(key, DGMisc.EncodeBase64(json.Print()));
+		PlayerPrefs.Save();
+	}
+
+	static JSONObject IntList(List<int> list)
+	{
+		JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
+		if (list != null)
+			for (int i = 0; i < list.Count; i++)
+				json.Add(list[i]);
+		return json;
+	}
+
+	static List<int> ReadIntList(JSONObject json, int minCount)
+	{
+		List<int> list = new List<int>();
+		if (json != null)
+			for (int i = 0; i < json.Count; i++)
+				list.Add((int)json[i].i);
+		while (list.Count < minCount)
+			list.Add(0);
+		return list;
+	}
+
+	static int ReadInt(JSONObject json, string name, int defaultValue)
+	{
+		return json.HasField(name) && json[name].IsNumber ? (int)json[name].i : defaultValue;
+	}
+
+	static string ReadString(JSONObject json, string name)
+	{
+		return json.HasField(name) && json[name].IsString ? json[name].str : string.Empty;
+	}
+
+	public static void SaveUserData()
+	{
+		if (_user == null)
+			_user = new UserData();
+		JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
+		json.AddField("FacebookId", _facebookId);
+		json.AddField("IsSound", _user.isSound);
+		json.AddField("IsEffect", _user.isEffect);
+		json.AddField("IsNotification", _user.isNotification);
+		json.AddField("UserId", _user.userId);
+		json.AddField("SupportId", _user.supportId);
+		json.AddField("ThemeId", _user.themeId);
+		json.AddField("StageNum", _user.stageNum);
+		json.AddField("PreStageNum", _user.preStageNum);
+		json.AddField("CoinCount", _user.coinCount);
+		json.AddField("GemCount", _user.gemCount);
+		json.AddField("UsedCoinCount", _user.usedCoinCount);
+		json.AddField("UsedGemCount", _user.usedGemCount);
+		json.AddField("ServerCoinCount", _user.serverCoinCount);
+		json.AddField("ServerGemCount", _user.serverGemCount);
+		json.AddField("StartItemCount", IntList(_user.startItemCount));
+		json.AddField("GameItemCount", IntList(_user.gameItemCount));
+		json.AddField("HeartCount", _user.heartCount);
+		json.AddField("HeartTime", _user.heartTime);
+		json.AddField("UnlimitedTime", _user.unlimitedTime);
+		json.AddField("DailyBonusTime", _user.dailyBonusTime);
+
+		if (_facebookId == "Guest")
+		{
+			WriteRecord(UserKey, json);
+		}
+		else
+		{
+			JSONObject top = new JSONObject(JSONObject.Type.OBJECT);
+			top.AddField("FacebookId", _facebookId);
+			WriteRecord(UserKey, top);
+			WriteRecord(_facebookId, json);
+		}
+	}
+
+	public static void SaveUserMapData()
+	{
+		JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
+		for (int i = 0; i < _stages.Count; i++)
+		{
+			JSONObject stage = new JSONObject(JSONObject.Type.ARRAY);
+			stage.Add(_stages[i].getStars);
+			stage.Add(_stages[i].bestScore);
+			json.Add(stage);
+		}
+		WriteRecord(RecordKey("MapData"), json);
+	}
+
+	public static void SaveUserAchieveData()
+	{
+		JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
+		for (int i = 0; i < _achieveReceivedRewards.Count; i++)
+			json.Add(_achieveReceivedRewards[i]);
+		WriteRecord(RecordKey("AchieveData"), json);
+	}
+
+	public static void SaveUserMailData()
+	{
+		JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
+		for (int i = 0; i < _mailInGame.Count; i++)
+		{
+			JSONObject mail = new JSONObject(JSONObject.Type.OBJECT);
+			mail.AddField("descript", _mailInGame[i].descript);
+			mail.AddField("item_type", _mailInGame[i].item_type);
+			mail.AddField("quantity", _mailInGame[i].quantity);
+			mail.AddField("isGetReward", _mailInGame[i].isGetReward);
+			json.Add(mail);
+		}
+		WriteRecord(RecordKey("MailData"), json);
+	}
+
+	/// <summary>
+	/// Reads the saved user: the guest's, or the Facebook user's the top record names. A new player starts fresh.
+	/// </summary>
+	public static void LoadUserData()
+	{
+		JSONObject json = ReadRecord(UserKey);
+		if (json != null && json.HasField("FacebookId") && json["FacebookId"].str != "Guest")
+		{
+			_facebookId = json["FacebookId"].str;
+			json = ReadRecord(_facebookId);
+		}
+
+		_user = new UserData();
+		if (json != null)
+		{
+			_user.isSound = !json.HasField("IsSound") || json["IsSound"].b;
+			_user.isEffect = !json.HasField("IsEffect") || json["IsEffect"].b;
+			_user.isNotification = !json.HasField("IsNotification") || json["IsNotification"].b;
+			_user.userId = ReadString(json, "UserId");
+			_user.supportId = ReadString(json, "SupportId");
+			_user.themeId = ReadInt(json, "ThemeId", 0);
+			_user.stageNum = ReadInt(json, "StageNum", 1);
+			_user.preStageNum = ReadInt(json, "PreStageNum", _user.stageNum);
+			_user.coinCount = ReadInt(json, "CoinCount", 0);
+			_user.gemCount = ReadInt(json, "GemCount", 0);
+			_user.usedCoinCount = ReadInt(json, "UsedCoinCount", 0);
+			_user.usedGemCount = ReadInt(json, "UsedGemCount", 0);
+			_user.serverCoinCount = ReadInt(json, "ServerCoinCount", 0);
+			_user.serverGemCount = ReadInt(json, "ServerGemCount", 0);
+			_user.startItemCount = ReadIntList(json["StartItemCount"], 20);
+			_user.gameItemCount = ReadIntList(json["GameItemCount"], 20);
+			_user.heartCount = ReadInt(json, "HeartCount", 5);
+			_user.heartTime = ReadInt(json, "HeartTime", 0);
+			_user.unlimitedTime = ReadInt(json, "UnlimitedTime", 0);
+			_user.dailyBonusTime = ReadInt(json, "DailyBonusTime", 0);
+		}
+		else
+		{
+			_user.heartCount = 5;
+		}
+
+		_stages = new List<StageClearData>();
+		JSONObject map = ReadRecord(RecordKey("MapData"));
+		if (map != null)
+		{
+			for (int i = 0; i < map.Count; i++)
+			{
+				StageClearData stage = new StageClearData();
+				stage.getStars = (int)map[i][0].i;
+				stage.bestScore = (int)map[i][1].i;
+				_stages.Add(stage);
+			}
+		}
+
+		JSONObject achieve = ReadRecord(RecordKey("AchieveData"));
+		_achieveReceivedRewards = new List<bool>();
+		for (int i = 0; i < Define.ACHIEVE_ITEMS.Count; i++)
+			_achieveReceivedRewards.Add(achieve != null && achieve.Count > i && achieve[i].b);
+
+		_mailInGame = new List<MailClass>();
+		JSONObject mails = ReadRecord(RecordKey("MailData"));
+		if (mails != null)
+		{
+			for (int i = 0; i < mails.Count; i++)
+			{
+				MailClass mail = new MailClass();
+				mail.descript = ReadString(mails[i], "descript");
+				mail.item_type = ReadString(mails[i], "item_type");
+				mail.quantity = ReadInt(mails[i], "quantity", 0);
+				mail.isGetReward = mails[i].HasField("isGetReward") && mails[i]["isGetReward"].b;
+				_mailInGame.Add(mail);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Loads the saved user and then calls back with whether a saved user was found.
+	/// </summary>
+	public static void LoadUserData(Action<bool> result)
+	{
+		bool found = PlayerPrefs.HasKey(UserKey);
+		LoadUserData();
+		result(found);
+	}
+	#endregion
 }

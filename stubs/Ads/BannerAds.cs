@@ -6,6 +6,7 @@ public class BannerAds
     public enum BannerType { Small, Medium, Large }
 
     static BannerAds _instance;
+    static BannerAds() => StandIn.Engine.Resetting += () => _instance = null;
     public static BannerAds Instance => _instance ?? (_instance = new BannerAds());
 
     /// <summary>Each banner made by Init, and whether it is shown.</summary>

@@ -32,7 +32,7 @@ namespace StandIn
         static readonly List<Coroutine> _routines = new List<Coroutine>();
         static readonly List<InvokeCall> _invokes = new List<InvokeCall>();
         static readonly List<(Object obj, float time)> _destroys = new List<(Object, float)>();
-        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> _loads = new List<(string, LoadSceneMode, AsyncOperation)>();
+        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op, bool async)> _loads = new List<(string, LoadSceneMode, AsyncOperation, bool)>();
         static readonly List<(string name, AsyncOperation op)> _unloads = new List<(string, AsyncOperation)>();
         internal static readonly List<Scene> _scenes = new List<Scene>();
         internal static Scene _activeScene;
@@ -422,10 +422,10 @@ namespace StandIn
 
         // ---------------------------------------------------------------- scenes
 
-        internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode)
+        internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode, bool async)
         {
             var op = new AsyncOperation();
-            _loads.Add((name, mode, op));
+            _loads.Add((name, mode, op, async));
             return op;
         }
 
@@ -452,7 +452,9 @@ namespace StandIn
             }
             foreach (var l in _loads.ToArray())
             {
-                if (!l.op.allowSceneActivation) { l.op._progress = 0.9f; continue; }
+                // An async load reads its scene over a few frames (progress up to 0.9), then activates.
+                if (l.async && l.op._progress < 0.9f) { l.op._progress = Math.Min(0.9f, l.op._progress + 0.3f); continue; }
+                if (!l.op.allowSceneActivation) continue;
                 _loads.Remove(l);
                 LoadNow(l.name, l.mode);
                 l.op.Finish();

@@ -30,10 +30,10 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static int sceneCount => Engine._scenes.Count;
-        public static void LoadScene(string sceneName) => Engine.QueueLoad(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.QueueLoad(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.QueueLoad(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Engine.QueueLoad(sceneName, mode);
+        public static void LoadScene(string sceneName) => Engine.QueueLoad(sceneName, LoadSceneMode.Single, false);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.QueueLoad(sceneName, mode, false);
+        public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.QueueLoad(sceneName, LoadSceneMode.Single, true);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Engine.QueueLoad(sceneName, mode, true);
         public static AsyncOperation UnloadSceneAsync(string sceneName) => Engine.QueueUnload(sceneName);
         public static bool UnloadScene(string sceneName) { Engine.QueueUnload(sceneName); return true; }
         public static Scene GetActiveScene() => Engine._activeScene;

@@ -152,9 +152,12 @@ namespace Host
             return sb.ToString().TrimEnd();
         }
 
-        static void Describe(Transform t, string path, int depth, StringBuilder sb)
+        /// <summary>Writes the object if it or an active child shows something; false when nothing was written.</summary>
+        static bool Describe(Transform t, string path, int depth, StringBuilder sb)
         {
+            int start = sb.Length;
             sb.Append(new string(' ', depth * 2)).Append(path);
+            int bare = sb.Length;
             foreach (Component c in t.gameObject.GetComponents<Component>())
             {
                 switch (c)
@@ -167,9 +170,12 @@ namespace Host
                     case AudioSource audio when audio.isPlaying: sb.Append(" [playing]"); break;
                 }
             }
+            bool shows = sb.Length > bare;
             sb.AppendLine();
             foreach (Transform child in t)
-                if (child.gameObject.activeSelf) Describe(child, path + "/" + child.name, depth + 1, sb);
+                if (child.gameObject.activeSelf) shows |= Describe(child, path + "/" + child.name, depth + 1, sb);
+            if (!shows && depth > 0) sb.Length = start;
+            return shows;
         }
     }
 

@@ -19,6 +19,7 @@ public static class Define
 	public const string MoreGameUrl = "https://play.google.com/store/apps/developer?id=StandIn";
 	public const string ReviewUrl = "market://details?id=" + BundleId;
 
+	public const string AdMobVideoKey = "ca-app-pub-0000000000000000/0000000000";
 	public const string OneSignalId = "00000000-0000-0000-0000-000000000000";
 	public const string GoogleProjId = "000000000000";
 
@@ -64,6 +65,56 @@ public static class Define
 
 	// purchase
 	public const string SetPayLog = "/purchase/setPayLog";
+
+	// hearts
+	public const int RECOVER_HEART_TIME = 1800;
+	public const int HEART_SEND_PLAYET_COUNT = 1;
+
+	// shop: row 0 of the hearts is the ad refill; a negative heart quantity is days of unlimited hearts
+	public static readonly List<ShopItem> SHOP_HEART_IDS = new List<ShopItem>
+	{
+		new ShopItem(string.Empty, "Free Hearts", ItemType.Heart, string.Empty, 0, 0, 5),
+		new ShopItem(BundleId + ".heart5", "Full Hearts", ItemType.Heart, "$0.99", 4000, 1, 5),
+		new ShopItem(BundleId + ".heart1day", "Unlimited Hearts 1 Day", ItemType.Heart, "$1.99", 0, 2, -1),
+		new ShopItem(BundleId + ".heart3day", "Unlimited Hearts 3 Days", ItemType.Heart, "$3.99", 0, 4, -3),
+		new ShopItem(BundleId + ".heart7day", "Unlimited Hearts 7 Days", ItemType.Heart, "$5.99", 0, 6, -7),
+	};
+
+	public static readonly List<ShopItem> SHOP_COIN_IDS = new List<ShopItem>
+	{
+		new ShopItem(BundleId + ".coin1000", "1,000 Coins", ItemType.Coin, "$0.99", 0, 1, 1000),
+		new ShopItem(BundleId + ".coin5500", "5,500 Coins", ItemType.Coin, "$4.99", 0, 5, 5500),
+		new ShopItem(BundleId + ".coin12000", "12,000 Coins", ItemType.Coin, "$9.99", 0, 10, 12000),
+		new ShopItem(BundleId + ".coin25000", "25,000 Coins", ItemType.Coin, "$19.99", 0, 20, 25000),
+		new ShopItem(BundleId + ".coin65000", "65,000 Coins", ItemType.Coin, "$49.99", 0, 50, 65000),
+	};
+
+	public static readonly List<ShopItem> SHOP_GIFT_IDS = new List<ShopItem>
+	{
+		new ShopItem(BundleId + ".gift_coin1000", "1,000 Coins", ItemType.Coin, "$0.99", 0, 1, 1000),
+		new ShopItem(BundleId + ".gift_coin5500", "5,500 Coins", ItemType.Coin, "$4.99", 0, 5, 5500),
+		new ShopItem(BundleId + ".gift_heart1day", "Unlimited Hearts 1 Day", ItemType.Heart, "$1.99", 0, 2, -1),
+		new ShopItem(BundleId + ".gift_heart3day", "Unlimited Hearts 3 Days", ItemType.Heart, "$3.99", 0, 4, -3),
+	};
+
+	/// <summary>
+	/// The in-game items by coins, in the order of _user.gameItemCount: hammer, line across, line down, switch, cross bomb.
+	/// </summary>
+	public static readonly List<ShopItem> SHOP_GAME_ITEM_IDS = new List<ShopItem>
+	{
+		new ShopItem(string.Empty, "Hammer x3", ItemType.GItem1, string.Empty, 1500, 0, 3),
+		new ShopItem(string.Empty, "Line Across x3", ItemType.GItem2, string.Empty, 2000, 0, 3),
+		new ShopItem(string.Empty, "Line Down x3", ItemType.GItem3, string.Empty, 2000, 0, 3),
+		new ShopItem(string.Empty, "Switch x3", ItemType.GItem4, string.Empty, 2500, 0, 3),
+		new ShopItem(string.Empty, "Cross Bomb x3", ItemType.GItem5, string.Empty, 3000, 0, 3),
+	};
+
+	/// <summary>
+	/// Coins for each start item, in the order of StaticValues._startItems.
+	/// </summary>
+	public static readonly int[] START_ITEM_PRICE = { 500, 800, 1200 };
+
+	public const string EVENT_ITEM_IDS = BundleId + ".event_package";
 
 	/// <summary>
 	/// Level achievements count opened stages in steps of 30; complete achievements count the stars of ten stages.

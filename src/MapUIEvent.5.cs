@@ -663,7 +663,7 @@ public partial class MapUIEvent : MonoBehaviour
                 {
                     if (_inviteList[i].isOn)
                     {
-                        ids.Add(_inviteList[i].GetComponent<InviteData>()._id);
+                        ids.Add(_inviteList[i].GetComponent<InviteData>()._facebookId);
                         isTrue = true;
                     }
                 }
@@ -705,7 +705,7 @@ public partial class MapUIEvent : MonoBehaviour
                             friendList.transform.localScale = new Vector3(1, 1, 1);
                             friendList.transform.localPosition = new Vector3(0, 0, 0);
 
-                            friendList.GetComponent<InviteData>()._id = _id;
+                            friendList.GetComponent<InviteData>()._facebookId = _id;
                             friendList.GetComponent<Toggle>().isOn = false;
                             // Pressing anywhere on a friend row flips that row's toggle.
                             friendList.GetComponent<Button>().onClick.AddListener(() =>
@@ -739,5 +739,18 @@ public partial class MapUIEvent : MonoBehaviour
                 OnLoadFacebook();
             });
         }
+    }
+
+    /// <summary>
+    /// Logs in to Facebook from a panel's login button; the load screen then runs the Facebook log-in.
+    /// </summary>
+    public void OnLoadFacebook()
+    {
+        OnButtonClick();
+        var perms = new List<string>() { "public_profile", "email", "user_friends" };
+        FB.LogInWithReadPermissions(perms, (ILoginResult result) =>
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene("LoadScene");
+        });
     }
 }

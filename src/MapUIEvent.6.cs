@@ -488,7 +488,7 @@ public partial class MapUIEvent : MonoBehaviour
                             friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;                            
                         }
                         OnCloseLoadingImage();
-                    });
+                    }, OnCloseLoadingImage);
                 }
             });
             fbToggles.GetChild(1).GetComponent<Toggle>().onValueChanged.AddListener(param =>
@@ -523,7 +523,7 @@ public partial class MapUIEvent : MonoBehaviour
                             friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;                            
                         }
                         OnCloseLoadingImage();
-                    });
+                    }, OnCloseLoadingImage);
                 }
             });
             fbObject.GetChild(3).GetComponent<Toggle>().onValueChanged.AddListener(param =>
@@ -557,7 +557,7 @@ public partial class MapUIEvent : MonoBehaviour
                             friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;
                         }
                         OnCloseLoadingImage();
-                    });
+                    }, OnCloseLoadingImage);
                 }
             });
             fbObject.GetChild(5).GetComponent<Button>().onClick.AddListener(() =>
@@ -569,7 +569,7 @@ public partial class MapUIEvent : MonoBehaviour
                     // Remaining unlimited time is converted into hearts at one per
                     // RECOVER_HEART_TIME. Integer division drops any partial heart.
                     if (unixTime > StaticValues.nowTime())
-                        resCount += (unixTime - StaticValues.nowTime()) / Define.RECOVER_HEART_TIME;
+                        resCount += (int)((unixTime - StaticValues.nowTime()) / Define.RECOVER_HEART_TIME);
                     var needCount = Define.HEART_SEND_PLAYET_COUNT;
                     // Sending needs HEART_SEND_PLAYET_COUNT hearts. With fewer, the panel closes
                     // and a not-enough-hearts notice is shown instead.
@@ -627,7 +627,7 @@ public partial class MapUIEvent : MonoBehaviour
                                     friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;
                                 }
                                 OnCloseLoadingImage();
-                            });
+                            }, OnCloseLoadingImage);
                         });
                     else
                         WebManager.Instance.FBSendPalyer(fbIdArray, () =>
@@ -669,7 +669,7 @@ public partial class MapUIEvent : MonoBehaviour
                                         friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;
                                     }
                                     OnCloseLoadingImage();
-                                });
+                                }, OnCloseLoadingImage);
                             });
                         });
                 }
@@ -723,5 +723,19 @@ public partial class MapUIEvent : MonoBehaviour
                 DestroyImmediate(panel);
             });
         }
+    }
+
+    public void OnNotEnoughtHeart()
+    {
+        OnShowPanelMessage(LocalizationManager.GetTermTranslation("UI_Message_NotEnoughHeart"));
+    }
+
+    /// <summary>
+    /// Tells the player the hearts went out, then goes on.
+    /// </summary>
+    public void OpenStickerPopup(int sticker, GameObject panel, System.Action callback)
+    {
+        OnShowPanelMessage(LocalizationManager.GetTermTranslation("UI_Message_HeartSent"));
+        callback();
     }
 }

@@ -55,6 +55,10 @@ public class MapUIObjects : MonoBehaviour
     public GameObject _promotionBtn;
 
     public GameObject _noteAchieveList;
+    public GameObject _heartFBAskFriend;
+    public Toggle[] _heartFBPlayers;
+    public Toggle[] _heartFBRequests;
+    public GameObject _inviteTabButton;
 
     public Sprite _shopBuyBtnG;
     public Sprite _shopBuyBtn;

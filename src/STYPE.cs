@@ -45,6 +45,9 @@ public enum EndGameType {
 public enum AchieveType {
     StageClear = 0,
     All3Star = 1,
+    // Other names the map code uses for StageClear (opened stages reaching endId).
+    Level = StageClear,
+    Complete = StageClear,
 }
 
 /// <summary>

@@ -33,7 +33,110 @@ public static class StaticValues
 	/// Seconds for one heart to refill.
 	/// </summary>
 	public static int _refillTime = 1800;
-	public static int _maxMapIndex = 1;
+	public static int _maxMapIndex = MapData._mapData.Count;
+	/// <summary>
+	/// Seconds of unlimited hearts a rewarded ad gives.
+	/// </summary>
+	public static int _freeHeartTime = 1800;
+	#endregion
+
+	#region Map
+	public static int _selectedStageNum = 1;
+	public static string _selectedStageData = string.Empty;
+	public static MapButton _selectedMapButton;
+	public static FriendData _selectedFriend;
+	public static string _selectedGiftId = string.Empty;
+	public static GameObject _guideFaceM;
+	public static bool[] _startItems = new bool[3];
+	public static int _gameItemCount = 5;
+	public static EndGameType _endGameType = EndGameType.None;
+	public static bool _isOpenEvent = false;
+	public static bool _isOnStartPanel = false;
+	public static bool _isOnPromotionPanel = false;
+	public static int _mailCount = 0;
+	public static int _achieveCount = 0;
+	public static int _playCount = 0;
+	public static int _beforeScore = 0;
+	public static bool _isRunning = false;
+	/// <summary>
+	/// Unix time at which the next area opens by itself.
+	/// </summary>
+	public static int _openMapTime = 0;
+	/// <summary>
+	/// The Graph paging cursor for the next page of friends.
+	/// </summary>
+	public static string _afterUrl = string.Empty;
+
+	/// <summary>
+	/// The stage records of one area (30 stages) as [stars, best score] pairs, as the server stores them.
+	/// </summary>
+	public static JSONObject makeMapData(int theme)
+	{
+		JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
+		for (int i = theme * 30; i < _stages.Count && i < (theme + 1) * 30; i++)
+		{
+			JSONObject stage = new JSONObject(JSONObject.Type.ARRAY);
+			stage.Add(_stages[i].getStars);
+			stage.Add(_stages[i].bestScore);
+			json.Add(stage);
+		}
+		return json;
+	}
+
+	// Once-only panels: the event panel's "don't show again" flag, the rate-us panel (marked shown) and the invite panel.
+	public static int LoadOpenEvent()
+	{
+		return PlayerPrefs.GetInt("OpenEvent", 0);
+	}
+
+	public static void SaveOpenEvent(int value)
+	{
+		PlayerPrefs.SetInt("OpenEvent", value);
+		PlayerPrefs.Save();
+	}
+
+	public static bool IsOpenEvent()
+	{
+		return LoadOpenEvent() == 0;
+	}
+
+	public static bool IsOpenInvite()
+	{
+		return PlayerPrefs.GetInt("OpenInvite", 0) == 0;
+	}
+
+	public static bool IsOpenRateUse()
+	{
+		return PlayerPrefs.GetInt("OpenRateUs", 0) == 0;
+	}
+
+	public static void SaveOpenRateUs()
+	{
+		PlayerPrefs.SetInt("OpenRateUs", 1);
+		PlayerPrefs.Save();
+	}
+
+	public static bool IsOpenRateUse1()
+	{
+		return PlayerPrefs.GetInt("OpenRateUs1", 0) == 0;
+	}
+
+	public static void SaveOpenRateUs1()
+	{
+		PlayerPrefs.SetInt("OpenRateUs1", 1);
+		PlayerPrefs.Save();
+	}
+
+	public static bool IsOpenRateUse2()
+	{
+		return PlayerPrefs.GetInt("OpenRateUs2", 0) == 0;
+	}
+
+	public static void SaveOpenRateUs2()
+	{
+		PlayerPrefs.SetInt("OpenRateUs2", 1);
+		PlayerPrefs.Save();
+	}
 	#endregion
 
 	#region Time

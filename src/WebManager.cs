@@ -1580,4 +1580,73 @@ public class WebManager
     }
 
     #endregion
+
+    #region FB Heart
+    static JSONObject IdList(List<string> ids) {
+        JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
+        for (int i = 0; i < ids.Count; i++) {
+            json.Add(ids[i]);
+        }
+        return json;
+    }
+
+    /// <summary>
+    /// 게임 초대 요청 (Facebook app request to the chosen friends)
+    /// </summary>
+    public void SendGameRequest(JSONObject friendIds, Action Ok, Action Fail) {
+        List<string> friendsList = new List<string>();
+        for (int i = 0; i < friendIds.Count; i++) {
+            friendsList.Add(friendIds[i].str);
+        }
+        FBAppRequest(
+            message: "Come on! Play this game with me!",
+            toIds: friendsList,
+            title: "Invite",
+            callback: delegate (IAppRequestResult aResult) {
+                if (aResult.Error == null && aResult.Cancelled == false) {
+                    Ok();
+                } else {
+                    Fail();
+                }
+            }
+        );
+    }
+
+    /// <summary>
+    /// Fills the grid with a row for each friend who plays, to ask or send hearts.
+    /// </summary>
+    public void FBGetStandbyPlayer(Transform grid, Action done) {
+        for (int i = 0; i < StaticValues._friends.Count; i++) {
+            FriendData friend = StaticValues._friends[i];
+            GameObject row = UnityEngine.Object.Instantiate(MapUIObjects.Instance._heartFBAskFriend);
+            row.transform.SetParent(grid);
+            row.transform.localScale = Vector3.one;
+            row.GetComponent<HeartFBAskFriend>()._fbId = friend.facebookId;
+            ImageUIManager.GetInstance.FBLoadImage(friend.picUrl, row.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>(), true);
+            row.transform.GetChild(1).GetChild(0).GetComponent<UnityEngine.UI.Text>().text = friend.friendName;
+        }
+        done();
+    }
+
+    /// <summary>
+    /// Sends a heart to each of these friends.
+    /// </summary>
+    public void FBAcceptHeart(List<string> ids, Action done) {
+        SendHeartToFriends(IdList(ids), result => done(), done);
+    }
+
+    /// <summary>
+    /// Asks each of these friends for a heart.
+    /// </summary>
+    public void FBSendPalyer(List<string> ids, Action done) {
+        AskHeartToFriends(IdList(ids), result => done(), done);
+    }
+
+    /// <summary>
+    /// Answers these friends' heart requests with a heart each.
+    /// </summary>
+    public void FBAcceptHeartRequest(List<string> ids, Action done) {
+        AcceptMailAsk(IdList(ids), done, done);
+    }
+    #endregion
 }

@@ -60,7 +60,7 @@ namespace Facebook.Unity
 
     public static class Utilities
     {
-        public static string ToCommaSeparateList(IEnumerable<string> list) => list == null ? "" : string.Join(",", list);
+        public static string ToCommaSeparateList(this IEnumerable<string> list) => list == null ? "" : string.Join(",", list);
     }
 
     /// <summary>The stand-in's accounts: the player, friends who play the game, and friends who could be invited.</summary>

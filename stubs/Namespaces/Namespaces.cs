@@ -6,4 +6,8 @@ namespace Facebook.MiniJSON { internal static class Namespace { } }
 namespace Facebook.Unity.Canvas { internal static class Namespace { } }
 namespace Facebook.Unity.Mobile.Android { internal static class Namespace { } }
 namespace Facebook.Unity.Mobile.IOS { internal static class Namespace { } }
-namespace GoogleMobileAds.Api { internal static class Namespace { } }
+namespace UnityEngine.SocialPlatforms.GameCenter { internal static class Namespace { } }
+namespace UnityEngine.Experimental.Director { internal static class Namespace { } }
+namespace UnityEngine.EventSystems { internal static class Namespace { } }
+namespace UnityEngine.Purchasing { internal static class Namespace { } }
+namespace DG.Tweening.Plugins.Options { internal static class Namespace { } }

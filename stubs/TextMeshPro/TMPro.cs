@@ -3,7 +3,10 @@ using UnityEngine;
 
 namespace TMPro
 {
-    public class TMP_Text : UnityEngine.UI.Text { }
+    public class TMP_Text : UnityEngine.UI.Text
+    {
+        public void SetText(string value) => text = value;
+    }
     public class TextMeshProUGUI : TMP_Text { }
     public class TextMeshPro : TMP_Text { }
 }

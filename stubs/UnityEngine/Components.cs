@@ -43,6 +43,7 @@ namespace UnityEngine
             state = stateName;
             runtimeAnimatorController?.Ensure(stateName);
         }
+        public void Stop() => state = "";
         public void SetTrigger(string name) => _parameters[name] = true;
         public void ResetTrigger(string name) => _parameters.Remove(name);
         public void SetBool(string name, bool value) => _parameters[name] = value;
@@ -64,6 +65,7 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Play(ulong delay) => Play();
+        public void PlayDelayed(float delay) => Play();
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { isPlaying = false; }
@@ -117,5 +119,33 @@ namespace UnityEngine
         }
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
         public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
+    }
+}
+
+namespace UnityEngine
+{
+    public class TrailRenderer : Renderer { }
+
+    public struct Bounds
+    {
+        public Vector3 center, size;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 extents => size * 0.5f;
+        public bool Contains(Vector3 p) =>
+            Mathf.Abs(p.x - center.x) <= size.x / 2 && Mathf.Abs(p.y - center.y) <= size.y / 2;
+    }
+
+    public class Collider : Component
+    {
+        bool _enabled = true;
+        public bool enabled { get => _enabled; set => _enabled = value; }
+    }
+
+    /// <summary>A box around its object's position, scaled with it; picking by point ignores depth.</summary>
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        public Bounds bounds => new Bounds(transform.position + center, Vector3.Scale(size, transform.lossyScale));
     }
 }

@@ -40,6 +40,7 @@ namespace StandIn
         static int _nextScene;
         static int _building;
         static readonly List<Behaviour> _toWake = new List<Behaviour>();
+        static readonly List<Component> _toFill = new List<Component>();
 
         public static bool IsQuitting { get; private set; }
 
@@ -48,7 +49,7 @@ namespace StandIn
         {
             foreach (GameObject go in _objects.ToArray()) DestroyNow(go);
             _objects.Clear(); _behaviours.Clear(); _routines.Clear(); _invokes.Clear(); _destroys.Clear();
-            _loads.Clear(); _unloads.Clear(); _scenes.Clear(); _toWake.Clear(); _building = 0;
+            _loads.Clear(); _unloads.Clear(); _scenes.Clear(); _toWake.Clear(); _toFill.Clear(); _building = 0;
             _activeScene = default; IsQuitting = false;
             Time.Reset();
             Resetting?.Invoke();
@@ -109,10 +110,13 @@ namespace StandIn
             var c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = go;
             go._components.Add(c);
-            Placeholders.Fill(c, go._placeholder);
+            if (_building > 0) _toFill.Add(c);
+            else Placeholders.Fill(c, go._placeholder);
             Attach(c);
             return c;
         }
+
+        internal static void _toFillRemove(Component c) => _toFill.Remove(c);
 
         /// <summary>Registers a component that is already on its object for the life cycle.</summary>
         internal static void Attach(Component c)
@@ -130,6 +134,13 @@ namespace StandIn
         public static void BeginBuild() => _building++;
         public static void EndBuild()
         {
+            // What a scene's script left unset gets its placeholders only now, after the scene set what it holds.
+            while (_building == 1 && _toFill.Count > 0)
+            {
+                Component c = _toFill[0];
+                _toFill.RemoveAt(0);
+                if (!c._destroyed) Placeholders.Fill(c, c._gameObject._placeholder);
+            }
             if (--_building > 0) return;
             Behaviour[] wake = _toWake.ToArray();
             _toWake.Clear();
@@ -512,6 +523,13 @@ namespace StandIn
 
         /// <summary>Unity's serializer leaves no string, list or serializable class null; a placeholder's unset
         /// references get blank objects, components and assets named after the field.</summary>
+        /// <summary>Fills a script's unset fields now (a scene does so when it is built).</summary>
+        public static void Fill(Component c)
+        {
+            Engine._toFillRemove(c);
+            Fill(c, c.gameObject._placeholder);
+        }
+
         internal static void Fill(Component c, bool placeholders)
         {
             if (!IsGameType(c.GetType()) || _depth > 3) return;

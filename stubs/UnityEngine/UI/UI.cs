@@ -94,7 +94,9 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
+        Graphic _targetGraphic;
+        /// <summary>The graphic a scene's button shows: its own Image unless another is set.</summary>
+        public Graphic targetGraphic { get => _targetGraphic ?? GetComponent<Image>(); set => _targetGraphic = value; }
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public virtual void Select() { }
     }
@@ -103,5 +105,85 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        [SerializeField] bool m_IsOn;
+        ToggleGroup _group;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group
+        {
+            get => _group;
+            set { _group?._toggles.Remove(this); _group = value; _group?._toggles.Add(this); if (m_IsOn) _group?.NotifyOn(this); }
+        }
+        /// <summary>Setting it raises onValueChanged when it changes; a group turns the others off.</summary>
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value) return;
+                if (!value && _group != null && !_group.allowSwitchOff && _group.ActiveCount() == 1) return;
+                m_IsOn = value;
+                if (value) _group?.NotifyOn(this);
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly System.Collections.Generic.List<Toggle> _toggles = new System.Collections.Generic.List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+        internal int ActiveCount() => _toggles.FindAll(t => t.isOn).Count;
+        internal void NotifyOn(Toggle on) { foreach (Toggle t in _toggles.ToArray()) if (t != on && t.isOn) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; } }
+        public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (Toggle t in _toggles.ToArray()) t.isOn = false; allowSwitchOff = keep; }
+        public bool AnyTogglesOn() => ActiveCount() > 0;
+    }
+
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
+        [SerializeField] string m_Text = "";
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
+        public int characterLimit { get; set; }
+        /// <summary>Setting it raises onValueChanged when it changes.</summary>
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                value ??= "";
+                if (m_Text == value) return;
+                m_Text = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public abstract class LayoutGroup : UIBehaviour { }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
+        public Vector2 spacing { get; set; }
+        public int constraintCount { get; set; }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+        public float matchWidthOrHeight { get; set; }
     }
 }

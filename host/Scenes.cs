@@ -3,6 +3,7 @@
 // placeholder made by the engine stand-in (README.md, "Scenes").
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Events;
@@ -128,7 +129,9 @@ namespace Host
                 {
                     GameObject button = Child(stages.transform, (area * 30 + i + 1).ToString());
                     button.transform.rectTransform().anchoredPosition = new Vector2(i % 2 == 0 ? -150 : 150, 150 + i * 90);
-                    button.AddComponent<MapButton>();
+                    MapButton stage = button.AddComponent<MapButton>();
+                    stage._stars = Enumerable.Range(0, 3).Select(n => Child(button.transform, "Star" + n)).ToArray();
+                    Hide(stage._stars);
                 }
                 Child(Child(stages.transform, "Locks").transform, "Lock").AddComponent<Locker>();
             }
@@ -157,6 +160,7 @@ namespace Host
             scroll._scrollContent = road.transform.rectTransform();
             scroll._scrollOriginHeight = Areas * AreaHeight;
             Child(canvas.transform, "Car").AddComponent<CarObject>()._mapRoad = road.transform;
+            Root("AdMob").AddComponent<AdMobScript>();
         }
     }
 }

@@ -20,3 +20,37 @@ namespace Tests
         public static bool Active(this GameHost host, string path) => host.Find(path) != null;
     }
 }
+
+namespace Tests
+{
+    static class Map
+    {
+        /// <summary>Saves a guest with these coins and cleared stages (stars, best score), then logs in from the load screen.</summary>
+        public static Host.GameHost Enter(int coins = 0, (int stars, int score)[] stages = null, string prefs = null, System.Action<UserData> edit = null)
+        {
+            Host.GameHost host = Play.Start("LoadScene", prefs);
+            StaticValues.LoadUserData();
+            StaticValues._user.coinCount = coins;
+            foreach (var (stars, score) in stages ?? System.Array.Empty<(int, int)>())
+                StaticValues._stages.Add(new StageClearData { getStars = stars, bestScore = score });
+            StaticValues._user.stageNum = StaticValues._stages.Count + 1;
+            StaticValues._user.preStageNum = StaticValues._user.stageNum;
+            edit?.Invoke(StaticValues._user);
+            StaticValues.SaveUserData();
+            StaticValues.SaveUserMapData();
+            host.Wait(0.2f);
+            host.Click("UILayer/_btnGuest");
+            host.Wait(1f);
+            return host;
+        }
+
+        /// <summary>The panels open now, newest last.</summary>
+        public static UnityEngine.Transform[] Panels() =>
+            System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<UnityEngine.Transform>(MapUIObjects.Instance._panelsParent));
+
+        public static void CloseAll()
+        {
+            foreach (UnityEngine.Transform p in Panels()) UnityEngine.Object.DestroyImmediate(p.gameObject);
+        }
+    }
+}

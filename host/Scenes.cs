@@ -154,6 +154,14 @@ namespace Host
             // The start panel: popup (child 0) with the start items under its child 5, each with a hidden "equipped" mark.
             Transform popup = objects._panelStartObject.transform.GetChild(0);
             for (int i = 0; i < 3; i++) Child(Child(popup.GetChild(5), "Item" + i).transform, "Equipped").SetActive(false);
+            // The settings panel: music, effects and Facebook switches at children 2 to 4 of its popup.
+            Transform settings = objects._panelSettingObject.transform.GetChild(0);
+            for (int type = 0; type < 3; type++)
+            {
+                var toggle = settings.GetChild(2 + type).gameObject.AddComponent<SettingButton>();
+                toggle._type = type;
+                toggle.GetComponent<Button>().onClick.AddPersistentListener(toggle, "OnSetSwitch");
+            }
             ui.AddComponent<MapUIEvent>();
 
             var scroll = Child(canvas.transform, "ScrollView").AddComponent<ScrollPanel>();

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -85,6 +86,201 @@ namespace Tests
             MapUIEvent.Instance.OnBuyFullHeartByCoin(4000);
             Assert.Equal(1000, StaticValues._user.coinCount);
             Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelShopObject"));
+        }
+    }
+}
+
+namespace Tests
+{
+    public class StartPanelTests
+    {
+        static Transform OpenStage(GameHost host, int stage)
+        {
+            Map.CloseAll();
+            host.Click("MapCanvas/MapRoad/Area0/Stages/" + stage);
+            host.Wait(0.3f);
+            return Map.Panels().Single(p => p.name == "Panel-Start").GetChild(0);
+        }
+
+        [Fact]
+        public void StagePanelShowsGoalAndStartItemIsChargedThenRefunded()
+        {
+            using GameHost host = Map.Enter(1000);
+            Transform popup = OpenStage(host, 1);
+            Assert.Equal("LEVEL 1", popup.GetChild(7).GetChild(0).GetComponent<Text>().text);
+            Assert.Equal("Make 1000 Scores.", popup.GetChild(4).GetChild(5).GetComponent<Text>().text);
+            Transform item = popup.GetChild(5).GetChild(0);
+            host.Press(item);
+            Assert.Equal(1000 - Define.START_ITEM_PRICE[0], StaticValues._user.coinCount);
+            Assert.True(item.GetChild(0).gameObject.activeSelf);
+            host.Press(popup.GetChild(1));
+            Assert.Equal(1000, StaticValues._user.coinCount);
+            Assert.Empty(Map.Panels());
+        }
+
+        [Fact]
+        public void StartItemWithTooFewCoinsOpensShop()
+        {
+            using GameHost host = Map.Enter(100);
+            Transform popup = OpenStage(host, 1);
+            host.Press(popup.GetChild(5).GetChild(2));
+            Assert.False(StaticValues._startItems[2]);
+            Assert.Equal(100, StaticValues._user.coinCount);
+            Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelShopObject"));
+        }
+
+        [Fact]
+        public void PlayWithHeartLoadsGameSceneAndWithoutHeartOffersHearts()
+        {
+            using (GameHost host = Map.Enter())
+            {
+                host.Press(OpenStage(host, 1).GetChild(3), 1f);
+                Assert.True(SceneManager.GetSceneByName("GameScene").IsValid());
+                Assert.NotEqual("", StaticValues._selectedStageData);
+            }
+            using (GameHost host = Map.Enter())
+            {
+                StaticValues._user.heartTime = (int)StaticValues.nowTime() + 5 * StaticValues._refillTime;
+                host.Wait(1f);
+                Assert.Equal(0, StaticValues._user.heartCount);
+                host.Press(OpenStage(host, 1).GetChild(3));
+                Assert.False(SceneManager.GetSceneByName("GameScene").IsValid());
+                Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelSendOrAskObject"));
+            }
+        }
+    }
+}
+
+namespace Tests
+{
+    public class MapPanelTests
+    {
+        [Fact]
+        public void SwipeScrollsMapAndGuideMapJumpsToArea()
+        {
+            using GameHost host = Map.Enter(stages: new[] { (3, 100) });
+            Map.CloseAll();
+            host.Wait(2f);
+            float y = Camera.main.transform.position.y;
+            HedgehogTeam.EasyTouch.EasyTouch.Touch(new Vector2(360, 900), new Vector2(360, 300));
+            Assert.True(Camera.main.transform.position.y > y + 100, "a swipe down moves the map up");
+            host.Wait(4.5f);
+            MapUIEvent.Instance.OnShowSideMap();
+            Assert.True(MapUIObjects.Instance._panelGuideMap.activeSelf);
+            MapUIEvent.Instance.OnGuideTheme(1);
+            host.Wait(1.5f);
+            Assert.Equal(MapUIObjects.Instance._gridMaps.cellSize.y, Camera.main.transform.position.y, 1);
+        }
+
+        [Fact]
+        public void DailyWheelGrantsPrizeOncePerDay()
+        {
+            using GameHost host = Map.Enter();
+            host.Wait(0.5f);
+            Transform popup = Map.Panels().Single().GetChild(0);
+            int coins = StaticValues._user.coinCount, hearts = StaticValues._user.unlimitedTime, items = StaticValues._user.gameItemCount.Sum();
+            host.Press(popup.GetChild(3).GetChild(0).GetChild(2), 11f);
+            host.Press(popup.GetChild(7), 1f);
+            Assert.True(StaticValues._user.coinCount > coins || StaticValues._user.unlimitedTime > hearts || StaticValues._user.gameItemCount.Sum() > items
+                || StaticValues._mailInGame.Count > 0);
+            DateTime today = StaticValues.nowDate();
+            StaticValues.LoadUserData();
+            Assert.Equal(today.Year * 10000 + today.Month * 100 + today.Day, StaticValues._user.dailyBonusTime);
+            Map.CloseAll();
+            StaticValues._isOpenEvent = false;
+            MapUIEvent.Instance.OnShowPanelDailyBonus();
+            Assert.Empty(Map.Panels());
+        }
+
+        [Fact]
+        public void LastStageOfAreaUnlocksNextAreaFor3000Coins()
+        {
+            var cleared = Enumerable.Repeat((3, 100), 29).ToArray();
+            using GameHost host = Map.Enter(5000, cleared);
+            Map.CloseAll();
+            Assert.Equal(30, StaticValues._user.stageNum);
+            StaticValues._stages.Add(new StageClearData());
+            MapUIEvent.Instance.OnShowPanelUnlockMap(0);
+            Transform popup = Map.Panels().Single().GetChild(0);
+            host.Press(popup.GetChild(3), 3f);
+            Assert.Equal(2000, StaticValues._user.coinCount);
+            Assert.Equal(31, StaticValues._user.stageNum);
+            Assert.Equal(host.Find("MapCanvas/MapRoad/Area1").transform, CarObject.Instance.transform.parent);
+        }
+
+        [Fact]
+        public void SettingsSwitchesStayAfterRestartContactAndCredits()
+        {
+            string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "puzzle-tests", Guid.NewGuid().ToString("N"));
+            using (GameHost host = Map.Enter(prefs: prefs))
+            {
+                Map.CloseAll();
+                MapUIEvent.Instance.OnShowPanelSetting();
+                host.Wait(0.1f);
+                Transform popup = Map.Panels().Single().GetChild(0);
+                host.Press(popup.GetChild(2));
+                host.Press(popup.GetChild(3));
+                Assert.False(MapUIObjects.Instance._lobbyBg.isPlaying);
+                host.Press(popup.GetChild(10));
+                Assert.Contains(host.Log, l => l.StartsWith("[Device] open URL: mailto:" + Define.EmailUrl));
+                host.Press(popup.GetChild(9));
+                Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelCredit"));
+                MapUIEvent.Instance.OnShowPanelSupporters();
+                Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelSupport"));
+                host.Press(popup.GetChild(4), 0.5f);
+                Assert.True(Facebook.Unity.FB.IsLoggedIn);
+                Assert.Equal("LoadScene", SceneManager.GetActiveScene().name);
+            }
+            using (GameHost host = Play.Start("LoadScene", prefs))
+            {
+                StaticValues.LoadUserData();
+                Assert.False(StaticValues._user.isSound);
+                Assert.False(StaticValues._user.isEffect);
+            }
+        }
+
+        [Fact]
+        public void RateUsOpensReviewOnceAndEventPurchaseIsUnpaid()
+        {
+            using GameHost host = Map.Enter(100);
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelRateUs(20);
+            host.Press(Map.Panels().Single().GetChild(0).GetChild(2));
+            Assert.Contains("[Device] open URL: " + Define.ReviewUrl, host.Log);
+            Assert.False(StaticValues.IsOpenRateUse());
+
+            MapUIEvent.Instance.OnShowPanelEvent();
+            Transform root = Map.Panels().Single().GetChild(0);
+            host.Press(root.GetChild(6));
+            Assert.Contains(host.Log, l => l.Contains("[Billing] purchase " + Define.EVENT_ITEM_IDS + ": not paid"));
+            Assert.Equal(100, StaticValues._user.coinCount);
+            root.GetChild(7).GetComponent<Toggle>().isOn = true;
+            Assert.Equal(1, StaticValues.LoadOpenEvent());
+            Assert.False(StaticValues.IsOpenEvent());
+        }
+
+        [Fact]
+        public void BackKeyClosesPanelThenLeavesToLoadScreen()
+        {
+            using GameHost host = Map.Enter();
+            host.Wait(0.5f);
+            Assert.NotEmpty(Map.Panels());
+            host.Key("escape");
+            Assert.Empty(Map.Panels());
+            host.Key("escape");
+            host.Wait(0.1f);
+            Assert.Equal("LoadScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void PauseOnMapSchedulesRemindersResumeCancels()
+        {
+            using GameHost host = Map.Enter();
+            StaticValues._user.heartTime = (int)StaticValues.nowTime() + 100;
+            host.Execute("pause");
+            Assert.Equal(new[] { 0, 1, 2, 3 }, Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Keys);
+            host.Execute("resume");
+            Assert.Empty(Assets.SimpleAndroidNotifications.NotificationManager.Scheduled);
         }
     }
 }

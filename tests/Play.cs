@@ -18,6 +18,13 @@ namespace Tests
         }
 
         public static bool Active(this GameHost host, string path) => host.Find(path) != null;
+
+        /// <summary>Presses the button on this object, as the player's tap would.</summary>
+        public static void Press(this GameHost host, Transform button, float wait = 0.1f)
+        {
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            host.Wait(wait);
+        }
     }
 }
 

@@ -101,7 +101,14 @@ namespace StandIn
         {
             foreach (FieldInfo f in CopiedFields(from.GetType()))
             {
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
+                if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+                {
+                    if (f.GetValue(from) is UnityEngine.Events.UnityEventBase src && f.GetValue(to) is UnityEngine.Events.UnityEventBase dst)
+                        foreach (var (target, method) in src._persistent)
+                            dst._persistent.Add((target != null && map.TryGetValue(target, out Object t) ? t : target, method));
+                    continue;
+                }
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                 object v = f.GetValue(from);
                 if (TryCopy(v, map, out object copied)) f.SetValue(to, copied);
             }

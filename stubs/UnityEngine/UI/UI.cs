@@ -11,6 +11,14 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        /// <summary>Calls wired in a scene or prefab (target and method name); they survive Instantiate, pointing into the copy.</summary>
+        internal readonly List<(Object target, string method)> _persistent = new List<(Object, string)>();
+        public void AddPersistentListener(Object target, string method) => _persistent.Add((target, method));
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var (target, method) in _persistent.ToArray())
+                if (target) StandIn.Engine.CallMessage(target, method, args);
+        }
         public void RemoveAllListeners() => Clear();
         protected abstract void Clear();
         public abstract int ListenerCount { get; }
@@ -24,7 +32,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => _listeners.Remove(call);
         protected override void Clear() => _listeners.Clear();
         public override int ListenerCount => _listeners.Count;
-        public void Invoke() { foreach (UnityAction a in _listeners.ToArray()) a(); }
+        public void Invoke() { InvokePersistent(); foreach (UnityAction a in _listeners.ToArray()) a(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -34,7 +42,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
         protected override void Clear() => _listeners.Clear();
         public override int ListenerCount => _listeners.Count;
-        public void Invoke(T0 arg) { foreach (UnityAction<T0> a in _listeners.ToArray()) a(arg); }
+        public void Invoke(T0 arg) { InvokePersistent(arg); foreach (UnityAction<T0> a in _listeners.ToArray()) a(arg); }
     }
 }
 

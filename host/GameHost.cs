@@ -49,6 +49,7 @@ namespace Host
                 options.Server = Server.Url;
             }
             Environment.SetEnvironmentVariable("GAME_SERVER", options.Server);
+            Facebook.Unity.StandInAccounts.PictureBase = options.Server + "/picture/";
             Engine.SceneBuilder = Scenes.Build;
             PlayerPrefs.Folder = options.PrefsFolder;
             UnityEngine.Random.InitState(options.Seed);

@@ -73,6 +73,9 @@ namespace Host
             return go;
         }
 
+        /// <summary>The first n children of a placeholder, made when missing.</summary>
+        static Transform[] Rows(Transform parent, int n) => Enumerable.Range(0, n).Select(parent.GetChild).ToArray();
+
         static void Intro()
         {
             Add<MainScript>("PreLoadPrefab");
@@ -162,6 +165,22 @@ namespace Host
                 toggle._type = type;
                 toggle.GetComponent<Button>().onClick.AddPersistentListener(toggle, "OnSetSwitch");
             }
+            // The shop panel's rows: hearts, coin packs, items (and their counts), gifts.
+            Transform shop = objects._panelShopObject.transform.GetChild(0);
+            Rows(shop.GetChild(6).GetChild(1), Define.SHOP_HEART_IDS.Count);
+            Rows(shop.GetChild(7).GetChild(0).GetChild(0), Define.SHOP_COIN_IDS.Count);
+            Rows(shop.GetChild(8).GetChild(0).GetChild(0), Define.SHOP_GAME_ITEM_IDS.Count);
+            Rows(shop.GetChild(8).GetChild(1), Define.SHOP_GAME_ITEM_IDS.Count);
+            foreach (Transform row in Rows(shop.GetChild(9).GetChild(2).GetChild(1), Define.SHOP_GIFT_IDS.Count))
+            {
+                var gift = row.gameObject.AddComponent<GiftSelected>();
+                row.GetComponent<Toggle>().onValueChanged.AddPersistentListener(gift, "OnValueChange");
+            }
+            // A friend row of the gift panel and a row of the invite panel: a toggle that selects the friend.
+            var friendRow = objects._selectFriendList.AddComponent<InviteData>();
+            friendRow.GetComponent<Toggle>().onValueChanged.AddPersistentListener(friendRow, "OnValueChange");
+            objects._inviteTabButton.AddComponent<InviteData>();
+            objects._heartFBAskFriend.AddComponent<HeartFBAskFriend>();
             ui.AddComponent<MapUIEvent>();
 
             var scroll = Child(canvas.transform, "ScrollView").AddComponent<ScrollPanel>();

@@ -1,6 +1,7 @@
 // Test helper: a game run on the host with its own saved-data folder.
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,27 @@ namespace Tests
             StaticValues.SaveUserMapData();
             host.Wait(0.2f);
             host.Click("UILayer/_btnGuest");
+            host.Wait(1f);
+            return host;
+        }
+
+        /// <summary>Logs in with the stand-in Facebook account, its friends already playing at these levels on the server.</summary>
+        public static Host.GameHost EnterFacebook(int coins = 0, System.Action<GameServer.Store> seed = null)
+        {
+            Host.GameHost host = Play.Start("LoadScene");
+            StaticValues.LoadUserData();
+            StaticValues._user.coinCount = coins;
+            StaticValues.SaveUserData();
+            GameServer.Store store = host.Server.Store;
+            int level = 1;
+            foreach (var friend in Facebook.Unity.StandInAccounts.Friends.Where(f => f.PlaysGame))
+            {
+                GameServer.Store.User u = store.NewUser();
+                (u.FacebookId, u.Name, u.MapLevel) = (friend.Id, friend.Name, ++level);
+            }
+            seed?.Invoke(store);
+            host.Wait(0.2f);
+            host.Click("UILayer/_btnFacebook");
             host.Wait(1f);
             return host;
         }

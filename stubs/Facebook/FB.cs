@@ -85,7 +85,9 @@ namespace Facebook.Unity
         /// <summary>App requests sent so far (title, message, to).</summary>
         public static readonly List<(string title, string message, string[] to)> Requests = new List<(string, string, string[])>();
 
-        internal static object Picture(string id) => new { data = new { url = "https://graph.standin.example/" + id + "/picture" } };
+        /// <summary>Where the stand-in's pictures are served (the host points it at the stand-in game server).</summary>
+        public static string PictureBase = "http://localhost/picture/";
+        internal static object Picture(string id) => new { data = new { url = PictureBase + id } };
         internal static object Player(Account a) => new { id = a.Id, name = a.Name, picture = Picture(a.Id) };
     }
 

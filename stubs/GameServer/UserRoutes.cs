@@ -34,6 +34,7 @@ namespace GameServer
                 Store.User u = Store.ByFacebook(fb) ?? Store.NewUser();
                 u.FacebookId = fb;
                 u.Name = Text(info["facebook_name"]);
+                u.Picture = Text(info["facebook_pic"]);
                 u.DeviceId = Text(info["device_id"]);
                 u.MapLevel = Math.Max(u.MapLevel, Int(info["map_level"]));
                 var map = new JsonArray();

@@ -1,5 +1,5 @@
-// Stand-in for Unity's WWW, WWWForm and SystemInfo: WWW makes a real HTTP request (to the stand-in game server on
-// loopback); it is done on the frame after it was made, as a quick network would answer.
+// Stand-in for Unity's WWW, WWWForm and SystemInfo: WWW makes a real HTTP request to this machine (the stand-in game
+// server on loopback; other hosts fail as unreachable); it is done on the frame after it was made.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +45,9 @@ namespace UnityEngine
 
         static async Task<(string, byte[], string)> Send(string url, WWWForm form)
         {
+            // This machine reaches no network but its own: a request elsewhere fails as on a device offline.
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !uri.IsLoopback)
+                return ("", Array.Empty<byte>(), "Cannot resolve destination host");
             try
             {
                 HttpResponseMessage r = form == null

@@ -171,9 +171,11 @@ namespace Host
             Rows(shop.GetChild(7).GetChild(0).GetChild(0), Define.SHOP_COIN_IDS.Count);
             Rows(shop.GetChild(8).GetChild(0).GetChild(0), Define.SHOP_GAME_ITEM_IDS.Count);
             Rows(shop.GetChild(8).GetChild(1), Define.SHOP_GAME_ITEM_IDS.Count);
-            foreach (Transform row in Rows(shop.GetChild(9).GetChild(2).GetChild(1), Define.SHOP_GIFT_IDS.Count))
+            Transform gifts = shop.GetChild(9).GetChild(2).GetChild(1);
+            foreach (Transform row in Rows(gifts, Define.SHOP_GIFT_IDS.Count))
             {
                 var gift = row.gameObject.AddComponent<GiftSelected>();
+                row.GetComponent<Toggle>().group = gifts.GetComponent<ToggleGroup>();
                 row.GetComponent<Toggle>().onValueChanged.AddPersistentListener(gift, "OnValueChange");
             }
             // A friend row of the gift panel and a row of the invite panel: a toggle that selects the friend.

@@ -23,7 +23,8 @@ namespace Tests
         /// <summary>Presses the button on this object, as the player's tap would.</summary>
         public static void Press(this GameHost host, Transform button, float wait = 0.1f)
         {
-            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            var b = button.GetComponent<UnityEngine.UI.Button>();
+            if (b.enabled && b.interactable && b.gameObject.activeInHierarchy) b.onClick.Invoke();
             host.Wait(wait);
         }
     }

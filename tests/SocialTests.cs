@@ -22,13 +22,16 @@ namespace Tests
             Transform popup = Map.Panels().Single().GetChild(0);
             Assert.False(popup.GetChild(5).gameObject.activeSelf);
 
+            host.Wait(0.3f);
             host.Press(popup.GetChild(7).GetChild(0).GetChild(0).GetChild(0).GetChild(0));
             Assert.Contains(host.Log, l => l.Contains(Define.SHOP_COIN_IDS[0].productID + ": not paid"));
             Assert.Equal(10000, StaticValues._user.coinCount);
 
+            host.Press(popup.GetChild(2), 0.3f);
             host.Press(popup.GetChild(6).GetChild(1).GetChild(1).GetChild(1));
             Assert.Equal((5, 10000 - Define.SHOP_HEART_IDS[1].needCoin), (StaticValues._user.heartCount, StaticValues._user.coinCount));
 
+            host.Press(popup.GetChild(4), 0.3f);
             host.Press(popup.GetChild(8).GetChild(0).GetChild(0).GetChild(0).GetChild(0));
             StaticValues.LoadUserData();
             Assert.Equal(Define.SHOP_GAME_ITEM_IDS[0].quantity, StaticValues._user.gameItemCount[0]);
@@ -42,6 +45,133 @@ namespace Tests
             Map.CloseAll();
             MapUIEvent.Instance.OnShowPanelShop(3);
             Assert.True(Map.Panels().Single().GetChild(0).GetChild(5).gameObject.activeSelf);
+        }
+    }
+}
+
+namespace Tests
+{
+    public class MailTests
+    {
+        [Fact]
+        public void MailboxListsServerMailAndClaimsEachKind()
+        {
+            using GameHost host = Map.EnterFacebook(seed: store =>
+            {
+                string me = StandInAccounts.Me.Id, alice = StandInAccounts.Friends[0].Id;
+                store.Send(me, "facebook", "coupon", "Coupon reward", "COIN", 100);
+                store.Send(me, "facebook", "coupon", "Coupon reward", "ITEM2", 2);
+                store.Send(me, "gift", alice, "Alice sent you a gift", "HEARTTIME", 3600);
+                store.Send(me, "facebook", "coupon", "Coupon reward", "HEART", 1);
+            });
+            Map.CloseAll();
+            Assert.True(MapUIObjects.Instance._mailDot.activeSelf);
+            MapUIEvent.Instance.OnShowPanelMail();
+            host.Wait(0.5f);
+            Transform grid = Map.Panels().Single().GetChild(0).GetChild(2).GetChild(1).GetChild(0);
+            Assert.Equal(4, grid.childCount);
+            Transform Row(string item) => grid.Cast<Transform>().First(r => r.GetChild(0).GetChild(0).GetComponent<Text>().text.Contains(item));
+
+            host.Press(Row("x100").GetChild(2));
+            Assert.Equal(100, StaticValues._user.coinCount);
+            host.Press(Row("x2").GetChild(2));
+            Assert.Equal(2, StaticValues._user.gameItemCount[1]);
+            host.Press(Row("hour").GetChild(2));
+            Assert.True(StaticValues._user.unlimitedTime > StaticValues.nowTime() + 3500);
+            host.Press(Row("x1").GetChild(2));
+            Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelMessage"));
+            Assert.Single(grid.Cast<Transform>());
+            Assert.Single(host.Server.Store.Mails);
+            StaticValues.LoadUserData();
+            Assert.Equal((100, 2), (StaticValues._user.coinCount, StaticValues._user.gameItemCount[1]));
+        }
+
+        [Fact]
+        public void CouponCodesGiveTheirMessagesAndAGoodOneLightsMail()
+        {
+            using GameHost host = Map.Enter();
+            Store.Coupon coupon = new Store.Coupon { Code = "GOOD1", Name = "Welcome" };
+            coupon.Rewards.Add(("COIN", 500));
+            host.Server.Store.Coupons.Add(coupon);
+            Map.CloseAll();
+            MapUIObjects.Instance._mailDot.SetActive(false);
+            string Redeem(string code)
+            {
+                MapUIEvent.Instance.OnShowPanelEventCoupon();
+                Transform popup = Map.Panels().Last().GetChild(0);
+                popup.GetChild(3).GetComponent<InputField>().text = code;
+                host.Press(popup.GetChild(4), 0.3f);
+                string message = Map.Panels().Last().GetChild(0).GetChild(2).GetComponent<Text>().text;
+                Map.CloseAll();
+                return message;
+            }
+            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("UI_Message_NotExistCode"), Redeem("NOPE"));
+            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("UI_Message_Event_Reward"), Redeem("GOOD1"));
+            Assert.True(MapUIObjects.Instance._mailDot.activeSelf);
+            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("UI_Message_UsedCode"), Redeem("GOOD1"));
+            Store.Mail mail = Assert.Single(host.Server.Store.Mails);
+            Assert.Equal((StaticValues._user.userId, "COIN", 500), (mail.Owner, mail.ItemType, mail.Quantity));
+        }
+    }
+}
+
+namespace Tests
+{
+    public class GiftTests
+    {
+        static void SendGift(GameHost host)
+        {
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelShop(3);
+            Transform giftPage = Map.Panels().Single().GetChild(0).GetChild(9);
+            giftPage.GetChild(2).GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = true;
+            host.Press(giftPage.GetChild(1).GetChild(2), 0.3f);
+            Transform friends = Map.Panels().Last().GetChild(0);
+            Transform row = friends.GetChild(2).GetChild(0).GetChild(0);
+            row.GetComponent<Toggle>().isOn = true;
+            host.Press(friends.GetChild(3));
+            host.Press(giftPage.GetChild(2).GetChild(2), 0.3f);
+        }
+
+        [Fact]
+        public void GiftPurchaseUnpaidSendsNothingPaidReachesFriendsMail()
+        {
+            using GameHost host = Map.EnterFacebook();
+            SendGift(host);
+            Assert.Contains(host.Log, l => l.Contains(Define.SHOP_GIFT_IDS[0].productID + ": not paid"));
+            Assert.Empty(host.Server.Store.Mails);
+
+            UnityIap.Instance.SetPaid(true);
+            SendGift(host);
+            Store.Mail mail = Assert.Single(host.Server.Store.Mails);
+            Assert.Equal((StandInAccounts.Friends[0].Id, "gift", "COIN", 1000), (mail.Owner, mail.Kind, mail.ItemType, mail.Quantity));
+            Assert.Single(host.Server.Store.PayLogs);
+        }
+    }
+}
+
+namespace Tests
+{
+    public class AchievementTests
+    {
+        [Fact]
+        public void OpenedStagesFillProgressAndRewardIsClaimedOnce()
+        {
+            using GameHost host = Map.Enter(0, Enumerable.Repeat((3, 100), 30).ToArray());
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelAchieve();
+            host.Wait(0.7f);
+            Transform grid = Map.Panels().Single().GetChild(0).GetChild(2).GetChild(0);
+            Transform level = grid.GetChild(0);
+            Assert.Equal(1f, level.GetChild(0).GetChild(0).GetComponent<Image>().fillAmount);
+            Assert.True(level.GetChild(1).GetComponent<Button>().enabled);
+            host.Press(level.GetChild(1));
+            host.Press(level.GetChild(1));
+            Assert.Equal(Define.ACHIEVE_ITEMS[0].coinCount, StaticValues._user.coinCount);
+            Assert.False(level.GetChild(1).GetComponent<Button>().enabled);
+            StaticValues.LoadUserData();
+            Assert.True(StaticValues._achieveReceivedRewards[0]);
+            Assert.Equal("[true,false,false,false]", host.Server.Store.Users.Single().Achievements.ToJsonString());
         }
     }
 }

@@ -124,12 +124,12 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
-        ToggleGroup _group;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        [SerializeField] internal ToggleGroup _group;
         public ToggleGroup group
         {
             get => _group;
-            set { _group?._toggles.Remove(this); _group = value; _group?._toggles.Add(this); if (m_IsOn) _group?.NotifyOn(this); }
+            set { _group = value; if (m_IsOn) _group?.NotifyOn(this); }
         }
         /// <summary>Setting it raises onValueChanged when it changes; a group turns the others off.</summary>
         public bool isOn
@@ -148,11 +148,12 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        internal readonly System.Collections.Generic.List<Toggle> _toggles = new System.Collections.Generic.List<Toggle>();
+        /// <summary>The live toggles that name this group.</summary>
+        System.Collections.Generic.IEnumerable<Toggle> Toggles => System.Linq.Enumerable.Where(FindObjectsOfType<Toggle>(), t => t._group == this);
         public bool allowSwitchOff { get; set; }
-        internal int ActiveCount() => _toggles.FindAll(t => t.isOn).Count;
-        internal void NotifyOn(Toggle on) { foreach (Toggle t in _toggles.ToArray()) if (t != on && t.isOn) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; } }
-        public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (Toggle t in _toggles.ToArray()) t.isOn = false; allowSwitchOff = keep; }
+        internal int ActiveCount() => System.Linq.Enumerable.Count(Toggles, t => t.isOn);
+        internal void NotifyOn(Toggle on) { foreach (Toggle t in System.Linq.Enumerable.ToArray(Toggles)) if (t != on && t.isOn) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; } }
+        public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (Toggle t in System.Linq.Enumerable.ToArray(Toggles)) t.isOn = false; allowSwitchOff = keep; }
         public bool AnyTogglesOn() => ActiveCount() > 0;
     }
 

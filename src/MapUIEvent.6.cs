@@ -475,7 +475,7 @@ public partial class MapUIEvent : MonoBehaviour
 
                     WebManager.Instance.FBGetGameFriend("not_installed", (fbData) =>
                     {
-                        for (int i = 0; i < fbData.Count; i++)
+                        for (int i = 0; i < fbData["data"].Count; i++)
                         {
                             // The start position is overwritten by the parent's layout. The scale
                             // is reset because SetParent keeps the world scale.
@@ -483,9 +483,9 @@ public partial class MapUIEvent : MonoBehaviour
                             friend.transform.SetParent(gridSend);
                             friend.transform.localScale = new Vector3(1f, 1f, 1f);
                             // Each avatar is requested by the friend's id at 256×256 pixels.
-                            var path = "http://graph.facebook.com/" + fbData.GetField(i.ToString()).GetField("id").str + "/picture?width=256&height=256";
+                            var path = "http://graph.facebook.com/" + fbData["data"][i]["id"].str + "/picture?width=256&height=256";
                             ImageUIManager.GetInstance.FBLoadImage(path, friend.transform.GetChild(0).GetComponent<Image>(), true);
-                            friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;                            
+                            friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData["data"][i]["name"].str;                            
                         }
                         OnCloseLoadingImage();
                     }, OnCloseLoadingImage);
@@ -513,14 +513,14 @@ public partial class MapUIEvent : MonoBehaviour
 
                     WebManager.Instance.FBGetGameFriend("outgoing_requests", (fbData) =>
                     {
-                        for (int i = 0; i < fbData.Count; i++)
+                        for (int i = 0; i < fbData["data"].Count; i++)
                         {
                             var friend = Instantiate(MapUIObjects.Instance._heartFBAskFriend, new Vector3(.2f * i, 0f), Quaternion.identity);
                             friend.transform.SetParent(gridAsk);
                             friend.transform.localScale = new Vector3(1f, 1f, 1f);
-                            var path = "http://graph.facebook.com/" + fbData.GetField(i.ToString()).GetField("id").str + "/picture?width=256&height=256";
+                            var path = "http://graph.facebook.com/" + fbData["data"][i]["id"].str + "/picture?width=256&height=256";
                             ImageUIManager.GetInstance.FBLoadImage(path, friend.transform.GetChild(0).GetComponent<Image>(), true);
-                            friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;                            
+                            friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData["data"][i]["name"].str;                            
                         }
                         OnCloseLoadingImage();
                     }, OnCloseLoadingImage);
@@ -547,14 +547,14 @@ public partial class MapUIEvent : MonoBehaviour
 
                     WebManager.Instance.FBGetGameFriend("incoming_requests", (fbData) =>
                     {
-                        for (int i = 0; i < fbData.Count; i++)
+                        for (int i = 0; i < fbData["data"].Count; i++)
                         {
                             var friend = Instantiate(MapUIObjects.Instance._heartFBAskFriend, new Vector3(.32f * i, 0f), Quaternion.identity);
                             friend.transform.SetParent(gridSend);
                             friend.transform.localScale = new Vector3(1f, 1f, 1f);
-                            var path = "http://graph.facebook.com/" + fbData.GetField(i.ToString()).GetField("id").str + "/picture?width=256&height=256";
+                            var path = "http://graph.facebook.com/" + fbData["data"][i]["id"].str + "/picture?width=256&height=256";
                             ImageUIManager.GetInstance.FBLoadImage(path, friend.transform.GetChild(0).GetComponent<Image>(), true);
-                            friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;
+                            friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData["data"][i]["name"].str;
                         }
                         OnCloseLoadingImage();
                     }, OnCloseLoadingImage);
@@ -617,14 +617,14 @@ public partial class MapUIEvent : MonoBehaviour
 
                             WebManager.Instance.FBGetGameFriend("not_installed", (fbData) =>
                             {
-                                for (int i = 0; i < fbData.Count; i++)
+                                for (int i = 0; i < fbData["data"].Count; i++)
                                 {
                                     var friend = Instantiate(MapUIObjects.Instance._heartFBAskFriend, new Vector3(.32f * i, 0f), Quaternion.identity);
                                     friend.transform.SetParent(gridSend);
                                     friend.transform.localScale = new Vector3(1f, 1f, 1f);
-                                    var path = "http://graph.facebook.com/" + fbData.GetField(i.ToString()).GetField("id").str + "/picture?width=256&height=256";
+                                    var path = "http://graph.facebook.com/" + fbData["data"][i]["id"].str + "/picture?width=256&height=256";
                                     ImageUIManager.GetInstance.FBLoadImage(path, friend.transform.GetChild(0).GetComponent<Image>(), true);
-                                    friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;
+                                    friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData["data"][i]["name"].str;
                                 }
                                 OnCloseLoadingImage();
                             }, OnCloseLoadingImage);
@@ -659,14 +659,14 @@ public partial class MapUIEvent : MonoBehaviour
 
                                 WebManager.Instance.FBGetGameFriend("not_installed", (fbData) =>
                                 {
-                                    for (int i = 0; i < fbData.Count; i++)
+                                    for (int i = 0; i < fbData["data"].Count; i++)
                                     {
                                         var friend = Instantiate(MapUIObjects.Instance._heartFBAskFriend, new Vector3(.32f * i, 0f), Quaternion.identity);
                                         friend.transform.SetParent(gridSend);
                                         friend.transform.localScale = new Vector3(1f, 1f, 1f);
-                                        var path = "http://graph.facebook.com/" + fbData.GetField(i.ToString()).GetField("id").str + "/picture?width=256&height=256";
+                                        var path = "http://graph.facebook.com/" + fbData["data"][i]["id"].str + "/picture?width=256&height=256";
                                         ImageUIManager.GetInstance.FBLoadImage(path, friend.transform.GetChild(0).GetComponent<Image>(), true);
-                                        friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData.GetField(i.ToString()).GetField("name").str;
+                                        friend.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = fbData["data"][i]["name"].str;
                                     }
                                     OnCloseLoadingImage();
                                 }, OnCloseLoadingImage);

@@ -1512,7 +1512,7 @@ public class WebManager
                     if (gResult != null && gResult.Error == null) {
                         JSONObject friendsData = new JSONObject(gResult.RawResult);
                         if (friendsData != null && friendsData.IsNull == false) {
-                            Ok(friendsData);
+                            Ok(friendsData["data"]);
                         } else {
                             Fail();
                         }

@@ -175,3 +175,110 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class FriendTests
+    {
+        static System.Text.Json.Nodes.JsonNode Stage1(int stars, int score) => System.Text.Json.Nodes.JsonNode.Parse($"[[{stars},{score}]]");
+
+        [Fact]
+        public void StartPanelRanksFriendsScoresAndSendsAHeart()
+        {
+            using GameHost host = Map.EnterFacebook(seed: store =>
+            {
+                store.ByFacebook(StandInAccounts.Friends[0].Id).Themes[0] = Stage1(3, 900);
+                store.ByFacebook(StandInAccounts.Friends[1].Id).Themes[0] = Stage1(2, 500);
+                Store.User me = store.NewUser();
+                (me.FacebookId, me.Themes[0]) = (StandInAccounts.Me.Id, Stage1(1, 300));
+            });
+            Map.CloseAll();
+            host.Click("MapCanvas/MapRoad/Area0/Stages/1");
+            host.Wait(1f);
+            Transform grid = Map.Panels().Single(p => p.name == "Panel-Start").GetChild(1).GetChild(0).GetChild(0);
+            Assert.Equal(new[] { "900", "500", "300" }, grid.Cast<Transform>().Select(r => r.GetChild(1).GetChild(3).GetComponent<Text>().text));
+            Assert.Equal("Alice Kim", grid.GetChild(0).GetChild(1).GetChild(2).GetComponent<Text>().text);
+
+            Transform ben = grid.GetChild(1);
+            host.Press(ben.GetChild(3), 0.3f);
+            Store.Mail heart = Assert.Single(host.Server.Store.Mails);
+            Assert.Equal((StandInAccounts.Friends[1].Id, "heart", StandInAccounts.Me.Id), (heart.Owner, heart.Kind, heart.SenderId));
+            Assert.True(ben.GetChild(4).gameObject.activeSelf);
+            Assert.True(StaticValues._friends.Single(f => f.facebookId == StandInAccounts.Friends[1].Id).isSendHeart);
+        }
+    }
+}
+
+namespace Tests
+{
+    public class FriendPanelTests
+    {
+        static JSONObject Friends()
+        {
+            JSONObject result = null;
+            FB.API("me/friends?fields=id,name,picture", HttpMethod.GET, r => result = new JSONObject(r.RawResult));
+            return result;
+        }
+
+        [Fact]
+        public void InvitePanelListsInvitableFriendsAndSendsToAllSelected()
+        {
+            using GameHost host = Map.EnterFacebook();
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelFriend();
+            Transform fb = Map.Panels().Single().GetChild(0).GetChild(2);
+            Transform grid = fb.GetChild(0).GetChild(0);
+            Assert.Equal(new[] { "Dana Cho", "Eli Song", "Fay Han" }, grid.Cast<Transform>().Select(r => r.GetChild(2).GetComponent<Text>().text));
+            fb.GetChild(1).GetComponent<Toggle>().isOn = true;
+            Assert.All(grid.Cast<Transform>(), r => Assert.True(r.GetComponent<Toggle>().isOn));
+            host.Press(fb.GetChild(2));
+            var request = StandInAccounts.Requests.Last();
+            Assert.Equal(StandInAccounts.Friends.Where(f => !f.PlaysGame).Select(f => f.Id), request.to);
+            Assert.Equal("Successful", Map.Panels().Last().GetChild(0).GetChild(2).GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void EventViewAsksAndSendsHeartsThroughTheServer()
+        {
+            using GameHost host = Map.EnterFacebook();
+            Map.CloseAll();
+            MapUIEvent.Instance.OnGetEventGameFriend(Friends());
+            Transform ask = MapUIObjects.Instance._panelEventObject.transform.GetChild(3).GetChild(2);
+            ask.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn = true;
+            MapUIEvent.Instance.OnAskEventToFriends();
+            host.Wait(0.3f);
+            string alice = StandInAccounts.Friends[0].Id, ben = StandInAccounts.Friends[1].Id;
+            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "ask" && m.Owner == alice);
+            Assert.True(StaticValues._friends.Single(f => f.facebookId == alice).isAskHeart);
+
+            MapUIEvent.Instance.OnGetEventGameFriendSend(Friends());
+            Transform send = MapUIObjects.Instance._panelEventObject.transform.GetChild(4).GetChild(2);
+            send.GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = true;
+            MapUIEvent.Instance.OnSendEventToFriends();
+            host.Wait(0.3f);
+            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == ben);
+            Assert.True(StaticValues._friends.Single(f => f.facebookId == ben).isSendHeart);
+        }
+
+        [Fact]
+        public void HeartPanelTabsFillAndSendAHeart()
+        {
+            using GameHost host = Map.EnterFacebook();
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelHeart(0);
+            host.Wait(0.2f);
+            Transform fb = Map.Panels().Single().GetChild(0).GetChild(2);
+            Transform players = fb.GetChild(1).GetChild(0);
+            Assert.Equal(3, players.childCount);
+            Assert.Equal("Alice Kim", players.GetChild(0).GetChild(1).GetChild(0).GetComponent<Text>().text);
+            MapUIObjects.Instance._heartFBPlayers[0].isOn = true;
+            host.Press(fb.GetChild(5), 0.3f);
+            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == StandInAccounts.Friends[0].Id);
+
+            fb.GetChild(0).GetChild(1).GetComponent<Toggle>().isOn = true;
+            host.Wait(0.2f);
+            Assert.Equal(3, players.childCount);
+            Assert.Equal("Ben Park", players.GetChild(1).GetChild(1).GetChild(0).GetComponent<Text>().text);
+        }
+    }
+}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -830,5 +831,118 @@ public partial class BlockController : MonoBehaviour
         // The count is returned at once, while the breaks themselves finish later through the
         // tweens kept in _seqList.
         return breakBlockCount;
+    }
+
+    /// <summary>
+    /// A cell that can be part of a run of this colour: a coloured piece, or one held by a chain or a bubble.
+    /// Colour bombs, ingredients, aliens and other covered pieces are left out.
+    /// </summary>
+    private bool IsMatchable(int h, int w, int blockNum)
+    {
+        if (h < 0 || h >= StaticValues._blockLineCount || w < 0 || w >= StaticValues._tileChildCount) return false;
+        BlockCover cell = _arrayBlocks[h][w];
+        if (!cell || blockNum <= 0 || cell._block._blockNumber != blockNum || cell._block._helperType == HelperType.ColorBomb) return false;
+        if (StaticValues.IsIngredient(cell._block._blockType)) return false;
+        return !cell._block._isObstacle || StaticValues.IsChainObstacle1(cell._block._blockType) || StaticValues.IsBubbleObstacle1(cell._block._blockType);
+    }
+
+    /// <summary>
+    /// Marks the run of three or more of this colour that starts at (w, h) and goes right: each cell is matched and
+    /// counts toward a special piece (_isCheckWItem); a special piece in the run is set to fire.
+    /// </summary>
+    private void CheckWMatch(int blockNum, int w, int h)
+    {
+        if (!IsMatchable(h, w, blockNum)) return;
+        int end = w;
+        while (IsMatchable(h, end + 1, blockNum)) end++;
+        if (end - w + 1 < 3) return;
+        for (int i = w; i <= end; i++)
+        {
+            _arrayBlocks[h][i]._isCheckWMatched = true;
+            _arrayBlocks[h][i]._isCheckWItem = true;
+            if (_arrayBlocks[h][i]._block._isHelper && _arrayBlocks[h][i]._delayCount < 1)
+                _arrayBlocks[h][i]._delayCount = 1;
+        }
+    }
+
+    /// <summary>
+    /// The same as CheckWMatch, up the column (_isCheckHItem).
+    /// </summary>
+    private void CheckHMatch(int blockNum, int w, int h)
+    {
+        if (!IsMatchable(h, w, blockNum)) return;
+        int end = h;
+        while (IsMatchable(end + 1, w, blockNum)) end++;
+        if (end - h + 1 < 3) return;
+        for (int i = h; i <= end; i++)
+        {
+            _arrayBlocks[i][w]._isCheckHMatched = true;
+            _arrayBlocks[i][w]._isCheckHItem = true;
+            if (_arrayBlocks[i][w]._block._isHelper && _arrayBlocks[i][w]._delayCount < 1)
+                _arrayBlocks[i][w]._delayCount = 1;
+        }
+    }
+
+    /// <summary>
+    /// The cells of the run through (w, h) along one axis (dx, dy) that CheckWMatch or CheckHMatch marked.
+    /// </summary>
+    private List<BlockCover> RunThrough(int w, int h, int dx, int dy)
+    {
+        var run = new List<BlockCover>();
+        Func<int, int, bool> inRun = (x, y) => y >= 0 && y < StaticValues._blockLineCount && x >= 0 && x < StaticValues._tileChildCount &&
+            _arrayBlocks[y][x] && (dx == 1 ? _arrayBlocks[y][x]._isCheckWItem : _arrayBlocks[y][x]._isCheckHItem) &&
+            _arrayBlocks[y][x]._block._blockNumber == _arrayBlocks[h][w]._block._blockNumber;
+        int sx = w, sy = h;
+        while (inRun(sx - dx, sy - dy)) { sx -= dx; sy -= dy; }
+        for (int x = sx, y = sy; inRun(x, y); x += dx, y += dy) run.Add(_arrayBlocks[y][x]);
+        return run;
+    }
+
+    /// <summary>
+    /// Turns one cell of each long run into its special piece: five in a line a colour bomb, the corner of an L or
+    /// T a bomb, four in a row a line piece along the run. The piece goes where the player swapped, else on the
+    /// run's first plain cell; it stays on the board (_isChangeItems) while the rest of the run breaks.
+    /// </summary>
+    private void changeItems(int w, int h)
+    {
+        BlockCover cell = _arrayBlocks[h][w];
+        if (!cell || cell._isChangeItems || cell._block._isHelper || (!cell._isCheckWItem && !cell._isCheckHItem)) return;
+
+        List<BlockCover> across = cell._isCheckWItem ? RunThrough(w, h, 1, 0) : new List<BlockCover>();
+        List<BlockCover> up = cell._isCheckHItem ? RunThrough(w, h, 0, 1) : new List<BlockCover>();
+        HelperType type = HelperType.None;
+        if (across.Count >= 5 || up.Count >= 5)
+            type = HelperType.ColorBomb;
+        else if (across.Count >= 3 && up.Count >= 3)
+            type = HelperType.Bomb;
+        else if (across.Count == 4)
+            type = HelperType.Width1Line;
+        else if (up.Count == 4)
+            type = HelperType.Height1Line;
+        if (type == HelperType.None) return;
+
+        // One piece a run: none if a cell of it already became one; the swapped cell, else the first plain one.
+        List<BlockCover> runs = across.Concat(up).ToList();
+        if (runs.Any(c => c._isChangeItems)) return;
+        bool crossing = across.Count >= 3 && up.Count >= 3;
+        if (!crossing)
+        {
+            // A run that crosses another run makes its bomb at the crossing instead.
+            if (runs.Any(c => c._isCheckWItem && c._isCheckHItem && RunThrough((int)c._transform.position.x, (int)c._transform.position.y, 1, 0).Count >= 3 &&
+                                  RunThrough((int)c._transform.position.x, (int)c._transform.position.y, 0, 1).Count >= 3))
+                return;
+            BlockCover target = runs.FirstOrDefault(c => c._isSwapBlock && !c._block._isHelper) ?? runs.FirstOrDefault(c => !c._block._isHelper);
+            if (target != cell) return;
+        }
+
+        cell._block.OnChangeBlock(type, true);
+        cell._isChangeItems = true;
+        cell._isCheckWMatched = false;
+        cell._isCheckHMatched = false;
+        cell._delayCount = -1;
+        if (type == HelperType.ColorBomb)
+            SoundResource.Instance.PlayMakeColorBomb();
+        else
+            SoundResource.Instance.PlayMakeItem();
     }
 }

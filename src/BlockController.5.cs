@@ -554,4 +554,96 @@ public partial class BlockController : MonoBehaviour
 			}
 		}
 	}
+
+	/// <summary>
+	/// The bomb at (w, h) blasts the cells around it (_checkPos: the eight neighbours and the four two away) after dt,
+	/// like CheckItemWLine does its row: each is broken (or its obstacle hit), and a special piece in the blast fires
+	/// in turn.
+	/// </summary>
+	void CheckItemBomb(float dt, int w, int h)
+	{
+		if (_arrayBlocks[h][w] != null)
+		{
+			_arrayBlocks[h][w]._isCheckWMatched = true;
+			_arrayBlocks[h][w]._isCheckHMatched = true;
+			_arrayBlocks[h][w]._isHelperRemove = true;
+		}
+		for (int m = 0; m < _checkPos.Length; m++)
+		{
+			int row = h + (int)_checkPos[m].y;
+			int col = w + (int)_checkPos[m].x;
+			if (row < 0 || row >= _arrayBlocks.Length || col < 0 || col >= _arrayBlocks[row].Length) continue;
+			BlockCover cell = _arrayBlocks[row][col];
+			if (cell == null || StaticValues.IsMBoxObstacle1(cell._block._blockType) || StaticValues.IsMBoxObstacle2(cell._block._blockType) ||
+			    StaticValues.IsHurricane(cell._block._blockType) || StaticValues.IsTransparent(cell._block._blockType)) continue;
+			if (StaticValues.IsNotBlock(cell._block._blockType) && !IsTileWeb(row, col)) continue;
+			if (cell._isCheckHMatched || cell._isCheckWMatched) continue;
+
+			float delayTime = dt + 0.1f;
+			if (delayTime + 0.3f > _delayTime)
+			{
+				_delayTime = delayTime + 0.3f;
+			}
+			cell._delayTime = delayTime;
+			if (CheckRemoveObstacle(col, row))
+			{
+				cell._isRemoveObstacle = true;
+				continue;
+			}
+			cell._isCheckHMatched = true;
+			cell._isCheckWMatched = true;
+			cell._isHelperRemove = true;
+			cell._isBomb = true;
+
+			int _w = col;
+			int _h = row;
+			if (cell._delayCount < 1 && cell._block._helperType == HelperType.Height1Line)
+			{
+				Sequence seq = DOTween.Sequence();
+				_seqList.Add(seq);
+				seq.AppendInterval(delayTime).AppendCallback(delegate
+				{
+					if (_arrayBlocks[_h][_w] == null) return;
+					StaticValues._tiles[_h][_w].OnLineVEffect();
+					_arrayBlocks[_h][_w]._transform.DOMoveZ(-1f, 0);
+				}).OnComplete(delegate { _seqList.Remove(seq); });
+				CheckItemHLine(delayTime, col, row);
+			}
+			else if (cell._delayCount < 1 && cell._block._helperType == HelperType.Width1Line)
+			{
+				Sequence seq = DOTween.Sequence();
+				_seqList.Add(seq);
+				seq.AppendInterval(delayTime).AppendCallback(delegate
+				{
+					if (_arrayBlocks[_h][_w] == null) return;
+					StaticValues._tiles[_h][_w].OnLineHEffect();
+					_arrayBlocks[_h][_w]._transform.DOMoveZ(-1f, 0);
+				}).OnComplete(delegate { _seqList.Remove(seq); });
+				CheckItemWLine(delayTime, col, row);
+			}
+			else if (cell._delayCount < 1 && cell._block._helperType == HelperType.ColorBomb)
+			{
+				// As in the line sweeps: the colour bomb is left to be matched and fired later, unless held.
+				if (!StaticValues.IsBubbleObstacle1(cell._block._blockType) && !StaticValues.IsChainObstacle1(cell._block._blockType))
+				{
+					cell._isCheckHMatched = false;
+					cell._isCheckWMatched = false;
+				}
+				cell._delayTime = 0f;
+			}
+			else if (cell._delayCount < 1 && cell._block._helperType == HelperType.Bomb)
+			{
+				Sequence seq = DOTween.Sequence();
+				_seqList.Add(seq);
+				seq.AppendInterval(delayTime).AppendCallback(delegate
+				{
+					if (_arrayBlocks[_h][_w] == null) return;
+					StaticValues._tiles[_h][_w].OnBombEffect(_arrayBlocks[_h][_w]._blockNumber);
+					_arrayBlocks[_h][_w]._transform.DOMoveZ(-1f, 0);
+					_arrayBlocks[_h][_w].OnBlockScale();
+				}).OnComplete(delegate { _seqList.Remove(seq); });
+				CheckItemBomb(delayTime, col, row);
+			}
+		}
+	}
 }

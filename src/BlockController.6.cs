@@ -782,4 +782,32 @@ public partial class BlockController : MonoBehaviour
 			}
 		}
 	}
+
+	/// <summary>
+	/// Starts the fall after a break: the pieces left on the board drop this turn's marks (runs, blast and move
+	/// state), then the pieces fall and the board refills.
+	/// </summary>
+	private void MoveBocks()
+	{
+		_delayTime = 0f;
+		for (int h = 0; h < StaticValues._blockLineCount; h++)
+		{
+			for (int w = 0; w < StaticValues._tileChildCount; w++)
+			{
+				BlockCover cell = _arrayBlocks[h][w];
+				if (cell == null) continue;
+				cell._isMoved = false;
+				cell._moveSpeed = _originMoveSpeed;
+				cell._isCheckWItem = false;
+				cell._isCheckHItem = false;
+				cell._isBomb = false;
+				cell._isHelperRemove = false;
+				cell._isHelperColorRemove = false;
+				cell._isRemoveObstacle = false;
+				cell._delayTime = 0f;
+				cell._delayCount = -1;
+			}
+		}
+		MoveAnimation(_moveSpeed);
+	}
 }

@@ -223,7 +223,7 @@ public class BlockCover : MonoBehaviour
                 // The board is indexed [row][column] by casting the world position, so covers must
                 // sit on whole-number coordinates.
                 StaticValues._tiles[(int)_transform.position.y][(int)_transform.position.x]._block = null;
-                StaticValues._tiles[(int)_transform.position.y][(int)_transform.position.x].SetView(isFadeIn: true);
+                StaticValues._tiles[(int)_transform.position.y][(int)_transform.position.x].SetView(isActive: true);
                 Reset();
             }
             else
@@ -984,7 +984,7 @@ public class BlockCover : MonoBehaviour
         _block._face.gameObject.SetActive(value: false);
         _block._spriteRenderer.enabled = false;
         // The tile view is hidden so the cell appears empty.
-        StaticValues._tiles[(int)_transform.position.y][(int)_transform.position.x].SetView(isFadeIn: false);
+        StaticValues._tiles[(int)_transform.position.y][(int)_transform.position.x].SetView(isActive: false);
     }
 
     /// <summary>

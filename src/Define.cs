@@ -109,6 +109,23 @@ public static class Define
 		new ShopItem(string.Empty, "Cross Bomb x3", ItemType.GItem5, string.Empty, 3000, 0, 3),
 	};
 
+	// The in-game shop's offers for each item: packs of 3 and 10 by coins; 10 and 30 for money.
+	public static readonly List<ShopItem> SHOP_GAME_ITEM1_IDS = GameItemOffers(1, ItemType.GItem1, 1500);
+	public static readonly List<ShopItem> SHOP_GAME_ITEM2_IDS = GameItemOffers(2, ItemType.GItem2, 2000);
+	public static readonly List<ShopItem> SHOP_GAME_ITEM3_IDS = GameItemOffers(3, ItemType.GItem3, 2000);
+	public static readonly List<ShopItem> SHOP_GAME_ITEM4_IDS = GameItemOffers(4, ItemType.GItem4, 2500);
+	public static readonly List<ShopItem> SHOP_GAME_ITEM5_IDS = GameItemOffers(5, ItemType.GItem5, 3000);
+
+	static List<ShopItem> GameItemOffers(int item, ItemType type, int coins)
+	{
+		return new List<ShopItem>
+		{
+			new ShopItem(string.Empty, "x3", type, string.Empty, coins, 0, 3),
+			new ShopItem(BundleId + ".item" + item + "_10", "x10", type, "$1.99", coins * 3, 2, 10),
+			new ShopItem(BundleId + ".item" + item + "_30", "x30", type, "$4.99", 0, 5, 30),
+		};
+	}
+
 	/// <summary>
 	/// Coins for each start item, in the order of StaticValues._startItems.
 	/// </summary>

@@ -56,6 +56,8 @@ public enum AchieveType {
 /// </summary>
 public enum BlockType {
     None = 0,
+    // The play selection: no item chosen (same value as None), so tapping a block in play erases nothing.
+    NormalBlock = None,
     Block1 = 1,
     Block2 = 2,
     Block3 = 3,

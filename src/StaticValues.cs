@@ -139,6 +139,212 @@ public static class StaticValues
 	}
 	#endregion
 
+	#region Board
+	// The stage being played: its size and colours, goals and their counters, and the play state.
+	public static Tile[][] _tiles;
+	public static int _blockCount = 5;
+	public static int _blockLineCount = 0;
+	public static int _tileChildCount = 0;
+	public static int _mapCount = 1;
+	public static GameType _gameType = GameType.Score;
+	public static int _turnCountLimit = 0;
+	public static int _moveTurn = 0;
+	public static int _makeScore = 0;
+	public static int _makeScore2 = 0;
+	public static int _makeScore3 = 0;
+	public static int _currentScore = 0;
+	public static int _currentStar = 0;
+	public static int _beforeStar = 0;
+	public static int _lastChangeScore = 500;
+	public static int _comboCount = 0;
+	public static int _missionAniCount = 0;
+	/// <summary>
+	/// Score of one broken block.
+	/// </summary>
+	public static int _brokenScore = 20;
+	public static float _blockMoveSpeed = 0.08f;
+
+	// goals: obstacles by kind (box, chain, cloud, lava, ice, poison, metal box, bubble), blocks by colour,
+	// ingredients by kind, aliens, and snow layers on tiles
+	public static bool[] _saveBreakObsCount = new bool[8];
+	public static int[] _breakObsCount = new int[8];
+	public static int[] _fillBlockCount = new int[6];
+	public static int[] _ingredientCount = new int[12];
+	public static int[] _madeIngredientCount = new int[12];
+	public static int[] _rescueCount = new int[1];
+	public static int _tileCount = 0;
+	public static bool _isScore = false;
+	public static bool _isBreakObs = false;
+	public static bool _isFillBlock = false;
+	public static bool _isDelivery = false;
+	public static bool _isRescue = false;
+	public static bool _isOnTile = false;
+	public static bool _isMadeIngredient = false;
+
+	public static List<BlockCover> _tempBlocks = new List<BlockCover>();
+	public static List<Tile> _warpTile1 = new List<Tile>();
+	public static List<Tile> _warpTile2 = new List<Tile>();
+
+	public static BlockType _selectedItemNum = BlockType.None;
+	public static Vector3 _firstSwitchPos;
+	public static bool _isSetFirstSwitchPos = false;
+	public static bool _isUsingItem = false;
+	public static bool _isSwapping = false;
+	public static bool _isCheckingMatch = false;
+	public static bool _isMovingBlocks = false;
+	public static bool _isReadyCheckEnd = false;
+	public static bool _isShuffling = false;
+	public static bool _isPause = false;
+	public static bool _isStart = false;
+	public static bool _isShuffle = false;
+	public static bool _isRemoving = false;
+	public static bool _isBreakTime = false;
+	public static bool _isAllStop = false;
+	public static bool _isSpreadTime = false;
+	public static bool _isMoveRoom = false;
+	// the level editor: a special-piece brush is chosen
+	public static bool _isSelectedHelper = false;
+
+	// tutorials
+	public static bool _isTutorial = false;
+	public static bool[] _isTutorials = new bool[10];
+	public static bool[] _isItemTutorials = new bool[5];
+	public static bool _isClickedCircle1 = false;
+	public static bool _isClickedCircle2 = false;
+	public static bool _isClickedCircle3 = false;
+
+	/// <summary>
+	/// Every goal of the stage is met: the score, the obstacles, the blocks to fill, the ingredients, the aliens and the snow.
+	/// </summary>
+	public static bool CheckConditionSuccess()
+	{
+		if (_isScore && _currentScore < _makeScore)
+			return false;
+		for (int i = 0; i < _breakObsCount.Length; i++)
+			if (_isBreakObs && _saveBreakObsCount[i] && _breakObsCount[i] > 0)
+				return false;
+		for (int i = 0; i < _fillBlockCount.Length; i++)
+			if (_isFillBlock && _fillBlockCount[i] > 0)
+				return false;
+		for (int i = 0; i < _ingredientCount.Length; i++)
+			if (_isDelivery && _ingredientCount[i] > 0)
+				return false;
+		if (_isRescue && _rescueCount[0] > 0)
+			return false;
+		if (_isOnTile && _tileCount > 0)
+			return false;
+		return true;
+	}
+
+	public static List<T> ShuffleList<T>(List<T> list)
+	{
+		List<T> shuffled = new List<T>(list);
+		for (int i = shuffled.Count - 1; i > 0; i--)
+		{
+			int j = UnityEngine.Random.Range(0, i + 1);
+			T temp = shuffled[i];
+			shuffled[i] = shuffled[j];
+			shuffled[j] = temp;
+		}
+		return shuffled;
+	}
+	#endregion
+
+	#region BlockType
+	// The families follow STYPE.cs's numbering: each kind is a base value and its numbered variants.
+	static bool In(BlockType type, BlockType first, BlockType last)
+	{
+		return type >= first && type <= last;
+	}
+
+	/// <summary>
+	/// A plain coloured block.
+	/// </summary>
+	public static bool IsBlock(BlockType type) { return In(type, BlockType.Block1, BlockType.Block6); }
+
+	/// <summary>
+	/// Neither a plain coloured block nor a plain special piece (ingredients, aliens, obstacles, covered pieces, items).
+	/// </summary>
+	public static bool IsNotBlock(BlockType type)
+	{
+		return !IsBlock(type) && !IsLineWHelper(type) && !IsLineHHelper(type) && !IsBombHelper(type) && !IsColorBHelper(type);
+	}
+
+	public static bool IsIngredient(BlockType type) { return In(type, BlockType.Ingredient, BlockType.Ingredient12); }
+	public static bool IsTileObs(BlockType type) { return In(type, BlockType.TileObstacle, BlockType.TileObstacle20); }
+	public static bool IsChainObstacle1(BlockType type) { return In(type, BlockType.ChainObstacle1, BlockType.ChainObstacle1_7); }
+	public static bool IsBubbleObstacle1(BlockType type) { return In(type, BlockType.BubbleObstacle1, BlockType.BubbleObstacle1_7); }
+	public static bool IsCloudObstacle1(BlockType type) { return In(type, BlockType.CloudObstacle1, BlockType.CloudObstacle1_6); }
+	public static bool IsCloudObstacle2(BlockType type) { return In(type, BlockType.CloudObstacle2, BlockType.CloudObstacle2_6); }
+	public static bool IsLavaObstacle1(BlockType type) { return In(type, BlockType.LavaObstacle1, BlockType.LavaObstacle1_1); }
+	/// <summary>
+	/// Any box: the bands from BoxObstacle1 to BoxObstacle6.
+	/// </summary>
+	public static bool IsBoxObstacle(BlockType type) { return In(type, BlockType.BoxObstacle1, BlockType.BoxObstacle6); }
+	public static bool IsBoxObstacle2(BlockType type) { return In(type, BlockType.BoxObstacle2, BlockType.BoxObstacle2_7); }
+	public static bool IsMBoxObstacle(BlockType type) { return In(type, BlockType.MBoxObstacle1, BlockType.MBoxObstacle1_5); }
+	/// <summary>
+	/// The metal boxes that slide (across, down, or both: MBoxObstacle1_1 to 1_3).
+	/// </summary>
+	public static bool IsMBoxObstacle1(BlockType type) { return In(type, BlockType.MBoxObstacle1_1, BlockType.MBoxObstacle1_3); }
+	/// <summary>
+	/// The metal boxes that stay (MBoxObstacle1_4 and 1_5).
+	/// </summary>
+	public static bool IsMBoxObstacle2(BlockType type) { return In(type, BlockType.MBoxObstacle1_4, BlockType.MBoxObstacle1_5); }
+	/// <summary>
+	/// Any metal box variant (MBoxObstacle1_1 to 1_5).
+	/// </summary>
+	public static bool IsMBoxObstacle3(BlockType type) { return In(type, BlockType.MBoxObstacle1_1, BlockType.MBoxObstacle1_5); }
+	public static bool IsHurricane(BlockType type) { return In(type, BlockType.Hurricane1, BlockType.Hurricane1_1); }
+	public static bool IsTransparent(BlockType type) { return In(type, BlockType.Transparent1, BlockType.Transparent1_1); }
+
+	public static bool IsLineWHelper(BlockType type) { return In(type, BlockType.LineWHelper, BlockType.LineWHelper6); }
+	public static bool IsLineHHelper(BlockType type) { return In(type, BlockType.LineHHelper, BlockType.LineHHelper6); }
+	public static bool IsBombHelper(BlockType type) { return In(type, BlockType.BombHelper, BlockType.BombHelper6); }
+	public static bool IsColorBHelper(BlockType type) { return In(type, BlockType.ColorBHelper, BlockType.ColorBHelper6); }
+	public static bool IsChainLineWHelper(BlockType type) { return In(type, BlockType.ChainLineWHelper, BlockType.ChainLineWHelper6); }
+	public static bool IsChainLineHHelper(BlockType type) { return In(type, BlockType.ChainLineHHelper, BlockType.ChainLineHHelper6); }
+	public static bool IsChainBombHelper(BlockType type) { return In(type, BlockType.ChainBombHelper, BlockType.ChainBombHelper6); }
+	public static bool IsChainColorBHelper(BlockType type) { return In(type, BlockType.ChainColorBHelper, BlockType.ChainColorBHelper6); }
+	public static bool IsBox2LineWHelper(BlockType type) { return In(type, BlockType.Box2LineWHelper, BlockType.Box2LineWHelper6); }
+	public static bool IsBox2LineHHelper(BlockType type) { return In(type, BlockType.Box2LineHHelper, BlockType.Box2LineHHelper6); }
+	public static bool IsBox2BombHelper(BlockType type) { return In(type, BlockType.Box2BombHelper, BlockType.Box2BombHelper6); }
+	public static bool IsBox2ColorBHelper(BlockType type) { return In(type, BlockType.Box2ColorBHelper, BlockType.Box2ColorBHelper6); }
+	public static bool IsCloudLineWHelper(BlockType type) { return In(type, BlockType.CloudLineWHelper, BlockType.CloudLineWHelper6); }
+	public static bool IsCloudLineHHelper(BlockType type) { return In(type, BlockType.CloudLineHHelper, BlockType.CloudLineHHelper6); }
+	public static bool IsCloudBombHelper(BlockType type) { return In(type, BlockType.CloudBombHelper, BlockType.CloudBombHelper6); }
+	public static bool IsCloudColorBHelper(BlockType type) { return In(type, BlockType.CloudColorBHelper, BlockType.CloudColorBHelper6); }
+	public static bool IsCloud2LineWHelper(BlockType type) { return In(type, BlockType.Cloud2LineWHelper, BlockType.Cloud2LineWHelper6); }
+	public static bool IsCloud2LineHHelper(BlockType type) { return In(type, BlockType.Cloud2LineHHelper, BlockType.Cloud2LineHHelper6); }
+	public static bool IsCloud2BombHelper(BlockType type) { return In(type, BlockType.Cloud2BombHelper, BlockType.Cloud2BombHelper6); }
+	public static bool IsCloud2ColorBHelper(BlockType type) { return In(type, BlockType.Cloud2ColorBHelper, BlockType.Cloud2ColorBHelper6); }
+	public static bool IsBubbleLineWHelper(BlockType type) { return In(type, BlockType.BubbleLineWHelper, BlockType.BubbleLineWHelper6); }
+	public static bool IsBubbleLineHHelper(BlockType type) { return In(type, BlockType.BubbleLineHHelper, BlockType.BubbleLineHHelper6); }
+	public static bool IsBubbleBombHelper(BlockType type) { return In(type, BlockType.BubbleBombHelper, BlockType.BubbleBombHelper6); }
+	public static bool IsBubbleColorBHelper(BlockType type) { return In(type, BlockType.BubbleColorBHelper, BlockType.BubbleColorBHelper6); }
+
+	// Belt tiles: MoveUp to MoveRightDownCross in TileType; the last twelve are the crossings.
+	public static bool IsTileAllBelt(TileType type) { return type >= TileType.MoveUp && type <= TileType.MoveRightDownCross; }
+	public static bool IsTileCrossBelt(TileType type) { return type >= TileType.MoveUpCross && type <= TileType.MoveRightDownCross; }
+
+	/// <summary>
+	/// Both belts move the same way (the first direction in the name: up, down, left or right).
+	/// </summary>
+	public static bool CompareTileBelt(TileType a, TileType b)
+	{
+		return IsTileAllBelt(a) && IsTileAllBelt(b) && BeltDirection(a) == BeltDirection(b);
+	}
+
+	static string BeltDirection(TileType type)
+	{
+		string name = type.ToString();
+		foreach (string direction in new[] { "Up", "Down", "Left", "Right" })
+			if (name.StartsWith("Move" + direction))
+				return direction;
+		return string.Empty;
+	}
+	#endregion
+
 	#region Time
 	static long _bootTime;
 

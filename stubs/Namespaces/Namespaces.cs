@@ -11,3 +11,4 @@ namespace UnityEngine.Experimental.Director { internal static class Namespace { 
 namespace UnityEngine.EventSystems { internal static class Namespace { } }
 namespace UnityEngine.Purchasing { internal static class Namespace { } }
 namespace DG.Tweening.Plugins.Options { internal static class Namespace { } }
+namespace ArabicSupport { internal static class Namespace { } }

@@ -25,7 +25,7 @@ namespace Host
 
     public sealed class GameHost : IDisposable
     {
-        public const string Help = "wait SECONDS | screen | click PATH | call OBJECT.Method [args] | key escape | pause | resume | quit";
+        public const string Help = "wait SECONDS | screen | click PATH | call OBJECT.Method [args] | type PATH TEXT | drag X Y up|down|left|right | tap X Y | key escape | pause | resume | quit";
 
         /// <summary>Every line the game and the stand-ins printed.</summary>
         public readonly List<string> Log = new List<string>();
@@ -76,6 +76,9 @@ namespace Host
                     case "click": Click(arg); return "";
                     case "call": return Call(arg);
                     case "key": Key(arg); return "";
+                    case "type": Type(arg.Split(' ', 2)[0], arg.Contains(' ') ? arg.Split(' ', 2)[1] : ""); return "";
+                    case "drag": Drag(Coord(arg, 0), Coord(arg, 1), arg.Split(' ')[2]); return "";
+                    case "tap": Tap(Coord(arg, 0), Coord(arg, 1)); return "";
                     case "pause": Engine.Broadcast("OnApplicationPause", true); return "";
                     case "resume": Engine.Broadcast("OnApplicationPause", false); return "";
                     case "quit": Application.Quit(); return "";
@@ -86,6 +89,39 @@ namespace Host
         }
 
         public void Wait(float seconds) => Engine.Run(seconds);
+
+        static int Coord(string arg, int i) => int.Parse(arg.Split(' ')[i], CultureInfo.InvariantCulture);
+
+        /// <summary>Fills an InputField, raising its change event as typing would.</summary>
+        public void Type(string path, string text)
+        {
+            GameObject go = Find(path) ?? throw new HostException("nothing active at " + path);
+            InputField field = go.GetComponents<InputField>().FirstOrDefault() ?? throw new HostException("no input field at " + path);
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            Engine.Step();
+        }
+
+        static Vector2 ScreenPoint(float x, float y)
+        {
+            Camera camera = Camera.main ?? throw new HostException("no camera");
+            Vector3 p = camera.WorldToScreenPoint(new Vector3(x, y, 0));
+            return new Vector2(p.x, p.y);
+        }
+
+        /// <summary>A finger drag from the board cell (x, y) one cell towards the direction.</summary>
+        public void Drag(int x, int y, string direction)
+        {
+            (int dx, int dy) = direction switch
+            {
+                "up" => (0, 1), "down" => (0, -1), "left" => (-1, 0), "right" => (1, 0),
+                _ => throw new HostException("direction is up, down, left or right"),
+            };
+            HedgehogTeam.EasyTouch.EasyTouch.Touch(ScreenPoint(x, y), ScreenPoint(x + dx * 0.8f, y + dy * 0.8f));
+        }
+
+        /// <summary>A finger tap on the board cell (x, y).</summary>
+        public void Tap(int x, int y) => HedgehogTeam.EasyTouch.EasyTouch.Touch(ScreenPoint(x, y), ScreenPoint(x, y));
 
         public void Key(string name)
         {

@@ -18,6 +18,7 @@ namespace Host
             ["Intro"] = Intro,
             ["LoadScene"] = LoadScene,
             ["MapScene"] = MapScene,
+            ["GameScene"] = GameScene,
         };
 
         /// <summary>Fields whose objects are prefabs (assets instantiated by the code), not scene objects.</summary>
@@ -34,11 +35,24 @@ namespace Host
             "MapUIObjects._noteListSend", "MapUIObjects._noteListMail", "MapUIObjects._noteListGMMail",
             "MapUIObjects._selectFriendList", "MapUIObjects._moreButton", "MapUIObjects._heartFBAskFriend",
             "MapUIObjects._inviteTabButton", "MapButton._currentLevel", "MapButton._currentParticle",
+            "GameUIObjects._panelSuccessObject", "GameUIObjects._panelGameOverObject", "GameUIObjects._panelExtraMoveObject",
+            "GameUIObjects._panelTryAgainObject", "GameUIObjects._panelEmptyHeartObject", "GameUIObjects._panelPauseObject",
+            "GameUIObjects._panelRankChangeObject", "GameUIObjects._panelSelectItemObject", "GameUIObjects._panelBuyItemsObject",
+            "GameUIObjects._panelBuyCoinsObject", "GameUIObjects._panelX2BonusObject", "GameUIObjects._startItemImage",
+            "GameUIObjects._lastStarImage", "GameUIObjects._fbRankList", "BlockController._bigStar", "BlockController._bigTwoStar",
+            "BlockController._lastStarImage", "BlockController._starLight", "Tile._goalDownObject",
+        };
+
+        /// <summary>Fields the scene leaves empty: the code fills them itself when it needs them.</summary>
+        static readonly HashSet<string> _unset = new HashSet<string>
+        {
+            "BlockCover._transform", "BlockCover._gameObject", "BlockController._popupController",
         };
 
         static Scenes()
         {
             Placeholders.IsPrefabField = f => f.DeclaringType == typeof(MainScript) || _prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
+            Placeholders.IsUnsetField = f => _unset.Contains(f.DeclaringType.Name + "." + f.Name);
         }
 
         internal static bool Build(string name)
@@ -112,6 +126,7 @@ namespace Host
 
         static void MapScene()
         {
+            Add<MainScript>("PreLoadPrefab");
             var camera = Root("MainCamera").AddComponent<Camera>();
             camera.tag = "MainCamera";
             camera.orthographicSize = 682.6f;
@@ -190,6 +205,90 @@ namespace Host
             scroll._scrollOriginHeight = Areas * AreaHeight;
             Child(canvas.transform, "Car").AddComponent<CarObject>()._mapRoad = road.transform;
             Root("AdMob").AddComponent<AdMobScript>();
+        }
+
+        /// <summary>The board: the largest stage has this many cells, times its maps.</summary>
+        const int TilePool = 100;
+
+        /// <summary>The block prefab: a cover (BlockCover, a collider, tag Block) holding the piece (Block) with its face.</summary>
+        static GameObject BlockPrefab()
+        {
+            GameObject cover = Engine.Asset("Block");
+            cover.tag = "Block";
+            cover.AddComponent<BoxCollider>();
+            GameObject piece = Child(cover.transform, "Piece");
+            Block block = piece.AddComponent<Block>();
+            block._spriteRenderer = piece.AddComponent<SpriteRenderer>();
+            block._face = Child(piece.transform, "Face").AddComponent<SpriteRenderer>();
+            GameObject animator = Child(piece.transform, "FaceAnimation");
+            animator.AddComponent<SpriteRenderer>();
+            block._animator = animator.AddComponent<Animator>();
+            cover.AddComponent<BlockCover>()._block = block;
+            return cover;
+        }
+
+        static void GameScene()
+        {
+            Add<MainScript>("PreLoadPrefab");
+            var camera = Root("GameCamera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.orthographicSize = 6f;
+            camera.transform.position = new Vector3(3, 3, -10);
+            camera.gameObject.AddComponent<AudioListener>();
+
+            GameObject blocks = Root("Blocks");
+            BlockController controller = blocks.AddComponent<BlockController>();
+            controller._isMapEditor = false;
+            controller._mainCamera = camera;
+            controller._blockImage = BlockPrefab();
+            GameObject tiles = Child(blocks.transform, "Tiles");
+            controller._blockTiles = tiles.AddComponent<BlockTiles>();
+            GameObject goal = Engine.Asset("GoalDown");
+            for (int i = 0; i < TilePool; i++)
+            {
+                // A tile is not a placeholder: the code looks for its children by name to know what it holds.
+                var tile = new GameObject("Tile" + i);
+                tile.transform.SetParent(tiles.transform, false);
+                tile.transform.position = new Vector3(1000, 1000, 0.5f);
+                tile.AddComponent<SpriteRenderer>();
+                tile.AddComponent<BoxCollider>();
+                Tile t = tile.AddComponent<Tile>();
+                t._tileImage = Child(tile.transform, "TileImage").transform;
+                t._tileImage.gameObject.AddComponent<Animator>();
+                t._tileSubImage = Child(tile.transform, "TileSubImage").transform;
+                t._addTile = Child(tile.transform, "AddTile").transform;
+                t._tileWing = Child(tile.transform, "Wing").AddComponent<SpriteRenderer>();
+                t._frameParticle = Child(tile.transform, "FrameParticle").AddComponent<SpriteRenderer>();
+                t._blockParticle = Child(tile.transform, "BlockParticle").AddComponent<SpriteRenderer>();
+                t._goalDownObject = goal;
+                var border = new GameObject("Border");
+                border.transform.SetParent(tile.transform, false);
+                t._border = border.transform;
+                t._bubbles = Enumerable.Range(1, 7).Select(n => new Material { name = "Bubble" + n }).ToArray();
+                // Two web slots, left empty: the tile makes its web images when it needs them.
+                t._webImages = new List<Transform> { null, null };
+            }
+
+            GameObject ui = Root("UILayer");
+            GameUIObjects objects = ui.AddComponent<GameUIObjects>();
+            objects._mainCamera = camera;
+            objects._gameMainCamera = camera;
+            objects._blockController = controller;
+            Placeholders.Fill(objects);
+            objects._scoreText.text = "0";
+            Rows(objects._stars, 3);
+            Hide(objects._loadingImage, objects._panelGoal, objects._panelShuffling, objects._itemDescriptBg, objects._panelSceneFade,
+                objects._more5Move.gameObject, objects._panelBonusTime);
+            // The goal layouts (0 to 4 icons) start hidden; the stage shows its own.
+            for (int i = 0; i < 5; i++)
+            {
+                Rows(objects._missionBg.GetChild(i), 4);
+                objects._missionBg.GetChild(i).gameObject.SetActive(false);
+            }
+            ui.AddComponent<GameUIEvent>();
+            ui.AddComponent<InGameItemShop>();
+            Root("Sounds").AddComponent<SoundResource>();
+            Root("GameLayer").AddComponent<GameController>();
         }
     }
 }

@@ -500,6 +500,8 @@ namespace StandIn
         public static int ListCount = 10;
         /// <summary>Fields whose GameObject is a prefab (an asset outside the scene), not a scene object.</summary>
         public static Func<FieldInfo, bool> IsPrefabField = f => false;
+        /// <summary>Fields that a scene leaves empty (the code fills them itself): they get no placeholder.</summary>
+        public static Func<FieldInfo, bool> IsUnsetField = f => false;
         static int _depth;
 
         internal static Transform Child(Transform parent, string name)
@@ -538,7 +540,7 @@ namespace StandIn
             {
                 foreach (FieldInfo f in SerializedFields(c.GetType()))
                 {
-                    if (f.GetValue(c) != null) continue;
+                    if (f.GetValue(c) != null || placeholders && IsUnsetField(f)) continue;
                     object v = Blank(c, f, f.FieldType, f.Name, placeholders);
                     if (v != null) f.SetValue(c, v);
                 }

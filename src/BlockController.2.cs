@@ -45,8 +45,8 @@ public partial class BlockController : MonoBehaviour
 
 
                 // Both indices start at -1 and keep that value when no orthogonal neighbour is
-                // also marked as swapped. The partner lookups further down index the board with
-                // them.
+                // also marked as swapped (the switch item swaps cells that are apart). The
+                // partner branches further down then do not apply.
                 int tempHIndex = -1;
                 int tempWIndex = -1;
                 // The first of the four _checkPos offsets that lands on the board and holds
@@ -96,7 +96,7 @@ public partial class BlockController : MonoBehaviour
                         // pass. A combination already decided what breaks.
                         isNormalChanged = true;
                     }
-                    else if(!_arrayBlocks[tempHIndex][tempWIndex]._block._isObstacle &&
+                    else if(tempHIndex >= 0 && !_arrayBlocks[tempHIndex][tempWIndex]._block._isObstacle &&
                             !StaticValues.IsNotBlock(_arrayBlocks[tempHIndex][tempWIndex]._block._blockType))
                     {
                         // The colour bomb's own match flags are set so it is counted and broken
@@ -136,7 +136,7 @@ public partial class BlockController : MonoBehaviour
                         else if (StaticValues._selectedItemNum == BlockType.ItemCrossBomb)
                             WidthItemCombine(w, h, HelperType.Bomb);
                     }
-                    else if (_arrayBlocks[tempHIndex][tempWIndex]._block._helperType != HelperType.None
+                    else if (tempHIndex >= 0 && _arrayBlocks[tempHIndex][tempWIndex]._block._helperType != HelperType.None
                              && !_arrayBlocks[tempHIndex][tempWIndex]._block._isObstacle
                              && !StaticValues.IsNotBlock(_arrayBlocks[tempHIndex][tempWIndex]._block._blockType))
                     {
@@ -174,7 +174,7 @@ public partial class BlockController : MonoBehaviour
                         else if (StaticValues._selectedItemNum == BlockType.ItemCrossBomb) 
                             HeightItemCombine(w, h, HelperType.Bomb);
                     }
-                    else if (_arrayBlocks[tempHIndex][tempWIndex]._block._helperType != HelperType.None
+                    else if (tempHIndex >= 0 && _arrayBlocks[tempHIndex][tempWIndex]._block._helperType != HelperType.None
                              && !_arrayBlocks[tempHIndex][tempWIndex]._block._isObstacle
                              && !StaticValues.IsNotBlock(_arrayBlocks[tempHIndex][tempWIndex]._block._blockType))
                     {
@@ -210,7 +210,7 @@ public partial class BlockController : MonoBehaviour
                         else if (StaticValues._selectedItemNum == BlockType.ItemCrossBomb) 
                             BombItemCombine(w, h, HelperType.Bomb);
                     }
-                    else if (_arrayBlocks[tempHIndex][tempWIndex]._block._helperType != HelperType.None
+                    else if (tempHIndex >= 0 && _arrayBlocks[tempHIndex][tempWIndex]._block._helperType != HelperType.None
                              && !_arrayBlocks[tempHIndex][tempWIndex]._block._isObstacle
                              && !StaticValues.IsNotBlock(_arrayBlocks[tempHIndex][tempWIndex]._block._blockType))
                     {

@@ -971,8 +971,8 @@ public partial class BlockController : MonoBehaviour
                             bool isContinued = true;
                             while (isContinued)
                             {
-                                int randW = UnityEngine.Random.Range(0, StaticValues._blockLineCount);
-                                int randH = UnityEngine.Random.Range(0, StaticValues._tileChildCount);
+                                int randW = UnityEngine.Random.Range(0, StaticValues._tileChildCount);
+                                int randH = UnityEngine.Random.Range(0, StaticValues._blockLineCount);
 
                                 bool isAdded = false;
                                 for (int j = 0; j < randomBlockNumbers.Count; j++)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +16,7 @@ namespace Tests
         {
             GameHost host = Map.Enter(edit: edit);
             Map.CloseAll();
+            StaticValues._selectedStageNum = stage;
             MapUIEvent.Instance.OnShowPanelStart(0, stage);
             host.Press(Map.Panels().Single(p => p.name == "Panel-Start").GetChild(0).GetChild(3), 1f);
             host.Wait(3f);
@@ -37,8 +37,8 @@ namespace Tests
             return h >= 3 || v >= 3;
         }
 
-        /// <summary>A swap of a cell with its right or upper neighbour: whether it makes a run of three.</summary>
-        public static (int x, int y, string dir)? FindSwap(bool matching)
+        /// <summary>A swap of a cell with its right or upper neighbour: whether it makes a run of three (of that colour).</summary>
+        public static (int x, int y, string dir)? FindSwap(bool matching, int colour = 0)
         {
             int w = StaticValues._tileChildCount, hgt = StaticValues._blockLineCount;
             var c = new int[w, hgt];
@@ -49,22 +49,11 @@ namespace Tests
                     {
                         if (c[x, y] == c[x + dx, y + dy]) continue;
                         (c[x, y], c[x + dx, y + dy]) = (c[x + dx, y + dy], c[x, y]);
-                        bool run = Runs(c, x, y) || Runs(c, x + dx, y + dy);
+                        bool run = (colour == 0 || c[x, y] == colour) && Runs(c, x, y) || (colour == 0 || c[x + dx, y + dy] == colour) && Runs(c, x + dx, y + dy);
                         (c[x, y], c[x + dx, y + dy]) = (c[x + dx, y + dy], c[x, y]);
                         if (run == matching) return (x, y, dir);
                     }
             return null;
-        }
-
-        public static string Show()
-        {
-            var sb = new StringBuilder();
-            for (int y = StaticValues._blockLineCount - 1; y >= 0; y--)
-            {
-                for (int x = 0; x < StaticValues._tileChildCount; x++) sb.Append(Colour(x, y));
-                sb.AppendLine();
-            }
-            return sb.ToString();
         }
     }
 
@@ -77,8 +66,7 @@ namespace Tests
         public void StageLaysOutItsBoardMovesAndStars()
         {
             using GameHost host = Board.Start(1);
-            _out.WriteLine(Board.Show());
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at "))) _out.WriteLine(l);
+            Dump(host);
             Assert.True(SceneManager.GetSceneByName("GameScene").IsValid());
             Assert.Equal((7, 7), (StaticValues._blockLineCount, StaticValues._tileChildCount));
             Assert.All(Enumerable.Range(0, 49), i => Assert.InRange(Board.Colour(i % 7, i / 7), 1, 5));
@@ -92,14 +80,117 @@ namespace Tests
         {
             using GameHost host = Board.Start(1);
             var (x, y, dir) = Board.FindSwap(true).Value;
-            _out.WriteLine(Board.Show() + $"swap {x},{y} {dir}");
             host.Execute($"drag {x} {y} {dir}");
             host.Wait(3f);
-            _out.WriteLine(Board.Show());
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at "))) _out.WriteLine(l);
+            Dump(host);
             Assert.True(StaticValues._currentScore >= 3 * StaticValues._brokenScore);
             Assert.Equal("19", GameUIObjects.Instance._turnCountText.text);
             Assert.All(Enumerable.Range(0, 49), i => Assert.InRange(Board.Colour(i % 7, i / 7), 1, 5));
+        }
+
+        void Dump(GameHost host)
+        {
+            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(30)) _out.WriteLine(l);
+        }
+
+        static void MatchOnce(GameHost host)
+        {
+            var (x, y, dir) = Board.FindSwap(true).Value;
+            host.Execute($"drag {x} {y} {dir}");
+        }
+
+        [Fact]
+        public void MeetingTheGoalClearsRecordsStarsAndContinueMovesOn()
+        {
+            using GameHost host = Board.Start(1);
+            StaticValues._currentScore = StaticValues._makeScore2;
+            MatchOnce(host);
+            host.Wait(20f);
+            Dump(host);
+            Transform result = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0);
+            int score = StaticValues._currentScore;
+            int stars = score >= StaticValues._makeScore3 ? 3 : score >= StaticValues._makeScore2 ? 2 : 1;
+            Assert.Equal(stars, StaticValues._currentStar);
+            StaticValues.LoadUserData();
+            Assert.Equal((stars, score), (StaticValues._stages[0].getStars, StaticValues._stages[0].bestScore));
+            Assert.Equal(2, StaticValues._user.stageNum);
+            host.Press(result.GetChild(4), 1.5f);
+            Dump(host);
+            Assert.False(SceneManager.GetSceneByName("GameScene").IsValid());
+            Assert.Equal(host.Find("MapCanvas/MapRoad/Area0").transform, CarObject.Instance.transform.parent);
+            host.Wait(4f);
+            Assert.Contains(Map.Panels(), p => p.name == "Panel-Start");
+            Assert.Equal(2, StaticValues._selectedStageNum);
+        }
+
+        [Fact]
+        public void RunningOutOfMovesCostsAHeartRetryOrMap()
+        {
+            using GameHost host = Board.Start(1);
+            StaticValues._turnCountLimit = 1;
+            MatchOnce(host);
+            host.Wait(8f);
+            Dump(host);
+            Transform over = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0);
+            Assert.Equal(4, StaticValues._user.heartCount);
+            host.Press(over.GetChild(3), 1f);
+            Assert.True(SceneManager.GetSceneByName("GameScene").IsValid());
+            host.Wait(3f);
+            Assert.Equal("20", GameUIObjects.Instance._turnCountText.text);
+        }
+
+        [Fact]
+        public void WithNoHeartLeftTheEndIsEmptyHeartAndTheMapOpensTheShop()
+        {
+            using GameHost host = Board.Start(1, u => u.heartTime = (int)StaticValues.nowTime() + 4 * StaticValues._refillTime);
+            StaticValues._turnCountLimit = 1;
+            MatchOnce(host);
+            host.Wait(8f);
+            Transform over = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0);
+            host.Press(over.GetChild(4), 1.5f);
+            Dump(host);
+            Assert.Equal(EndGameType.EmptyHeart, StaticValues._endGameType);
+            Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelShopObject"));
+        }
+
+        [Fact]
+        public void FillGoalCountsDownAsItsColourBreaks()
+        {
+            using GameHost host = Board.Start(4);
+            Assert.True(StaticValues._isFillBlock);
+            int before = StaticValues._fillBlockCount[0];
+            Text counter = GameUIObjects.Instance._missionBg.GetChild(1).GetChild(0).GetChild(0).GetComponent<Text>();
+            Assert.Equal(before.ToString(), counter.text);
+            var (x, y, dir) = Board.FindSwap(true, 1).Value;
+            host.Execute($"drag {x} {y} {dir}");
+            host.Wait(3f);
+            Dump(host);
+            Assert.True(StaticValues._fillBlockCount[0] <= before - 3);
+            Assert.Equal(StaticValues._fillBlockCount[0].ToString(), counter.text);
+        }
+
+        [Fact]
+        public void EachGoalTypeMustBeMetForSuccess()
+        {
+            using GameHost host = Board.Start(1);
+            GameUIEvent.Instance.OnReset();
+            Assert.True(StaticValues.CheckConditionSuccess());
+            StaticValues._isScore = true; StaticValues._makeScore = 100; StaticValues._currentScore = 99;
+            Assert.False(StaticValues.CheckConditionSuccess());
+            StaticValues._currentScore = 100;
+            Assert.True(StaticValues.CheckConditionSuccess());
+            void Goal(System.Action set, System.Action meet)
+            {
+                set();
+                Assert.False(StaticValues.CheckConditionSuccess());
+                meet();
+                Assert.True(StaticValues.CheckConditionSuccess());
+            }
+            Goal(() => { StaticValues._isBreakObs = true; StaticValues._saveBreakObsCount[1] = true; StaticValues._breakObsCount[1] = 2; }, () => StaticValues._breakObsCount[1] = 0);
+            Goal(() => { StaticValues._isFillBlock = true; StaticValues._fillBlockCount[2] = 1; }, () => StaticValues._fillBlockCount[2] = 0);
+            Goal(() => { StaticValues._isDelivery = true; StaticValues._ingredientCount[0] = 1; }, () => StaticValues._ingredientCount[0] = 0);
+            Goal(() => { StaticValues._isRescue = true; StaticValues._rescueCount[0] = 2; }, () => StaticValues._rescueCount[0] = 0);
+            Goal(() => { StaticValues._isOnTile = true; StaticValues._tileCount = 3; }, () => StaticValues._tileCount = 0);
         }
 
         [Fact]

@@ -130,7 +130,8 @@ public class GameUIEvent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The chosen start items are used on the board one after another, then the goal popup shows.
+	/// The chosen start items are used on the board one after another (the first gives 5 more moves, the others
+	/// put special pieces on the board), then the goal popup shows.
 	/// </summary>
 	public void OnShowUseStartItem()
 	{
@@ -140,7 +141,7 @@ public class GameUIEvent : MonoBehaviour
 		{
 			if (!StaticValues._startItems[i])
 				continue;
-			delay = BlockController.Instance.UseStartItem(i + 1, delay, isFirst);
+			delay = BlockController.Instance.UseStartItem(i, delay, isFirst);
 			isFirst = false;
 			StaticValues._startItems[i] = false;
 		}

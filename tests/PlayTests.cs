@@ -76,6 +76,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ChosenStartItemsAreUsedAndTheGoalPopupShows()
+        {
+            using GameHost host = Map.Enter(5000);
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelStart(0, 1);
+            Transform popup = Map.Panels().Single(p => p.name == "Panel-Start").GetChild(0);
+            host.Press(popup.GetChild(5).GetChild(0));
+            host.Press(popup.GetChild(5).GetChild(1));
+            host.Press(popup.GetChild(3), 1f);
+            bool shown = false;
+            for (int i = 0; i < 50 && !shown; i++)
+            {
+                host.Wait(0.1f);
+                shown = GameUIObjects.Instance._panelGoal.activeSelf;
+            }
+            Assert.True(shown, "the goal popup shows");
+            host.Wait(3f);
+            Dump(host);
+            Assert.False(GameUIObjects.Instance._panelGoal.activeSelf);
+            Assert.Equal("25", GameUIObjects.Instance._turnCountText.text);
+            Assert.Equal(1, Enumerable.Range(0, 49).Count(i => StaticValues._tiles[i / 7][i % 7]._block._block._helperType == HelperType.Height1Line));
+            Assert.True(StaticValues._isRunning);
+        }
+
+        [Fact]
         public void SwapMakingARunBreaksItRefillsAndTakesAMove()
         {
             using GameHost host = Board.Start(1);

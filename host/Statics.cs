@@ -23,11 +23,20 @@ namespace Host
                 {
                     RuntimeHelpers.RunClassConstructor(t.TypeHandle);
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsLiteral && !f.IsInitOnly) _initial.Add((f, Copy(f.GetValue(null))));
+                        if (!f.IsLiteral) _initial.Add((f, Copy(f.GetValue(null))));
                 }
                 return;
             }
-            foreach (var (field, value) in _initial) field.SetValue(null, Copy(value));
+            foreach (var (field, value) in _initial)
+            {
+                if (!field.IsInitOnly) field.SetValue(null, Copy(value));
+                else if (field.GetValue(null) is IList now && value is IList was)
+                {
+                    // A read-only collection keeps its object; its entries go back.
+                    if (now is Array a) Array.Copy((Array)was, a, a.Length);
+                    else { now.Clear(); foreach (object o in was) now.Add(o); }
+                }
+            }
         }
 
         static object Copy(object v)

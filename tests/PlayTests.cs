@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,15 +13,39 @@ namespace Tests
     static class Board
     {
         /// <summary>Plays a stage from the map: its start panel, then Play.</summary>
-        public static GameHost Start(int stage, Action<UserData> edit = null)
+        public static GameHost Start(int stage, Action<UserData> edit = null, Action layout = null)
         {
             GameHost host = Map.Enter(edit: edit);
+            layout?.Invoke();
             Map.CloseAll();
             StaticValues._selectedStageNum = stage;
             MapUIEvent.Instance.OnShowPanelStart(0, stage);
             host.Press(Map.Panels().Single(p => p.name == "Panel-Start").GetChild(0).GetChild(3), 1f);
             host.Wait(3f);
             return host;
+        }
+
+        /// <summary>A stage of fixed pieces as the stage data holds it, put in place of stage 1. Rows are read top
+        /// first; each cell is a piece number (BlockType), "n" for none, as numbers separated by spaces.</summary>
+        public static void Stage(string[] rows, int turns = 20, int score = 1000, string extra = "", int[] tiles = null)
+        {
+            var sb = new StringBuilder();
+            int h = rows.Length, w = rows[0].Split(' ').Length;
+            sb.Append("{\"mapCount\":1,\"gameType\":0,\"limitTurn\":").Append(turns).Append(",\"needScore\":").Append(score)
+              .Append(",\"needScore2\":").Append(score * 2).Append(",\"needScore3\":").Append(score * 3)
+              .Append(",\"breakObsCount\":[false,false,false,false,false,false,false,false],\"ingredientCount\":[0,0,0,0,0,0],\"fillBlockCount\":[0,0,0,0,0,0]")
+              .Append(",\"blockCount\":5,\"lineCount\":").Append(h).Append(",\"childCount\":").Append(w).Append(extra).Append(",\"m0\":{\"m\":[");
+            for (int y = 0; y < h; y++)
+            {
+                string[] cells = rows[h - 1 - y].Split(' ');
+                sb.Append(y > 0 ? ",[" : "[");
+                for (int x = 0; x < w; x++)
+                    sb.Append(x > 0 ? "," : "").Append('[').Append(x).Append(",1,").Append(tiles?[y * w + x] ?? 0).Append(",0,0,0,")
+                      .Append(cells[x] == "n" ? "\"n\"" : cells[x]).Append(']');
+                sb.Append(']');
+            }
+            sb.Append("]}}");
+            MapData._mapData[0] = DGMisc.EncodeBase64(Zipper.ZipString(sb.ToString()));
         }
 
         public static int Colour(int x, int y) => StaticValues._tiles[y][x]._block ? StaticValues._tiles[y][x]._block._block._blockNumber : 0;

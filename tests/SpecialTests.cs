@@ -1,0 +1,73 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    public class SpecialPieceTests
+    {
+        readonly ITestOutputHelper _out;
+        public SpecialPieceTests(ITestOutputHelper output) { _out = output; }
+
+        static readonly string[] Top = { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5" };
+
+        HelperType After(string[] rows, string swap)
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(rows));
+            host.Execute("drag " + swap);
+            host.Wait(3f);
+            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+            var specials = Enumerable.Range(0, 25).Select(i => StaticValues._tiles[i / 5][i % 5]._block ? StaticValues._tiles[i / 5][i % 5]._block._block._helperType : HelperType.None).Where(t => t != HelperType.None).ToArray();
+            return specials.First();
+        }
+
+        [Fact]
+        public void FourInARowMakesALinePiece() =>
+            Assert.Equal(HelperType.Width1Line, After(Top.Concat(new[] { "3 4 1 5 4", "1 1 2 1 3" }).ToArray(), "2 0 up"));
+
+        [Fact]
+        public void FourUpAColumnMakesALinePieceDown() =>
+            Assert.Equal(HelperType.Height1Line, After(new[] { "2 4 5 2 3", "5 3 1 3 1", "4 5 1 4 5", "3 1 2 5 4", "1 2 1 4 3" }, "1 1 right"));
+
+        [Fact]
+        public void AnLMakesABomb() =>
+            Assert.Equal(HelperType.Bomb, After(new[] { "2 4 5 2 3", "5 3 4 4 1", "4 5 1 3 5", "3 4 1 5 4", "1 1 2 1 3" }, "2 0 right"));
+
+        [Fact]
+        public void FiveInARowMakesAColourBomb() =>
+            Assert.Equal(HelperType.ColorBomb, After(Top.Concat(new[] { "3 4 1 5 4", "1 1 2 1 1" }).ToArray(), "2 0 up"));
+
+        int ScoreAfter(string[] rows, string swap)
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(rows));
+            host.Execute("drag " + swap);
+            host.Wait(4f);
+            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+            return StaticValues._currentScore / StaticValues._brokenScore;
+        }
+
+        [Fact]
+        public void ColourBombSwappedClearsEveryBlockOfThatColour()
+        {
+            string[] rows = { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5", "3 4 1 5 4", "1 660 2 1 3" };
+            int twos = string.Join(" ", rows).Split(' ').Count(c => c == "2");
+            Assert.True(ScoreAfter(rows, "1 0 right") >= twos, "every block of colour 2 broke");
+        }
+
+        [Fact]
+        public void TwoLinePiecesSwappedClearARowAndAColumn() =>
+            Assert.True(ScoreAfter(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5", "3 4 1 5 4", "1 601 622 1 3" }, "1 0 right") >= 9);
+
+        [Fact]
+        public void MatchedLinePieceClearsItsRow()
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(Top.Concat(new[] { "3 4 1 5 4", "601 1 2 3 4" }).ToArray()));
+            host.Execute("drag 2 0 up");
+            host.Wait(2f);
+            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+            Assert.True(StaticValues._currentScore >= 5 * StaticValues._brokenScore, "the whole row broke: " + StaticValues._currentScore);
+        }
+    }
+}

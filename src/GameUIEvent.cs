@@ -148,15 +148,55 @@ public class GameUIEvent : MonoBehaviour
 		DOVirtual.DelayedCall(delay + 0.3f, OnShowGameGoal, false);
 	}
 
+	// The item slots, in the order of _user.gameItemCount.
+	static readonly BlockType[] _items = { BlockType.ItemHammer, BlockType.ItemWLine, BlockType.ItemHLine, BlockType.ItemSwitch, BlockType.ItemCrossBomb };
+	int _selectedItem = -1;
+
+	/// <summary>
+	/// An item slot is tapped: with items left it is chosen (tapped again, put back), so the next tap on the
+	/// board uses it; with none left the item shop opens.
+	/// </summary>
+	public void OnSelectItem(int index)
+	{
+		if (!StaticValues._isRunning || StaticValues._isCheckingMatch || StaticValues._isUsingItem)
+			return;
+		OnButtonClick();
+		if (StaticValues._user.gameItemCount[index] <= 0)
+		{
+			InGameItemShop.Instance.showItemPopup(index);
+			return;
+		}
+		bool isSame = _selectedItem == index;
+		ShowSelected(-1);
+		if (!isSame)
+			ShowSelected(index);
+	}
+
+	void ShowSelected(int index)
+	{
+		_selectedItem = index;
+		StaticValues._selectedItemNum = index < 0 ? BlockType.None : _items[index];
+		for (int i = 0; i < GameUIObjects.Instance._selectedBtns.Length; i++)
+			GameUIObjects.Instance._selectedBtns[i].SetActive(i == index);
+		GameUIObjects.Instance._itemDescriptBg.SetActive(index >= 0);
+		if (index >= 0)
+			GameUIObjects.Instance._itemName.text = Define.SHOP_GAME_ITEM_IDS[index].productName;
+	}
+
+	/// <summary>
+	/// The chosen item was used on the board: one fewer is left, saved, and no item is chosen.
+	/// </summary>
 	public void OnCancelItem(int index)
 	{
-		StaticValues._selectedItemNum = BlockType.None;
 		StaticValues._isUsingItem = false;
-		if (index < GameUIObjects.Instance._selectedBtns.Length)
-			GameUIObjects.Instance._selectedBtns[index].SetActive(false);
-		GameUIObjects.Instance._itemDescriptBg.SetActive(false);
-		int count = StaticValues._user.gameItemCount[index];
-		GameUIObjects.Instance._gameItemCount[index].text = count > 0 ? count.ToString() : "+";
+		if (_selectedItem >= 0 && StaticValues._user.gameItemCount[_selectedItem] > 0)
+			StaticValues._user.gameItemCount[_selectedItem]--;
+		ShowSelected(-1);
+		for (int i = 0; i < StaticValues._gameItemCount; i++)
+		{
+			int count = StaticValues._user.gameItemCount[i];
+			GameUIObjects.Instance._gameItemCount[i].text = count > 0 ? count.ToString() : "+";
+		}
 		StaticValues.SaveUserData();
 	}
 

@@ -205,13 +205,13 @@ public static class StaticValues
 	// the level editor: a special-piece brush is chosen
 	public static bool _isSelectedHelper = false;
 
-	// tutorials
+	// tutorials: none is running, so the items work (a tutorial clears these until its circles are tapped)
 	public static bool _isTutorial = false;
 	public static bool[] _isTutorials = new bool[10];
-	public static bool[] _isItemTutorials = new bool[5];
-	public static bool _isClickedCircle1 = false;
-	public static bool _isClickedCircle2 = false;
-	public static bool _isClickedCircle3 = false;
+	public static bool[] _isItemTutorials = { true, true, true, true, true };
+	public static bool _isClickedCircle1 = true;
+	public static bool _isClickedCircle2 = true;
+	public static bool _isClickedCircle3 = true;
 
 	/// <summary>
 	/// Every goal of the stage is met: the score, the obstacles, the blocks to fill, the ingredients, the aliens and the snow.

@@ -1,0 +1,66 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    public class ItemTests
+    {
+        readonly ITestOutputHelper _out;
+        public ItemTests(ITestOutputHelper output) { _out = output; }
+
+        static readonly string[] Rows = { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5", "3 4 1 5 4", "1 2 4 1 3" };
+
+        GameHost Play(int item, int count, int coins = 0)
+        {
+            GameHost host = Board.Start(1, u => { u.gameItemCount[item] = count; u.coinCount = coins; }, () => Board.Stage(Rows));
+            GameUIEvent.Instance.OnSelectItem(item);
+            return host;
+        }
+
+        void Dump(GameHost host)
+        {
+            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+        }
+
+        [Fact]
+        public void HammerBreaksTheTappedBlockAndOneFewerIsSaved()
+        {
+            using GameHost host = Play(0, 2);
+            Assert.Equal(BlockType.ItemHammer, StaticValues._selectedItemNum);
+            host.Execute("tap 2 2");
+            host.Wait(3f);
+            Dump(host);
+            Assert.True(StaticValues._currentScore >= 100 + StaticValues._brokenScore);
+            Assert.Equal(BlockType.None, StaticValues._selectedItemNum);
+            StaticValues.LoadUserData();
+            Assert.Equal(1, StaticValues._user.gameItemCount[0]);
+        }
+
+        [Fact]
+        public void LineItemClearsItsRow()
+        {
+            using GameHost host = Play(1, 1);
+            host.Execute("tap 2 2");
+            host.Wait(3f);
+            Dump(host);
+            Assert.True(StaticValues._currentScore >= 100 + 5 * StaticValues._brokenScore);
+            Assert.Equal(0, StaticValues._user.gameItemCount[1]);
+        }
+
+        [Fact]
+        public void NoItemLeftOpensTheShopWhereCoinsBuyThem()
+        {
+            using GameHost host = Play(0, 0, 5000);
+            Transform shop = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single();
+            Assert.StartsWith("_panelBuyItemsObject", shop.name);
+            host.Wait(0.5f);
+            Dump(host);
+            host.Press(shop.GetChild(0).GetChild(3).GetChild(3));
+            Assert.Equal(Define.SHOP_GAME_ITEM1_IDS[0].quantity, StaticValues._user.gameItemCount[0]);
+            Assert.Equal(5000 - Define.SHOP_GAME_ITEM1_IDS[0].needCoin, StaticValues._user.coinCount);
+        }
+    }
+}

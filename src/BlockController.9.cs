@@ -7,7 +7,8 @@ public partial class BlockController : MonoBehaviour
 {
 	private bool CheckShuffle()
 	{
-		if (StaticValues._isMovingBlocks)
+		// Once the sixth shuffle has ended the stage, the turn ends here instead of shuffling again.
+		if (StaticValues._isMovingBlocks || _shufflingCount > 5)
 		{
 			return false;
 		}

@@ -56,16 +56,33 @@ public class Block : MonoBehaviour
 		{
 			colour = 0;
 		}
-		else if (StaticValues.IsChainObstacle1(_blockType) || StaticValues.IsBubbleObstacle1(_blockType))
+		else if (type >= (int)BlockType.ChainObstacle1 && type < (int)BlockType.LineWHelper || type >= (int)BlockType.MBoxObstacle1)
 		{
-			// A coloured block (or an alien at _7) held by a chain or a bubble; the base value rolls the colour.
-			int offset = StaticValues.IsChainObstacle1(_blockType) ? type - (int)BlockType.ChainObstacle1 : type - (int)BlockType.BubbleObstacle1;
-			colour = offset == 0 ? Random.Range(1, StaticValues._blockCount + 1) : offset == 7 ? 0 : offset;
+			// An obstacle; the cover sets it up from its kind and colour (OnInitBlock).
+			if (type >= (int)BlockType.ChainLineWHelper)
+			{
+				// A special piece under a chain, ice, cloud, poison or bubble: a band of ten for each of the four kinds.
+				colour = type % 10;
+				_helperType = (HelperType)((int)HelperType.Width1Line + (type - (int)BlockType.ChainLineWHelper) / 10 % 4 * 20);
+				_isHelper = true;
+			}
+			else if (StaticValues.IsBoxObstacle(_blockType))
+			{
+				// The box keeps its kind in the colour number: MakeBoxBlock turns it back into the kind.
+				colour = type;
+			}
+			else if (type < (int)BlockType.LavaObstacle1 || StaticValues.IsBoxObstacle2(_blockType))
+			{
+				// A coloured block under a chain, bubble, cloud, poison or ice; 0 rolls the colour, 7 holds an alien.
+				int offset = type % 10;
+				colour = offset == 0 ? Random.Range(1, StaticValues._blockCount + 1) : offset == 7 ? 0 : offset;
+			}
 			SetCover(cover, colour);
-			if (StaticValues.IsChainObstacle1(_blockType))
-				cover.MakeChainBlock();
-			else
-				cover.MakeBubbleBlock();
+			_isObstacle = true;
+			ShowSprite();
+			if (cover != null)
+				cover.OnInitBlock();
+			return;
 		}
 
 		_blockNumber = colour;

@@ -834,8 +834,8 @@ public partial class BlockController : MonoBehaviour
     }
 
     /// <summary>
-    /// A cell that can be part of a run of this colour: a coloured piece, or one held by a chain or a bubble.
-    /// Colour bombs, ingredients, aliens and other covered pieces are left out.
+    /// A cell that can be part of a run of this colour: a coloured piece, or one held by a chain, a bubble, ice or poison
+    /// under three shields (as CheckShuffle counts them). Colour bombs, ingredients, aliens and other covered pieces are left out.
     /// </summary>
     private bool IsMatchable(int h, int w, int blockNum)
     {
@@ -843,7 +843,8 @@ public partial class BlockController : MonoBehaviour
         BlockCover cell = _arrayBlocks[h][w];
         if (!cell || blockNum <= 0 || cell._block._blockNumber != blockNum || cell._block._helperType == HelperType.ColorBomb) return false;
         if (StaticValues.IsIngredient(cell._block._blockType)) return false;
-        return !cell._block._isObstacle || StaticValues.IsChainObstacle1(cell._block._blockType) || StaticValues.IsBubbleObstacle1(cell._block._blockType);
+        BlockType type = cell._block._blockType;
+        return !cell._block._isObstacle || StaticValues.IsChainObstacle1(type) || StaticValues.IsBubbleObstacle1(type) || StaticValues.IsBoxObstacle2(type) || StaticValues.IsCloudObstacle2(type) && cell._shieldCount < 3;
     }
 
     /// <summary>

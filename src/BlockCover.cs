@@ -871,13 +871,13 @@ public class BlockCover : MonoBehaviour
     }
 
     /// <summary>
-    /// The box is not added to a mission counter here. OnBreakBoxBlock still decrements
-    /// _breakObsCount[0] when it breaks.
+    /// The box counts toward _breakObsCount[0], which OnBreakBoxBlock takes back when it breaks.
     /// </summary>
     public void MakeBoxBlock(int shieldCount)
     {
         _isFixed = true;
         _shieldCount = shieldCount;
+        StaticValues._breakObsCount[0]++;
         _block._isObstacle = true;
         _block._blockType = (BlockType)_blockNumber;
         _overImage.gameObject.SetActive(value: true);
@@ -892,6 +892,7 @@ public class BlockCover : MonoBehaviour
     {
         _isFixed = true;
         _shieldCount = 3;
+        StaticValues._breakObsCount[4]++;
         _block._isObstacle = true;
         _overImage.gameObject.SetActive(value: true);
         _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);

@@ -272,16 +272,20 @@ public static class StaticValues
 
 	public static bool IsIngredient(BlockType type) { return In(type, BlockType.Ingredient, BlockType.Ingredient12); }
 	public static bool IsTileObs(BlockType type) { return In(type, BlockType.TileObstacle, BlockType.TileObstacle20); }
-	public static bool IsChainObstacle1(BlockType type) { return In(type, BlockType.ChainObstacle1, BlockType.ChainObstacle1_7); }
-	public static bool IsBubbleObstacle1(BlockType type) { return In(type, BlockType.BubbleObstacle1, BlockType.BubbleObstacle1_7); }
-	public static bool IsCloudObstacle1(BlockType type) { return In(type, BlockType.CloudObstacle1, BlockType.CloudObstacle1_6); }
-	public static bool IsCloudObstacle2(BlockType type) { return In(type, BlockType.CloudObstacle2, BlockType.CloudObstacle2_6); }
+	/// <summary>
+	/// A chain, also over a special piece (ChainLineWHelper to ChainColorBHelper6); the bubble, cloud, poison and ice families
+	/// likewise take in their covered special pieces.
+	/// </summary>
+	public static bool IsChainObstacle1(BlockType type) { return In(type, BlockType.ChainObstacle1, BlockType.ChainObstacle1_7) || In(type, BlockType.ChainLineWHelper, BlockType.ChainColorBHelper6); }
+	public static bool IsBubbleObstacle1(BlockType type) { return In(type, BlockType.BubbleObstacle1, BlockType.BubbleObstacle1_7) || In(type, BlockType.BubbleLineWHelper, BlockType.BubbleColorBHelper6); }
+	public static bool IsCloudObstacle1(BlockType type) { return In(type, BlockType.CloudObstacle1, BlockType.CloudObstacle1_6) || In(type, BlockType.CloudLineWHelper, BlockType.CloudColorBHelper6); }
+	public static bool IsCloudObstacle2(BlockType type) { return In(type, BlockType.CloudObstacle2, BlockType.CloudObstacle2_6) || In(type, BlockType.Cloud2LineWHelper, BlockType.Cloud2ColorBHelper6); }
 	public static bool IsLavaObstacle1(BlockType type) { return In(type, BlockType.LavaObstacle1, BlockType.LavaObstacle1_1); }
 	/// <summary>
-	/// Any box: the bands from BoxObstacle1 to BoxObstacle6.
+	/// A box of one to four shields (BoxObstacle1_1, 3_1, 4_1, 5_1); the ice band BoxObstacle2 is apart.
 	/// </summary>
-	public static bool IsBoxObstacle(BlockType type) { return In(type, BlockType.BoxObstacle1, BlockType.BoxObstacle6); }
-	public static bool IsBoxObstacle2(BlockType type) { return In(type, BlockType.BoxObstacle2, BlockType.BoxObstacle2_7); }
+	public static bool IsBoxObstacle(BlockType type) { return In(type, BlockType.BoxObstacle1, BlockType.BoxObstacle6) && !In(type, BlockType.BoxObstacle2, BlockType.BoxObstacle2_7); }
+	public static bool IsBoxObstacle2(BlockType type) { return In(type, BlockType.BoxObstacle2, BlockType.BoxObstacle2_7) || In(type, BlockType.Box2LineWHelper, BlockType.Box2ColorBHelper6); }
 	public static bool IsMBoxObstacle(BlockType type) { return In(type, BlockType.MBoxObstacle1, BlockType.MBoxObstacle1_5); }
 	/// <summary>
 	/// The metal boxes that slide (across, down, or both: MBoxObstacle1_1 to 1_3).

@@ -29,5 +29,57 @@ namespace Tests
             Assert.Equal(0, StaticValues._breakObsCount[1]);
             Assert.False(chained._isFixed);
         }
+
+        // A run of 1s in the second row from the bottom is made by "drag 2 1 right"; the cell above its middle is (1, 2).
+        static string[] Beside(string above) => new[] { "2 4 5 2 3", "5 3 4 3 1", "4 " + above + " 2 4 5", "1 1 2 1 4", "3 2 4 1 3" };
+
+        int[] After(string[] rows, string drag = "2 1 right", string extra = "", int[] tiles = null, int[] snow = null, System.Action<GameHost> before = null)
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(rows, extra: extra, tiles: tiles, snow: snow));
+            before?.Invoke(host);
+            host.Execute("drag " + drag);
+            host.Wait(4f);
+            Dump(host);
+            return (int[])StaticValues._breakObsCount.Clone();
+        }
+
+        [Fact]
+        public void BoxBesideARunBreaksAndItsGoalCountsDown() =>
+            Assert.Equal(0, After(Beside("401"), before: h => Assert.Equal(1, StaticValues._breakObsCount[0]))[0]);
+
+        [Fact]
+        public void IceInTheRunBreaksAndItsGoalCountsDown() =>
+            Assert.Equal(0, After(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 421 2 1 4", "3 2 4 1 3" }, before: h => Assert.Equal(1, StaticValues._breakObsCount[4]))[4]);
+
+        [Theory]
+        [InlineData("321", 3)]
+        [InlineData("301", 2)]
+        [InlineData("311", 5)]
+        public void LavaCloudAndPoisonSpreadWhenNoneBrokeThatTurn(string kind, int goal)
+        {
+            int[] counts = After(new[] { "2 4 5 2 " + kind, "5 3 4 3 1", "4 5 2 4 5", "1 1 2 1 4", "3 2 4 1 3" });
+            Assert.Equal(2, counts[goal]);
+            Assert.Equal((int)kind[0] - '0', (int)StaticValues._tiles[3][4]._block._block._blockType / 100);
+        }
+
+        [Fact]
+        public void SnowLayerOnATileBreaksFromARunOnIt()
+        {
+            var snow = new int[25];
+            snow[5] = 2;
+            After(Beside("5"), snow: snow, before: h => Assert.Equal(2, StaticValues._tileCount));
+            Assert.Equal(1, StaticValues._tiles[1][0]._shieldCount);
+            Assert.Equal(1, StaticValues._tileCount);
+        }
+
+        [Fact]
+        public void IngredientFallingOntoTheGoalTileIsDelivered()
+        {
+            var tiles = new int[25];
+            tiles[1] = (int)TileType.GoalDown;
+            After(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 21 2 3 4", "3 3 4 3 1" }, "2 0 right", ",\"gameType\":1,\"ingredientCount\":[1,0,0,0,0,0]", tiles,
+                before: h => Assert.Equal(1, StaticValues._ingredientCount[0]));
+            Assert.Equal(0, StaticValues._ingredientCount[0]);
+        }
     }
 }

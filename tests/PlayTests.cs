@@ -26,8 +26,9 @@ namespace Tests
         }
 
         /// <summary>A stage of fixed pieces as the stage data holds it, put in place of stage 1. Rows are read top
-        /// first; each cell is a piece number (BlockType), "n" for none, as numbers separated by spaces.</summary>
-        public static void Stage(string[] rows, int turns = 20, int score = 1000, string extra = "", int[] tiles = null)
+        /// first; each cell is a piece number (BlockType), "n" for none, as numbers separated by spaces.
+        /// tiles and snow hold each cell's tile kind and snow layers, bottom row first.</summary>
+        public static void Stage(string[] rows, int turns = 20, int score = 1000, string extra = "", int[] tiles = null, int[] snow = null)
         {
             var sb = new StringBuilder();
             int h = rows.Length, w = rows[0].Split(' ').Length;
@@ -40,7 +41,7 @@ namespace Tests
                 string[] cells = rows[h - 1 - y].Split(' ');
                 sb.Append(y > 0 ? ",[" : "[");
                 for (int x = 0; x < w; x++)
-                    sb.Append(x > 0 ? "," : "").Append('[').Append(x).Append(",1,").Append(tiles?[y * w + x] ?? 0).Append(",0,0,0,")
+                    sb.Append(x > 0 ? "," : "").Append('[').Append(x).Append(",1,").Append(tiles?[y * w + x] ?? 0).Append(",0,").Append(snow?[y * w + x] ?? 0).Append(",0,")
                       .Append(cells[x] == "n" ? "\"n\"" : cells[x]).Append(']');
                 sb.Append(']');
             }

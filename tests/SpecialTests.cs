@@ -69,5 +69,28 @@ namespace Tests
             foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
             Assert.True(StaticValues._currentScore >= 5 * StaticValues._brokenScore, "the whole row broke: " + StaticValues._currentScore);
         }
+
+        /// <summary>Two special pieces side by side at the bottom of a 7 x 7 board without runs, swapped: the blocks broken.</summary>
+        int Combination(string a, string b)
+        {
+            var rows = Enumerable.Range(0, 7).Select(r => string.Join(" ", Enumerable.Range(0, 7).Select(x =>
+                r == 6 && x == 2 ? a : r == 6 && x == 3 ? b : ((x + 2 * (6 - r)) % 5 + 1).ToString()))).ToArray();
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(rows));
+            host.Execute("drag 2 0 right");
+            host.Wait(4f);
+            return StaticValues._currentScore / StaticValues._brokenScore;
+        }
+
+        [Theory]
+        [InlineData("601", "641", 29)] // line and bomb: three rows and three columns (two rows at the bottom edge)
+        [InlineData("641", "642", 15)] // bomb and bomb: five by five, three rows at the bottom edge
+        [InlineData("661", "601", 49)] // colour bomb and line: every block of that colour fires as a line
+        [InlineData("661", "662", 49)] // two colour bombs: the whole board
+        public void SwappedSpecialPiecesFireTheirCombination(string a, string b, int least) =>
+            Assert.True(Combination(a, b) >= least);
+
+        [Fact]
+        public void SpecialPieceSwappedWithoutARunBreaksNothing() =>
+            Assert.Equal(0, Combination("641", "1"));
     }
 }

@@ -19,6 +19,7 @@ namespace Host
             ["LoadScene"] = LoadScene,
             ["MapScene"] = MapScene,
             ["GameScene"] = GameScene,
+            ["PuzzleScene"] = PuzzleScene,
         };
 
         /// <summary>Fields whose objects are prefabs (assets instantiated by the code), not scene objects.</summary>
@@ -227,22 +228,23 @@ namespace Host
             return cover;
         }
 
-        static void GameScene()
+        static Camera BoardCamera()
         {
-            Add<MainScript>("PreLoadPrefab");
             var camera = Root("GameCamera").AddComponent<Camera>();
             camera.tag = "MainCamera";
             camera.orthographicSize = 6f;
             camera.transform.position = new Vector3(3, 3, -10);
             camera.gameObject.AddComponent<AudioListener>();
+            return camera;
+        }
 
+        /// <summary>The board: the block controller (in the game or the editor) with its pool of tiles.</summary>
+        static BlockController Board(Camera camera, bool editor)
+        {
             GameObject blocks = Root("Blocks");
-            BlockController controller = blocks.AddComponent<BlockController>();
-            controller._isMapEditor = false;
-            controller._mainCamera = camera;
-            controller._blockImage = BlockPrefab();
+            // The tiles list themselves (BlockTiles.Start) before the editor's controller builds its board from them.
             GameObject tiles = Child(blocks.transform, "Tiles");
-            controller._blockTiles = tiles.AddComponent<BlockTiles>();
+            BlockTiles blockTiles = tiles.AddComponent<BlockTiles>();
             GameObject goal = Engine.Asset("GoalDown");
             for (int i = 0; i < TilePool; i++)
             {
@@ -269,6 +271,20 @@ namespace Host
                 t._webImages = new List<Transform> { null, null };
             }
 
+            BlockController controller = blocks.AddComponent<BlockController>();
+            controller._isMapEditor = editor;
+            controller._mainCamera = camera;
+            controller._blockImage = BlockPrefab();
+            controller._blockTiles = blockTiles;
+            return controller;
+        }
+
+        static void GameScene()
+        {
+            Add<MainScript>("PreLoadPrefab");
+            Camera camera = BoardCamera();
+            BlockController controller = Board(camera, false);
+
             GameObject ui = Root("UILayer");
             GameUIObjects objects = ui.AddComponent<GameUIObjects>();
             objects._mainCamera = camera;
@@ -289,6 +305,89 @@ namespace Host
             ui.AddComponent<InGameItemShop>();
             Root("Sounds").AddComponent<SoundResource>();
             Root("GameLayer").AddComponent<GameController>();
+        }
+
+        /// <summary>An input field under the parent whose edits reach the editor's handler, as the scene wires them.</summary>
+        static InputField Field(Transform parent, string name, Action<InputField> handler)
+        {
+            var field = Child(parent, name).AddComponent<InputField>();
+            field.textComponent = Child(field.transform, "Text").AddComponent<Text>();
+            if (handler != null) field.onValueChanged.AddListener(_ => handler(field));
+            return field;
+        }
+
+        /// <summary>The level editor: the board in editor mode and UIScript's panels, found by child position.</summary>
+        static void PuzzleScene()
+        {
+            MainScript main = Add<MainScript>("PreLoadPrefab");
+            Camera camera = BoardCamera();
+            BlockController controller = Board(camera, true);
+            var popup = Root("Popup").AddComponent<PopupController>();
+            popup._text = Child(popup.transform, "Text").AddComponent<Text>();
+            Wire(Child(popup.transform, "Close"), popup.CloseEvent);
+            popup.gameObject.SetActive(false);
+            controller._popupController = popup;
+            Root("Sounds").AddComponent<SoundResource>();
+
+            GameObject ui = Root("UILayer");
+            UIScript editor = ui.AddComponent<UIScript>();
+            editor._mainScript = main;
+            editor._blockController = controller;
+            // Panels 0 to 5: the goal panels, named as the game-type toggles that show them; 6: the board's fields; 7: the game types.
+            string[] types = { "Score", "Delivery", "BreakObs", "FillBlock", "Rescue", "MoveRoom" };
+            editor._panels = types.Concat(new[] { "Board", "GameType" }).Select(n => Child(ui.transform, n).AddComponent<Image>()).ToList();
+            Transform score = editor._panels[0].transform;
+            Rows(score, 3);
+            Field(score, "Score1", editor.OnChangeScore);
+            Field(score, "Score2", editor.OnChangeScore2);
+            Field(score, "Score3", editor.OnChangeScore3);
+            for (int i = 0; i < StaticValues._ingredientCount.Length; i++) Field(editor._panels[1].transform, "Ingredient" + i, editor.OnChangeIngredientField);
+            string[] obstacles = { "Box", "Chain", "Cloud", "Lava", "Ice", "Poison", "Crystal", "Bubble" };
+            foreach (string name in obstacles)
+            {
+                var toggle = Child(editor._panels[2].transform, name).AddComponent<Toggle>();
+                Rows(toggle.transform, 2)[1].gameObject.AddComponent<Text>();
+                toggle.onValueChanged.AddListener(_ => editor.OnToggleBreakCondition(toggle));
+            }
+            for (int i = 0; i < StaticValues._fillBlockCount.Length; i++) Field(editor._panels[3].transform, "Fill" + i, editor.OnChangeFillBlockField);
+            Rows(editor._panels[4].transform, 1)[0].gameObject.AddComponent<Text>();
+            Transform board = editor._panels[6].transform;
+            Field(board, "Rows", editor.OnChangeBlockVCount);
+            Field(board, "Columns", editor.OnChangeBlockHCount);
+            Field(board, "Colours", editor.OnChangeBlockCountField);
+            Field(board, "Maps", editor.OnChangeMapCountField);
+            var group = editor._panels[7].gameObject.AddComponent<ToggleGroup>();
+            foreach (string name in types)
+            {
+                var toggle = Child(group.transform, name).AddComponent<Toggle>();
+                toggle.group = group;
+                toggle.onValueChanged.AddListener(_ => editor.OnChangeGameType(group));
+            }
+            editor._limitTurnCountField = Field(ui.transform, "LimitTurn", editor.OnChangeLimitTurn);
+            UnityAction[] blockBrushes = { editor.OnSelectedBlock1, editor.OnSelectedBlock2, editor.OnSelectedBlock3, editor.OnSelectedBlock4, editor.OnSelectedBlock5, editor.OnSelectedBlock6 };
+            editor._buttonList = blockBrushes.Select((brush, i) => { GameObject b = Child(ui.transform, "Block" + (i + 1)); Wire(b, brush); return b.GetComponent<Button>(); }).ToList();
+
+            // Save: the name field's text is the name saved under. Load: the list window (the scroll view's grandparent).
+            editor._savePopup = Child(ui.transform, "SavePopup");
+            editor._mapName = Field(editor._savePopup.transform, "MapName", null);
+            editor._mapName.textComponent.name = "MapNameText";
+            editor._savePopup.SetActive(false);
+            GameObject list = Child(ui.transform, "MapList");
+            editor._scrollView = Child(Child(list.transform, "Viewport").transform, "ScrollView").AddComponent<ScrollViewScript>();
+            editor._scrollView._contentPanel = Child(editor._scrollView.transform, "Content").transform.rectTransform();
+            GameObject row = Engine.Asset("MapRow");
+            var rowScript = row.AddComponent<ScrollListScript>();
+            rowScript._button = Child(row.transform, "Button").AddComponent<Button>();
+            rowScript._mapId = Child(row.transform, "Id").AddComponent<Text>();
+            rowScript._mapName = Child(row.transform, "Name").AddComponent<Text>();
+            editor._scrollView._scrollList = row;
+            list.SetActive(false);
+
+            // The side panels start closed, their arrows saying which way they open.
+            Placeholders.Fill(editor);
+            Rows(editor._leftArrow, 1)[0].gameObject.AddComponent<Text>().text = ">";
+            Rows(editor._rightArrow, 1)[0].gameObject.AddComponent<Text>().text = "<";
+            Hide(editor._leftPanel, editor._rightPanel, editor._loadingPanel.transform);
         }
     }
 }

@@ -3,7 +3,7 @@ using DG.Tweening;
 
 /// <summary>
 /// The piece inside a BlockCover: its kind, colour and special power, drawn by its sprite, face and wings.
-/// Init reads the kind (as the stage data or the editor set it) and sets up the piece; a None kind rolls a colour.
+/// Init reads the kind (as the stage data set it, or the editor's brush) and sets up the piece; a None kind rolls a colour.
 /// </summary>
 public class Block : MonoBehaviour
 {
@@ -30,6 +30,12 @@ public class Block : MonoBehaviour
 	public void Init()
 	{
 		BlockCover cover = Cover;
+		// In the level editor a placed piece is the chosen brush.
+		if (BlockController.Instance._isMapEditor && !StaticValues._isRunning && StaticValues._selectedItemNum != BlockType.None)
+			_blockType = StaticValues._selectedItemNum;
+		// The pieces the rescue goal counts (the erasing brush takes them back).
+		if (_blockType == BlockType.Alien1 || _blockType == BlockType.BoxObstacle2_7 || _blockType == BlockType.ChainObstacle1_7 || _blockType == BlockType.BubbleObstacle1_7)
+			StaticValues._rescueCount[0]++;
 		int type = (int)_blockType;
 		int colour = 0;
 		_isObstacle = false;

@@ -140,14 +140,15 @@ public static class StaticValues
 	#endregion
 
 	#region Board
-	// The stage being played: its size and colours, goals and their counters, and the play state.
+	// The stage being played: its size and colours, goals and their counters, and the play state. The editor
+	// starts from the defaults its fields fall back to (UIScript.InitMapInfo).
 	public static Tile[][] _tiles;
-	public static int _blockCount = 5;
-	public static int _blockLineCount = 0;
-	public static int _tileChildCount = 0;
+	public static int _blockCount = 6;
+	public static int _blockLineCount = 9;
+	public static int _tileChildCount = 9;
 	public static int _mapCount = 1;
 	public static GameType _gameType = GameType.Score;
-	public static int _turnCountLimit = 0;
+	public static int _turnCountLimit = 30;
 	public static int _moveTurn = 0;
 	public static int _makeScore = 0;
 	public static int _makeScore2 = 0;
@@ -169,8 +170,8 @@ public static class StaticValues
 	public static bool[] _saveBreakObsCount = new bool[8];
 	public static int[] _breakObsCount = new int[8];
 	public static int[] _fillBlockCount = new int[6];
-	public static int[] _ingredientCount = new int[12];
-	public static int[] _madeIngredientCount = new int[12];
+	public static int[] _ingredientCount = new int[16];
+	public static int[] _madeIngredientCount = new int[16];
 	public static int[] _rescueCount = new int[1];
 	public static int _tileCount = 0;
 	public static bool _isScore = false;

@@ -167,7 +167,7 @@ namespace UnityEngine.UI
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
         public int characterLimit { get; set; }
-        /// <summary>Setting it raises onValueChanged when it changes.</summary>
+        /// <summary>Setting it shows it in the text component and raises onValueChanged when it changes.</summary>
         public string text
         {
             get => m_Text;
@@ -176,6 +176,7 @@ namespace UnityEngine.UI
                 value ??= "";
                 if (m_Text == value) return;
                 m_Text = value;
+                if (textComponent != null) textComponent.text = value;
                 onValueChanged.Invoke(value);
             }
         }

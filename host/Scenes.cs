@@ -20,6 +20,8 @@ namespace Host
             ["MapScene"] = MapScene,
             ["GameScene"] = GameScene,
             ["PuzzleScene"] = PuzzleScene,
+            ["CouponTool"] = CouponTool,
+            ["Prototype"] = Prototype,
         };
 
         /// <summary>Fields whose objects are prefabs (assets instantiated by the code), not scene objects.</summary>
@@ -388,6 +390,35 @@ namespace Host
             Rows(editor._leftArrow, 1)[0].gameObject.AddComponent<Text>().text = ">";
             Rows(editor._rightArrow, 1)[0].gameObject.AddComponent<Text>().text = "<";
             Hide(editor._leftPanel, editor._rightPanel, editor._loadingPanel.transform);
+        }
+
+        /// <summary>The coupon tool (no scene name in the code holds it): its fields, typed into, and its three requests.</summary>
+        static void CouponTool()
+        {
+            GameObject tool = Root("Tool");
+            ToolObject fields = tool.AddComponent<ToolObject>();
+            Placeholders.Fill(fields);
+            foreach (InputField field in tool.GetComponentsInChildren<InputField>())
+                field.textComponent = Child(field.transform, "Text").AddComponent<Text>();
+            Hide(fields.m_indicator);
+            tool.AddComponent<ToolEvent>().m_objects = fields;
+        }
+
+        /// <summary>The prototype board (no scene name in the code holds it): a board of tiles, its mission and fail panels.</summary>
+        static void Prototype()
+        {
+            MainScript main = Add<MainScript>("PreLoadPrefab");
+            BlockController controller = Board(BoardCamera(), false);
+            GameObject ui = Root("UILayer");
+            Game game = ui.AddComponent<Game>();
+            game.mainScript = main;
+            game._blockController = controller;
+            Placeholders.Fill(game);
+            foreach (GameObject panel in new[] { game.missionInfoPanel, game.missionFailPanel })
+            {
+                Child(panel.transform, "Image - Background");
+                panel.SetActive(false);
+            }
         }
     }
 }

@@ -1541,7 +1541,7 @@ public class WebManager
             if(StaticValues.InternetStatus() == true) {
                 // iOS App Link 를 설정할 수 있다.
 
-                FB.Mobile.AppInvite(new System.Uri("www.facebook.com"), null,
+                FB.Mobile.AppInvite(new System.Uri("https://www.facebook.com"), null,
                                         (IAppInviteResult iResult) => {
                 });
             }

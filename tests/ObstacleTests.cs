@@ -72,14 +72,17 @@ namespace Tests
             Assert.Equal(1, StaticValues._tileCount);
         }
 
-        [Fact]
-        public void IngredientFallingOntoTheGoalTileIsDelivered()
+        [Theory]
+        [InlineData("21", ",\"gameType\":1,\"ingredientCount\":[1,0,0,0,0,0]")]
+        [InlineData("7", ",\"gameType\":4")]
+        public void IngredientOrAlienFallingOntoTheGoalTileLeavesAndCounts(string piece, string goal)
         {
             var tiles = new int[25];
             tiles[1] = (int)TileType.GoalDown;
-            After(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 21 2 3 4", "3 3 4 3 1" }, "2 0 right", ",\"gameType\":1,\"ingredientCount\":[1,0,0,0,0,0]", tiles,
-                before: h => Assert.Equal(1, StaticValues._ingredientCount[0]));
-            Assert.Equal(0, StaticValues._ingredientCount[0]);
+            int Left() => piece == "21" ? StaticValues._ingredientCount[0] : StaticValues._rescueCount[0];
+            After(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 " + piece + " 2 3 4", "3 3 4 3 1" }, "2 0 right", goal, tiles,
+                before: h => Assert.Equal(1, Left()));
+            Assert.Equal(0, Left());
         }
     }
 }

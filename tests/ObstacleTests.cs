@@ -84,5 +84,19 @@ namespace Tests
                 before: h => Assert.Equal(1, Left()));
             Assert.Equal(0, Left());
         }
+
+        [Fact]
+        public void ABeltMovesItsRowOneCellAtTheEndOfTheTurn()
+        {
+            int[] TopRow(int[] tiles)
+            {
+                After(Beside("5"), tiles: tiles);
+                return Enumerable.Range(0, 5).Select(x => Board.Colour(x, 4)).ToArray();
+            }
+            int[] still = TopRow(null);
+            var belt = new int[25];
+            for (int x = 0; x < 5; x++) belt[20 + x] = (int)TileType.MoveRight;
+            Assert.Equal(still.Skip(4).Concat(still.Take(4)), TopRow(belt));
+        }
     }
 }

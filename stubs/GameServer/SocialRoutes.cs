@@ -46,6 +46,20 @@ namespace GameServer
             return Ok();
         }
 
+        /// <summary>One heart mail of this kind from the sender to each friend named; the friends are answered back.</summary>
+        JsonObject HeartsToFriends(Request r, string kind, string description)
+        {
+            JsonObject info = r.Packet("user_info");
+            string me = Text(info["facebook_id"]);
+            var friends = new JsonArray();
+            foreach (string id in Ids(info["friend_ids"]))
+            {
+                Store.Send(id, kind, me, description, "HEART", 1);
+                friends.Add(id);
+            }
+            return Ok(("friend_packet", friends));
+        }
+
         void AddSocialRoutes()
         {
             Route("/social/getFriendData", r =>
@@ -88,30 +102,8 @@ namespace GameServer
             Route("/social/acceptFacebookMail", r => Accept(r, "facebook_id"));
             Route("/social/acceptFriendGiftMail", r => Accept(r, "facebook_id"));
 
-            Route("/social/askHeartToFriends", r =>
-            {
-                JsonObject info = r.Packet("user_info");
-                string me = Text(info["facebook_id"]);
-                var asked = new JsonArray();
-                foreach (string id in Ids(info["friend_ids"]))
-                {
-                    Store.Send(id, "ask", me, "asks you for a heart", "HEART", 1);
-                    asked.Add(id);
-                }
-                return Ok(("friend_packet", asked));
-            });
-            Route("/social/sendHeartToFriends", r =>
-            {
-                JsonObject info = r.Packet("user_info");
-                string me = Text(info["facebook_id"]);
-                var sent = new JsonArray();
-                foreach (string id in Ids(info["friend_ids"]))
-                {
-                    Store.Send(id, "heart", me, "sent you a heart", "HEART", 1);
-                    sent.Add(id);
-                }
-                return Ok(("friend_packet", sent));
-            });
+            Route("/social/askHeartToFriends", r => HeartsToFriends(r, "ask", "asks you for a heart"));
+            Route("/social/sendHeartToFriends", r => HeartsToFriends(r, "heart", "sent you a heart"));
             Route("/social/acceptMailAsk", r =>
             {
                 JsonObject info = r.Packet("user_info");

@@ -13,11 +13,6 @@ namespace Tests
         readonly ITestOutputHelper _out;
         public EditorTests(ITestOutputHelper output) { _out = output; }
 
-        void Dump(GameHost host)
-        {
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
-        }
-
         static GameHost Open()
         {
             GameHost host = Play.Start("PuzzleScene");
@@ -44,7 +39,7 @@ namespace Tests
             Assert.False(host.Active("UILayer/Score"));
             host.Execute("call UIScript.OnChangeGravity 2");
             Assert.Equal(GravityType.Left, Object.FindObjectOfType<MainScript>()._gravityType);
-            Dump(host);
+            host.DumpErrors(_out);
         }
 
         [Fact]
@@ -76,7 +71,7 @@ namespace Tests
             host.Execute("tap 2 1");
             Assert.Null(StaticValues._tiles[1][2]._block);
             Assert.Equal(0, StaticValues._breakObsCount[1]);
-            Dump(host);
+            host.DumpErrors(_out);
         }
 
         /// <summary>Paints a piece, sets one turn and the score goal, starts the test play and makes one matching swap.</summary>
@@ -94,7 +89,7 @@ namespace Tests
             var (x, y, dir) = Board.FindSwap(true).Value;
             host.Execute($"drag {x} {y} {dir}");
             host.Wait(12f);
-            Dump(host);
+            host.DumpErrors(_out);
             return host;
         }
 
@@ -130,7 +125,7 @@ namespace Tests
             Assert.Equal(0, StaticValues._moveTurn);
             host.Execute("call UIScript.OnItemShuffle");
             Assert.True(StaticValues._isShuffling);
-            Dump(host);
+            host.DumpErrors(_out);
         }
 
         static string Cells() => string.Join(" ", StaticValues._tiles.SelectMany(r => r).Select(t =>
@@ -171,7 +166,7 @@ namespace Tests
             Assert.Equal("level-a", host.Find("UILayer/MapList/Viewport/ScrollView/Content/MapRow(Clone)/Name").GetComponent<Text>().text);
             host.Click("UILayer/MapList/Viewport/ScrollView/Content/MapRow(Clone)/Button");
             host.Wait(0.5f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.False(host.Active("UILayer/MapList"));
             Assert.Equal(goals, Goals());
             Assert.Equal(cells, Cells());

@@ -11,11 +11,6 @@ namespace Tests
         readonly ITestOutputHelper _out;
         public HintTests(ITestOutputHelper output) { _out = output; }
 
-        void Dump(GameHost host)
-        {
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
-        }
-
         static string[] Panels() => GameUIObjects.Instance._panelsParent.Cast<Transform>().Select(t => t.name).ToArray();
 
         [Fact]
@@ -27,7 +22,7 @@ namespace Tests
             host.Wait(2.5f);
             Assert.Equal(still, Scale(0));
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.All(new[] { 0, 2, 3 }, x => Assert.True(Scale(x) > still, "cell " + x + " pulses"));
             Assert.Equal(still, Scale(1));
             Assert.Equal(still, Scale(4));
@@ -42,7 +37,7 @@ namespace Tests
             host.Wait(1f);
             Assert.True(GameUIObjects.Instance._panelShuffling.activeSelf);
             host.Wait(8f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.False(GameUIObjects.Instance._panelShuffling.activeSelf);
             Assert.NotNull(Board.FindSwap(true));
             Assert.Empty(Panels());
@@ -59,7 +54,7 @@ namespace Tests
             host.Wait(12f);
             Assert.Empty(Panels());
             host.Wait(18f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.Equal(new[] { "_panelGameOverObject(Clone)" }, Panels());
             Assert.Equal(hearts - 1, StaticValues._user.heartCount);
         }

@@ -20,11 +20,6 @@ namespace Tests
             return host;
         }
 
-        void Dump(GameHost host)
-        {
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
-        }
-
         [Fact]
         public void HammerBreaksTheTappedBlockAndOneFewerIsSaved()
         {
@@ -32,7 +27,7 @@ namespace Tests
             Assert.Equal(BlockType.ItemHammer, StaticValues._selectedItemNum);
             host.Execute("tap 2 2");
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.True(StaticValues._currentScore >= 100 + StaticValues._brokenScore);
             Assert.Equal(BlockType.None, StaticValues._selectedItemNum);
             StaticValues.LoadUserData();
@@ -45,7 +40,7 @@ namespace Tests
             using GameHost host = Play(1, 1);
             host.Execute("tap 2 2");
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.True(StaticValues._currentScore >= 100 + 5 * StaticValues._brokenScore);
             Assert.Equal(0, StaticValues._user.gameItemCount[1]);
         }
@@ -57,7 +52,7 @@ namespace Tests
             Transform shop = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single();
             Assert.StartsWith("_panelBuyItemsObject", shop.name);
             host.Wait(0.5f);
-            Dump(host);
+            host.DumpErrors(_out);
             host.Press(shop.GetChild(0).GetChild(3).GetChild(3));
             Assert.Equal(Define.SHOP_GAME_ITEM1_IDS[0].quantity, StaticValues._user.gameItemCount[0]);
             Assert.Equal(5000 - Define.SHOP_GAME_ITEM1_IDS[0].needCoin, StaticValues._user.coinCount);

@@ -11,11 +11,6 @@ namespace Tests
         readonly ITestOutputHelper _out;
         public ObstacleTests(ITestOutputHelper output) { _out = output; }
 
-        void Dump(GameHost host)
-        {
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
-        }
-
         [Fact]
         public void ChainedBlockBreaksItsChainWhenMatched()
         {
@@ -25,7 +20,7 @@ namespace Tests
             Assert.True(chained._isFixed && chained._block._isObstacle);
             host.Execute("drag 2 1 up");
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.Equal(0, StaticValues._breakObsCount[1]);
             Assert.False(chained._isFixed);
         }
@@ -39,7 +34,7 @@ namespace Tests
             before?.Invoke(host);
             host.Execute("drag " + drag);
             host.Wait(4f);
-            Dump(host);
+            host.DumpErrors(_out);
             return (int[])StaticValues._breakObsCount.Clone();
         }
 

@@ -20,6 +20,12 @@ namespace Tests
 
         public static bool Active(this GameHost host, string path) => host.Find(path) != null;
 
+        /// <summary>Writes the exceptions the game logged, to tell why a test failed.</summary>
+        public static void DumpErrors(this GameHost host, Xunit.Abstractions.ITestOutputHelper output)
+        {
+            foreach (string line in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(30)) output.WriteLine(line);
+        }
+
         /// <summary>Presses the button on this object, as the player's tap would.</summary>
         public static void Press(this GameHost host, Transform button, float wait = 0.1f)
         {

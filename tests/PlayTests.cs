@@ -92,7 +92,7 @@ namespace Tests
         public void StageLaysOutItsBoardMovesAndStars()
         {
             using GameHost host = Board.Start(1);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.True(SceneManager.GetSceneByName("GameScene").IsValid());
             Assert.Equal((7, 7), (StaticValues._blockLineCount, StaticValues._tileChildCount));
             Assert.All(Enumerable.Range(0, 49), i => Assert.InRange(Board.Colour(i % 7, i / 7), 1, 5));
@@ -119,7 +119,7 @@ namespace Tests
             }
             Assert.True(shown, "the goal popup shows");
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.False(GameUIObjects.Instance._panelGoal.activeSelf);
             Assert.Equal("25", GameUIObjects.Instance._turnCountText.text);
             Assert.Equal(1, Enumerable.Range(0, 49).Count(i => StaticValues._tiles[i / 7][i % 7]._block._block._helperType == HelperType.Height1Line));
@@ -133,15 +133,10 @@ namespace Tests
             var (x, y, dir) = Board.FindSwap(true).Value;
             host.Execute($"drag {x} {y} {dir}");
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.True(StaticValues._currentScore >= 3 * StaticValues._brokenScore);
             Assert.Equal("19", GameUIObjects.Instance._turnCountText.text);
             Assert.All(Enumerable.Range(0, 49), i => Assert.InRange(Board.Colour(i % 7, i / 7), 1, 5));
-        }
-
-        void Dump(GameHost host)
-        {
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(30)) _out.WriteLine(l);
         }
 
         static void MatchOnce(GameHost host)
@@ -157,7 +152,7 @@ namespace Tests
             StaticValues._currentScore = StaticValues._makeScore2;
             MatchOnce(host);
             host.Wait(20f);
-            Dump(host);
+            host.DumpErrors(_out);
             Transform result = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0);
             int score = StaticValues._currentScore;
             int stars = score >= StaticValues._makeScore3 ? 3 : score >= StaticValues._makeScore2 ? 2 : 1;
@@ -166,7 +161,7 @@ namespace Tests
             Assert.Equal((stars, score), (StaticValues._stages[0].getStars, StaticValues._stages[0].bestScore));
             Assert.Equal(2, StaticValues._user.stageNum);
             host.Press(result.GetChild(4), 1.5f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.False(SceneManager.GetSceneByName("GameScene").IsValid());
             Assert.Equal(host.Find("MapCanvas/MapRoad/Area0").transform, CarObject.Instance.transform.parent);
             host.Wait(4f);
@@ -181,7 +176,7 @@ namespace Tests
             StaticValues._turnCountLimit = 1;
             MatchOnce(host);
             host.Wait(8f);
-            Dump(host);
+            host.DumpErrors(_out);
             Transform over = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0);
             Assert.Equal(4, StaticValues._user.heartCount);
             host.Press(over.GetChild(3), 1f);
@@ -199,7 +194,7 @@ namespace Tests
             host.Wait(8f);
             Transform over = GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0);
             host.Press(over.GetChild(4), 1.5f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.Equal(EndGameType.EmptyHeart, StaticValues._endGameType);
             Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelShopObject"));
         }
@@ -215,7 +210,7 @@ namespace Tests
             var (x, y, dir) = Board.FindSwap(true, 1).Value;
             host.Execute($"drag {x} {y} {dir}");
             host.Wait(3f);
-            Dump(host);
+            host.DumpErrors(_out);
             Assert.True(StaticValues._fillBlockCount[0] <= before - 3);
             Assert.Equal(StaticValues._fillBlockCount[0].ToString(), counter.text);
         }

@@ -18,7 +18,7 @@ namespace Tests
             using GameHost host = Board.Start(1, layout: () => Board.Stage(rows));
             host.Execute("drag " + swap);
             host.Wait(3f);
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+            host.DumpErrors(_out);
             var specials = Enumerable.Range(0, 25).Select(i => StaticValues._tiles[i / 5][i % 5]._block ? StaticValues._tiles[i / 5][i % 5]._block._block._helperType : HelperType.None).Where(t => t != HelperType.None).ToArray();
             return specials.First();
         }
@@ -44,7 +44,7 @@ namespace Tests
             using GameHost host = Board.Start(1, layout: () => Board.Stage(rows));
             host.Execute("drag " + swap);
             host.Wait(4f);
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+            host.DumpErrors(_out);
             return StaticValues._currentScore / StaticValues._brokenScore;
         }
 
@@ -66,7 +66,7 @@ namespace Tests
             using GameHost host = Board.Start(1, layout: () => Board.Stage(Top.Concat(new[] { "3 4 1 5 4", "601 1 2 3 4" }).ToArray()));
             host.Execute("drag 2 0 up");
             host.Wait(2f);
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(20)) _out.WriteLine(l);
+            host.DumpErrors(_out);
             Assert.True(StaticValues._currentScore >= 5 * StaticValues._brokenScore, "the whole row broke: " + StaticValues._currentScore);
         }
 

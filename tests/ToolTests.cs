@@ -119,7 +119,7 @@ namespace Tests
             WebManager.Instance.FBShareLink(new Uri("https://example.org/puzzle"), "Puzzle");
             WebManager.Instance.FBFeedShare(link: new Uri("https://example.org/puzzle"), linkName: "Puzzle");
             host.Wait(0.5f);
-            foreach (var l in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(10)) _out.WriteLine(l);
+            host.DumpErrors(_out);
             Assert.Equal(4, host.Server.Store.ByFacebook(StandInAccounts.Me.Id).MapLevel);
             Assert.Contains(host.Log, l => l.StartsWith("[Server] /user/saveUserMapLevelData -> 0"));
             Assert.Contains("[Facebook] app invite https://www.facebook.com/", host.Log);

@@ -98,7 +98,7 @@ namespace Host
             GameObject go = Find(path) ?? throw new HostException("nothing active at " + path);
             InputField field = go.GetComponents<InputField>().FirstOrDefault() ?? throw new HostException("no input field at " + path);
             field.text = text;
-            field.onEndEdit.Invoke(text);
+            field.onEndEdit.Invoke(field.text);
             Engine.Step();
         }
 
@@ -109,7 +109,8 @@ namespace Host
             return new Vector2(p.x, p.y);
         }
 
-        /// <summary>A finger drag from the board cell (x, y) one cell towards the direction.</summary>
+        /// <summary>A finger swipe of a fifth of the screen from the world point (x, y) towards the direction: on the
+        /// board it swaps the block there with the next one, on the map it scrolls, whichever camera is in front.</summary>
         public void Drag(int x, int y, string direction)
         {
             (int dx, int dy) = direction switch
@@ -117,7 +118,8 @@ namespace Host
                 "up" => (0, 1), "down" => (0, -1), "left" => (-1, 0), "right" => (1, 0),
                 _ => throw new HostException("direction is up, down, left or right"),
             };
-            HedgehogTeam.EasyTouch.EasyTouch.Touch(ScreenPoint(x, y), ScreenPoint(x + dx * 0.8f, y + dy * 0.8f));
+            Vector2 from = ScreenPoint(x, y);
+            HedgehogTeam.EasyTouch.EasyTouch.Touch(from, from + new Vector2(dx, dy) * (UnityEngine.Screen.height / 5f));
         }
 
         /// <summary>A finger tap on the board cell (x, y).</summary>
@@ -129,7 +131,7 @@ namespace Host
             Input.Press(key);
         }
 
-        /// <summary>The active object at this path of names from a root.</summary>
+        /// <summary>The active object at this path of names from a root; NAME#N is the n-th active child of that name.</summary>
         public GameObject Find(string path)
         {
             string[] parts = path.Trim('/').Split('/');
@@ -137,18 +139,26 @@ namespace Host
             {
                 Transform t = root.transform;
                 for (int i = 1; i < parts.Length && t != null; i++)
-                    t = t.Cast<Transform>().FirstOrDefault(c => c.name == parts[i] && c.gameObject.activeSelf);
+                {
+                    string name = parts[i];
+                    int n = 1, hash = name.LastIndexOf('#');
+                    if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int k)) (name, n) = (name.Substring(0, hash), k);
+                    t = t.Cast<Transform>().Where(c => c.name == name && c.gameObject.activeSelf).Skip(n - 1).FirstOrDefault();
+                }
                 if (t != null) return t.gameObject;
             }
             return null;
         }
 
+        /// <summary>A tap on a Button (its onClick) or a Toggle (it turns; one in a group turns on).</summary>
         public void Click(string path)
         {
             GameObject go = Find(path) ?? throw new HostException("nothing active at " + path);
             Button button = go.GetComponents<Button>().FirstOrDefault();
-            if (button == null) throw new HostException("no button at " + path);
-            if (button.interactable && button.enabled) button.onClick.Invoke();
+            Toggle toggle = go.GetComponents<Toggle>().FirstOrDefault();
+            if (button == null && toggle == null) throw new HostException("no button at " + path);
+            if (button != null && button.interactable && button.enabled) button.onClick.Invoke();
+            else if (toggle != null && toggle.interactable && toggle.enabled) toggle.isOn = !toggle.isOn;
             Engine.Step();
         }
 
@@ -203,14 +213,22 @@ namespace Host
                     case Image image when image.enabled: sb.Append(" [image").Append(image.sprite != null ? " " + image.sprite.name : "").Append(']'); break;
                     case SpriteRenderer sr when sr.enabled && sr.sprite != null: sb.Append(" [sprite ").Append(sr.sprite.name).Append(']'); break;
                     case Button button: sb.Append(button.interactable ? " [button]" : " [button off]"); break;
+                    case Toggle toggle: sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]"); break;
+                    case InputField field: sb.Append(" [input \"").Append(field.text).Append("\"]"); break;
                     case Animator anim when anim.state != "": sb.Append(" [anim ").Append(anim.state).Append(']'); break;
                     case AudioSource audio when audio.isPlaying: sb.Append(" [playing]"); break;
                 }
             }
             bool shows = sb.Length > bare;
             sb.AppendLine();
+            var seen = new Dictionary<string, int>();
             foreach (Transform child in t)
-                if (child.gameObject.activeSelf) shows |= Describe(child, path + "/" + child.name, depth + 1, sb);
+            {
+                if (!child.gameObject.activeSelf) continue;
+                // A second row of the same name is NAME#2, as Find reads it.
+                int n = seen[child.name] = seen.GetValueOrDefault(child.name) + 1;
+                shows |= Describe(child, path + "/" + child.name + (n > 1 ? "#" + n : ""), depth + 1, sb);
+            }
             if (!shows && depth > 0) sb.Length = start;
             return shows;
         }

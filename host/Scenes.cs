@@ -50,6 +50,7 @@ namespace Host
         static readonly HashSet<string> _unset = new HashSet<string>
         {
             "BlockCover._transform", "BlockCover._gameObject", "BlockController._popupController",
+            "MapUIObjects._heartFBPlayers", "MapUIObjects._heartFBRequests",
         };
 
         static Scenes()
@@ -88,6 +89,13 @@ namespace Host
             Engine.MakePlaceholder(go);
             go.transform.SetParent(parent, false);
             return go;
+        }
+
+        /// <summary>These children's toggles, as one toggle group on their parent.</summary>
+        static void Tabs(Transform parent, params int[] children)
+        {
+            var group = parent.gameObject.AddComponent<ToggleGroup>();
+            foreach (int i in children) parent.GetChild(i).GetComponent<Toggle>().group = group;
         }
 
         /// <summary>The first n children of a placeholder, made when missing.</summary>
@@ -200,8 +208,24 @@ namespace Host
             var friendRow = objects._selectFriendList.AddComponent<InviteData>();
             friendRow.GetComponent<Toggle>().onValueChanged.AddPersistentListener(friendRow, "OnValueChange");
             objects._inviteTabButton.AddComponent<InviteData>();
+            // A friend row of the heart panel: its toggle picks the friend.
             objects._heartFBAskFriend.AddComponent<HeartFBAskFriend>();
-            ui.AddComponent<MapUIEvent>();
+            objects._heartFBAskFriend.AddComponent<Toggle>();
+            // Tabs are toggle groups: the heart panel's tabs (send, ask) and sub-tabs, the mailbox's tabs.
+            Transform heartFB = objects._panelHeartObject.transform.GetChild(0).GetChild(2);
+            Tabs(heartFB.GetChild(0), 0, 1);
+            Tabs(heartFB, 2, 3, 4);
+            Tabs(objects._panelMailObject.transform.GetChild(0).GetChild(2).GetChild(0), 0, 1);
+            // The coupon panel's code field (child 3 of its popup).
+            objects._panelEventCoupon.transform.GetChild(0).GetChild(3).gameObject.AddComponent<InputField>();
+            MapUIEvent events = ui.AddComponent<MapUIEvent>();
+            // The promotion list: the promotion button opens its panel, the panel's close button shuts it.
+            PromotionList promotions = ui.AddComponent<PromotionList>();
+            promotions.m_panel = objects._panelPromotion.transform;
+            Placeholders.Fill(promotions);
+            Hide(objects._panelPromotion);
+            Wire(objects._promotionBtn, () => events.OnShowPanelPromotionList(objects._panelPromotion));
+            Wire(Child(promotions.m_panel, "Close"), () => events.OnClosePanelPromotionList(objects._panelPromotion));
 
             var scroll = Child(canvas.transform, "ScrollView").AddComponent<ScrollPanel>();
             scroll._scrollContent = road.transform.rectTransform();
@@ -212,6 +236,8 @@ namespace Host
 
         /// <summary>The board: the largest stage has this many cells, times its maps.</summary>
         const int TilePool = 100;
+        /// <summary>The editor's board: its maps, rows and columns fields take one digit each.</summary>
+        const int EditorTilePool = 9 * 9 * 9;
 
         /// <summary>The block prefab: a cover (BlockCover, a collider, tag Block) holding the piece (Block) with its face.</summary>
         static GameObject BlockPrefab()
@@ -248,7 +274,7 @@ namespace Host
             GameObject tiles = Child(blocks.transform, "Tiles");
             BlockTiles blockTiles = tiles.AddComponent<BlockTiles>();
             GameObject goal = Engine.Asset("GoalDown");
-            for (int i = 0; i < TilePool; i++)
+            for (int i = 0; i < (editor ? EditorTilePool : TilePool); i++)
             {
                 // A tile is not a placeholder: the code looks for its children by name to know what it holds.
                 var tile = new GameObject("Tile" + i);
@@ -297,6 +323,8 @@ namespace Host
             Rows(objects._stars, 3);
             Hide(objects._loadingImage, objects._panelGoal, objects._panelShuffling, objects._itemDescriptBg, objects._panelSceneFade,
                 objects._more5Move.gameObject, objects._panelBonusTime);
+            // The in-game coin shop's rows, one a coin pack.
+            Rows(objects._panelBuyCoinsObject.transform.GetChild(0).GetChild(2).GetChild(0).GetChild(0), Define.SHOP_COIN_IDS.Count);
             // The goal layouts (0 to 4 icons) start hidden; the stage shows its own.
             for (int i = 0; i < 5; i++)
             {
@@ -354,10 +382,10 @@ namespace Host
             for (int i = 0; i < StaticValues._fillBlockCount.Length; i++) Field(editor._panels[3].transform, "Fill" + i, editor.OnChangeFillBlockField);
             Rows(editor._panels[4].transform, 1)[0].gameObject.AddComponent<Text>();
             Transform board = editor._panels[6].transform;
-            Field(board, "Rows", editor.OnChangeBlockVCount);
-            Field(board, "Columns", editor.OnChangeBlockHCount);
-            Field(board, "Colours", editor.OnChangeBlockCountField);
-            Field(board, "Maps", editor.OnChangeMapCountField);
+            Field(board, "Rows", editor.OnChangeBlockVCount).characterLimit = 1;
+            Field(board, "Columns", editor.OnChangeBlockHCount).characterLimit = 1;
+            Field(board, "Colours", editor.OnChangeBlockCountField).characterLimit = 1;
+            Field(board, "Maps", editor.OnChangeMapCountField).characterLimit = 1;
             var group = editor._panels[7].gameObject.AddComponent<ToggleGroup>();
             foreach (string name in types)
             {

@@ -550,6 +550,7 @@ public partial class MapUIEvent : MonoBehaviour
                         for (int i = 0; i < fbData["data"].Count; i++)
                         {
                             var friend = Instantiate(MapUIObjects.Instance._heartFBAskFriend, new Vector3(.32f * i, 0f), Quaternion.identity);
+                            friend.GetComponent<HeartFBAskFriend>()._fbId = fbData["data"][i]["id"].str;
                             friend.transform.SetParent(gridSend);
                             friend.transform.localScale = new Vector3(1f, 1f, 1f);
                             var path = "http://graph.facebook.com/" + fbData["data"][i]["id"].str + "/picture?width=256&height=256";
@@ -583,8 +584,8 @@ public partial class MapUIEvent : MonoBehaviour
                 }
                 int friendCount = 0;
                 List<string> fbIdArray = new List<string>();
-                // Toggle i in _heartFBPlayers is read as matching child i of gridAsk. The two must
-                // stay in the same order and have at least as many rows as toggles are on.
+                // The toggles are those of gridAsk's rows, in row order, so toggle i is child i.
+                MapUIObjects.Instance._heartFBPlayers = gridAsk.GetComponentsInChildren<Toggle>();
                 for (int i = 0; i < MapUIObjects.Instance._heartFBPlayers.Length; i++)
                 {
                     if (MapUIObjects.Instance._heartFBPlayers[i].isOn)
@@ -680,8 +681,8 @@ public partial class MapUIEvent : MonoBehaviour
             {
                 int friendCount = 0;
                 List<string> fbIdArray = new List<string>();
-                // Request toggle i is read as matching child i of gridSend, by the same index
-                // rule.
+                // Request toggle i is child i of gridSend, by the same rule.
+                MapUIObjects.Instance._heartFBRequests = gridSend.GetComponentsInChildren<Toggle>();
                 for (int i = 0; i < MapUIObjects.Instance._heartFBRequests.Length; i++)
                 {
                     if (MapUIObjects.Instance._heartFBRequests[i].isOn)

@@ -33,7 +33,7 @@ namespace Tests
             host.Execute("type UILayer/LimitTurn 12");
             host.Execute("type UILayer/Score/Score1 500");
             Assert.Equal((12, 500, true), (StaticValues._turnCountLimit, StaticValues._makeScore, StaticValues._isScore));
-            host.Find("UILayer/GameType/Delivery").GetComponent<Toggle>().isOn = true;
+            host.Click("UILayer/GameType/Delivery");
             Assert.Equal(GameType.Delivery, StaticValues._gameType);
             Assert.True(host.Active("UILayer/Delivery"));
             Assert.False(host.Active("UILayer/Score"));
@@ -134,37 +134,44 @@ namespace Tests
         static string Goals() => $"{StaticValues._gameType} {StaticValues._turnCountLimit} {StaticValues._makeScore} {StaticValues._blockCount} " +
             $"{StaticValues._blockLineCount}x{StaticValues._tileChildCount} {string.Join(",", StaticValues._saveBreakObsCount)} {string.Join(",", StaticValues._fillBlockCount)}";
 
+        static void Save(GameHost host, string name)
+        {
+            host.Execute("call UIScript.OnSavePopup");
+            host.Execute("type UILayer/SavePopup/MapName " + name);
+            host.Execute("call UIScript.OnSaveMap MapNameText");
+            host.Wait(0.5f);
+        }
+
         [Fact]
-        public void ASavedMapOpenedAgainGivesTheSameCellsAndGoals()
+        public void ASavedTwoMapBoardOpenedAgainFromItsRowGivesTheSameCellsAndGoals()
         {
             using GameHost host = Open();
             host.Execute("type UILayer/Board/Rows 7");
             host.Execute("type UILayer/Board/Colours 5");
+            host.Execute("type UILayer/Board/Maps 2");
             host.Execute("type UILayer/LimitTurn 15");
             host.Execute("type UILayer/Score/Score1 700");
-            host.Find("UILayer/GameType/BreakObs").GetComponent<Toggle>().isOn = true;
-            host.Find("UILayer/BreakObs/Chain").GetComponent<Toggle>().isOn = true;
+            host.Click("UILayer/GameType/BreakObs");
+            host.Click("UILayer/BreakObs/Chain");
             host.Execute("call UIScript.OnSelectedBlock3");
             host.Execute("tap 0 0");
+            Save(host, "level-a");
             host.Execute("call UIScript.OnSelectedChainObstacle1");
             host.Execute("call UIScript.OnSelectedBlock2");
             host.Execute("tap 1 1");
             host.Execute("call UIScript.OnSelectedTileObstacle 1");
             host.Execute("tap 2 2");
             string cells = Cells(), goals = Goals();
-            host.Execute("call UIScript.OnSavePopup");
-            host.Execute("type UILayer/SavePopup/MapName level-a");
-            host.Execute("call UIScript.OnSaveMap MapNameText");
-            host.Wait(0.5f);
+            Save(host, "level-b");
             Assert.False(host.Active("UILayer/SavePopup"));
-            Assert.Equal("level-a", host.Server.Store.Maps.Single().Name);
+            Assert.Equal(new[] { "level-a", "level-b" }, host.Server.Store.Maps.Select(m => m.Name));
 
             host.Execute("call UIScript.OnReset");
             Assert.NotEqual(cells, Cells());
             host.Execute("call UIScript.OnLoadMap");
             host.Wait(0.5f);
-            Assert.Equal("level-a", host.Find("UILayer/MapList/Viewport/ScrollView/Content/MapRow(Clone)/Name").GetComponent<Text>().text);
-            host.Click("UILayer/MapList/Viewport/ScrollView/Content/MapRow(Clone)/Button");
+            Assert.Equal("level-b", host.Find("UILayer/MapList/Viewport/ScrollView/Content/MapRow(Clone)#2/Name").GetComponent<Text>().text);
+            host.Click("UILayer/MapList/Viewport/ScrollView/Content/MapRow(Clone)#2/Button");
             host.Wait(0.5f);
             host.DumpErrors(_out);
             Assert.False(host.Active("UILayer/MapList"));

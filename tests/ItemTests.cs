@@ -56,6 +56,14 @@ namespace Tests
             host.Press(shop.GetChild(0).GetChild(3).GetChild(3));
             Assert.Equal(Define.SHOP_GAME_ITEM1_IDS[0].quantity, StaticValues._user.gameItemCount[0]);
             Assert.Equal(5000 - Define.SHOP_GAME_ITEM1_IDS[0].needCoin, StaticValues._user.coinCount);
+
+            // Too few coins for the x10 pack: the coin shop opens with its packs, bought for money (unpaid).
+            host.Press(shop.GetChild(0).GetChild(4).GetChild(3));
+            Transform packs = GameUIObjects.Instance._panelsParent.Cast<Transform>().Last().GetChild(0).GetChild(2).GetChild(0).GetChild(0);
+            Assert.Equal(Define.SHOP_COIN_IDS.Count, packs.childCount);
+            host.Press(packs.GetChild(1).GetChild(0));
+            Assert.Contains(host.Log, l => l.Contains(Define.SHOP_COIN_IDS[1].productID + ": not paid"));
+            Assert.Equal(5000 - Define.SHOP_GAME_ITEM1_IDS[0].needCoin, StaticValues._user.coinCount);
         }
     }
 }

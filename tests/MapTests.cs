@@ -162,7 +162,7 @@ namespace Tests
             Map.CloseAll();
             host.Wait(2f);
             float y = Camera.main.transform.position.y;
-            HedgehogTeam.EasyTouch.EasyTouch.Touch(new Vector2(360, 900), new Vector2(360, 300));
+            host.Execute("drag 0 300 down");
             Assert.True(Camera.main.transform.position.y > y + 100, "a swipe down moves the map up");
             host.Wait(4.5f);
             MapUIEvent.Instance.OnShowSideMap();
@@ -254,7 +254,7 @@ namespace Tests
             host.Press(root.GetChild(6));
             Assert.Contains(host.Log, l => l.Contains("[Billing] purchase " + Define.EVENT_ITEM_IDS + ": not paid"));
             Assert.Equal(100, StaticValues._user.coinCount);
-            root.GetChild(7).GetComponent<Toggle>().isOn = true;
+            host.Click(root.GetChild(7));
             Assert.Equal(1, StaticValues.LoadOpenEvent());
             Assert.False(StaticValues.IsOpenEvent());
         }
@@ -270,6 +270,22 @@ namespace Tests
             host.Key("escape");
             host.Wait(0.1f);
             Assert.Equal("LoadScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void PromotionButtonOpensItsListAndBackClosesItBeforeLeavingTheMap()
+        {
+            using GameHost host = Map.Enter();
+            Map.CloseAll();
+            host.Click("MapCanvas/UILayer/_promotionBtn");
+            Assert.True(host.Active("MapCanvas/UILayer/_panelPromotion"));
+            host.Key("escape");
+            host.Wait(0.1f);
+            Assert.False(host.Active("MapCanvas/UILayer/_panelPromotion"));
+            Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
+            host.Click("MapCanvas/UILayer/_promotionBtn");
+            host.Click("MapCanvas/UILayer/_panelPromotion/Close");
+            Assert.False(host.Active("MapCanvas/UILayer/_panelPromotion"));
         }
 
         [Fact]

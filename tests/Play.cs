@@ -26,6 +26,14 @@ namespace Tests
             foreach (string line in host.Log.Where(l => l.Contains("Exception") || l.Contains("   at ")).Take(30)) output.WriteLine(line);
         }
 
+        /// <summary>Clicks this object (the first of its name) through the host's path, as the player would.</summary>
+        public static void Click(this GameHost host, Transform t)
+        {
+            string path = t.name;
+            for (Transform p = t.parent; p != null; p = p.parent) path = p.name + "/" + path;
+            host.Click(path);
+        }
+
         /// <summary>Presses the button on this object, as the player's tap would.</summary>
         public static void Press(this GameHost host, Transform button, float wait = 0.1f)
         {

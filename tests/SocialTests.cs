@@ -63,6 +63,7 @@ namespace Tests
                 store.Send(me, "facebook", "coupon", "Coupon reward", "ITEM2", 2);
                 store.Send(me, "gift", alice, "Alice sent you a gift", "HEARTTIME", 3600);
                 store.Send(me, "facebook", "coupon", "Coupon reward", "HEART", 1);
+                store.Send(me, "heart", alice, "sent you a heart", "HEART", 1);
             });
             Map.CloseAll();
             Assert.True(MapUIObjects.Instance._mailDot.activeSelf);
@@ -81,9 +82,20 @@ namespace Tests
             host.Press(Row("x1").GetChild(2));
             Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelMessage"));
             Assert.Single(grid.Cast<Transform>());
-            Assert.Single(host.Server.Store.Mails);
+            Assert.Equal(2, host.Server.Store.Mails.Count);
             StaticValues.LoadUserData();
             Assert.Equal((100, 2), (StaticValues._user.coinCount, StaticValues._user.gameItemCount[1]));
+
+            // The second tab: a friend's heart, claimed with fewer than five hearts.
+            StaticValues._user.unlimitedTime = 0;
+            StaticValues._user.heartTime = (int)StaticValues.nowTime() + 2 * StaticValues._refillTime - 60;
+            host.Wait(1.1f);
+            const string tabs = "MapCanvas/UILayer/_panelsParent/_panelMailObject(Clone)/Child0/Child2";
+            host.Click(tabs + "/Child0/Child1");
+            host.Click(tabs + "/Child2/Child0/_noteListMail(Clone)/Child6");
+            host.Wait(0.3f);
+            Assert.Equal(4, StaticValues._user.heartCount);
+            Assert.DoesNotContain(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == StandInAccounts.Me.Id);
         }
 
         [Fact]
@@ -99,7 +111,7 @@ namespace Tests
             {
                 MapUIEvent.Instance.OnShowPanelEventCoupon();
                 Transform popup = Map.Panels().Last().GetChild(0);
-                popup.GetChild(3).GetComponent<InputField>().text = code;
+                Assert.Equal("", host.Execute("type MapCanvas/UILayer/_panelsParent/_panelEventCoupon(Clone)/Child0/Child3 " + code));
                 host.Press(popup.GetChild(4), 0.3f);
                 string message = Map.Panels().Last().GetChild(0).GetChild(2).GetComponent<Text>().text;
                 Map.CloseAll();
@@ -124,11 +136,11 @@ namespace Tests
             Map.CloseAll();
             MapUIEvent.Instance.OnShowPanelShop(3);
             Transform giftPage = Map.Panels().Single().GetChild(0).GetChild(9);
-            giftPage.GetChild(2).GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = true;
+            host.Click(giftPage.GetChild(2).GetChild(1).GetChild(0));
             host.Press(giftPage.GetChild(1).GetChild(2), 0.3f);
             Transform friends = Map.Panels().Last().GetChild(0);
             Transform row = friends.GetChild(2).GetChild(0).GetChild(0);
-            row.GetComponent<Toggle>().isOn = true;
+            host.Click(row);
             host.Press(friends.GetChild(3));
             host.Press(giftPage.GetChild(2).GetChild(2), 0.3f);
         }
@@ -229,7 +241,7 @@ namespace Tests
             Transform fb = Map.Panels().Single().GetChild(0).GetChild(2);
             Transform grid = fb.GetChild(0).GetChild(0);
             Assert.Equal(new[] { "Dana Cho", "Eli Song", "Fay Han" }, grid.Cast<Transform>().Select(r => r.GetChild(2).GetComponent<Text>().text));
-            fb.GetChild(1).GetComponent<Toggle>().isOn = true;
+            host.Click(fb.GetChild(1));
             Assert.All(grid.Cast<Transform>(), r => Assert.True(r.GetComponent<Toggle>().isOn));
             host.Press(fb.GetChild(2));
             var request = StandInAccounts.Requests.Last();
@@ -261,24 +273,25 @@ namespace Tests
         }
 
         [Fact]
-        public void HeartPanelTabsFillAndSendAHeart()
+        public void HeartPanelSendsToThePickedRowAndAcceptsAPickedRequest()
         {
             using GameHost host = Map.EnterFacebook();
             Map.CloseAll();
             MapUIEvent.Instance.OnShowPanelHeart(0);
             host.Wait(0.2f);
-            Transform fb = Map.Panels().Single().GetChild(0).GetChild(2);
-            Transform players = fb.GetChild(1).GetChild(0);
-            Assert.Equal(3, players.childCount);
-            Assert.Equal("Alice Kim", players.GetChild(0).GetChild(1).GetChild(0).GetComponent<Text>().text);
-            MapUIObjects.Instance._heartFBPlayers[0].isOn = true;
-            host.Press(fb.GetChild(5), 0.3f);
-            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == StandInAccounts.Friends[0].Id);
+            const string fb = "MapCanvas/UILayer/_panelsParent/_panelHeartObject(Clone)/Child0/Child2";
+            Assert.Equal("Ben Park", host.Find(fb + "/Child1/Child0/_heartFBAskFriend(Clone)#2/Child1/Child0").GetComponent<Text>().text);
+            host.Click(fb + "/Child1/Child0/_heartFBAskFriend(Clone)#2");
+            host.Click(fb + "/Child5");
+            host.Wait(0.3f);
+            Store.Mail sent = Assert.Single(host.Server.Store.Mails);
+            Assert.Equal((StandInAccounts.Friends[1].Id, "heart"), (sent.Owner, sent.Kind));
 
-            fb.GetChild(0).GetChild(1).GetComponent<Toggle>().isOn = true;
-            host.Wait(0.2f);
-            Assert.Equal(3, players.childCount);
-            Assert.Equal("Ben Park", players.GetChild(1).GetChild(1).GetChild(0).GetComponent<Text>().text);
+            host.Click(fb + "/Child3");
+            host.Click(fb + "/Child2/Child0/_heartFBAskFriend(Clone)#3");
+            host.Click(fb + "/Child6");
+            host.Wait(0.3f);
+            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == StandInAccounts.Friends[2].Id);
         }
     }
 }

@@ -167,13 +167,15 @@ namespace UnityEngine.UI
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
         public int characterLimit { get; set; }
-        /// <summary>Setting it shows it in the text component and raises onValueChanged when it changes.</summary>
+        /// <summary>Setting it cuts it to characterLimit (0: none), shows it in the text component and raises
+        /// onValueChanged when it changes.</summary>
         public string text
         {
             get => m_Text;
             set
             {
                 value ??= "";
+                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
                 if (textComponent != null) textComponent.text = value;

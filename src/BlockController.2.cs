@@ -565,6 +565,10 @@ public partial class BlockController : MonoBehaviour
                         {
                             int hindex = h;
                             int windex = w;
+                            // A matched obstacle takes its hit from its own match, not again from
+                            // its matched neighbours.
+                            if (_arrayBlocks[h][w]._block._isObstacle)
+                                _arrayBlocks[h][w]._isMatchObstacle = true;
                             Sequence blockSeq = DOTween.Sequence();
                             _seqList.Add(blockSeq);
                             blockSeq.AppendInterval(_arrayBlocks[h][w]._delayTime)
@@ -848,14 +852,15 @@ public partial class BlockController : MonoBehaviour
     }
 
     /// <summary>
-    /// Marks the run of three or more of this colour that starts at (w, h) and goes right: each cell is matched and
-    /// counts toward a special piece (_isCheckWItem); a special piece in the run is set to fire.
+    /// Marks the run of three or more of this colour through (w, h) along its row, whichever of its cells is chained:
+    /// each cell is matched and counts toward a special piece (_isCheckWItem); a special piece in the run is set to fire.
     /// </summary>
     private void CheckWMatch(int blockNum, int w, int h)
     {
         if (!IsMatchable(h, w, blockNum)) return;
         int end = w;
         while (IsMatchable(h, end + 1, blockNum)) end++;
+        while (IsMatchable(h, w - 1, blockNum)) w--;
         if (end - w + 1 < 3) return;
         for (int i = w; i <= end; i++)
         {
@@ -867,13 +872,14 @@ public partial class BlockController : MonoBehaviour
     }
 
     /// <summary>
-    /// The same as CheckWMatch, up the column (_isCheckHItem).
+    /// The same as CheckWMatch, along the column (_isCheckHItem).
     /// </summary>
     private void CheckHMatch(int blockNum, int w, int h)
     {
         if (!IsMatchable(h, w, blockNum)) return;
         int end = h;
         while (IsMatchable(end + 1, w, blockNum)) end++;
+        while (IsMatchable(h - 1, w, blockNum)) h--;
         if (end - h + 1 < 3) return;
         for (int i = h; i <= end; i++)
         {

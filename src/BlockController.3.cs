@@ -808,6 +808,9 @@ public partial class BlockController : MonoBehaviour
             isObstacle = true;
         }
 
+        // One hit a pass: the mark keeps matched neighbours off it until the end check clears it.
+        if (isObstacle && _arrayBlocks[h][w])
+            _arrayBlocks[h][w]._isMatchObstacle = true;
         return isObstacle;
     }
 

@@ -109,7 +109,7 @@ public static class Define
 		new ShopItem(string.Empty, "Cross Bomb x3", ItemType.GItem5, string.Empty, 3000, 0, 3),
 	};
 
-	// The in-game shop's offers for each item: packs of 3 and 10 by coins; 10 and 30 for money.
+	// The in-game shop's offers for each item: packs of 3, 10 and 30 by coins; 10 and 30 also for money.
 	public static readonly List<ShopItem> SHOP_GAME_ITEM1_IDS = GameItemOffers(1, ItemType.GItem1, 1500);
 	public static readonly List<ShopItem> SHOP_GAME_ITEM2_IDS = GameItemOffers(2, ItemType.GItem2, 2000);
 	public static readonly List<ShopItem> SHOP_GAME_ITEM3_IDS = GameItemOffers(3, ItemType.GItem3, 2000);
@@ -122,7 +122,7 @@ public static class Define
 		{
 			new ShopItem(string.Empty, "x3", type, string.Empty, coins, 0, 3),
 			new ShopItem(BundleId + ".item" + item + "_10", "x10", type, "$1.99", coins * 3, 2, 10),
-			new ShopItem(BundleId + ".item" + item + "_30", "x30", type, "$4.99", 0, 5, 30),
+			new ShopItem(BundleId + ".item" + item + "_30", "x30", type, "$4.99", coins * 9, 5, 30),
 		};
 	}
 

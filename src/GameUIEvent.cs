@@ -29,10 +29,20 @@ public class GameUIEvent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A new stage starts from nothing: score, stars, moves, goals and the board's lists.
+	/// A new stage starts from nothing: the play-state flags, score, stars, moves, goals and the board's lists.
 	/// </summary>
 	public void OnReset()
 	{
+		StaticValues._isStart = false;
+		StaticValues._isRunning = false;
+		StaticValues._isSwapping = false;
+		StaticValues._isShuffle = false;
+		StaticValues._isShuffling = false;
+		StaticValues._isRemoving = false;
+		StaticValues._isCheckingMatch = false;
+		StaticValues._isBreakTime = false;
+		StaticValues._isAllStop = false;
+		StaticValues._isSpreadTime = false;
 		StaticValues._currentScore = 0;
 		StaticValues._currentStar = 0;
 		StaticValues._moveTurn = 0;
@@ -232,7 +242,14 @@ public class GameUIEvent : MonoBehaviour
 		UserData user = StaticValues._user;
 		user.preStageNum = user.stageNum;
 		if (StaticValues._selectedStageNum >= user.stageNum)
-			user.stageNum = Mathf.Min(StaticValues._stages.Count + 1, StaticValues._maxMapIndex);
+		{
+			// As the server's stages are read at log-in: an area's last stage stays current, in the next
+			// area's theme, until that area is opened (OpenMap).
+			int cleared = StaticValues._stages.Count;
+			bool areaEnd = cleared % 30 == 0;
+			user.stageNum = areaEnd ? cleared : Mathf.Min(cleared + 1, StaticValues._maxMapIndex);
+			user.themeId = areaEnd ? user.stageNum / 30 : (user.stageNum - 1) / 30;
+		}
 		StaticValues.SaveUserData();
 		StaticValues.SaveUserMapData();
 		WebManager.Instance.SaveUserMapLevel();

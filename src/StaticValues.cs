@@ -293,13 +293,13 @@ public static class StaticValues
 	/// </summary>
 	public static bool IsMBoxObstacle1(BlockType type) { return In(type, BlockType.MBoxObstacle1_1, BlockType.MBoxObstacle1_3); }
 	/// <summary>
-	/// The metal boxes that stay (MBoxObstacle1_4 and 1_5).
+	/// The metal box that stays: fixed, unbreakable and not moved by a swap (MBoxObstacle1_4).
 	/// </summary>
-	public static bool IsMBoxObstacle2(BlockType type) { return In(type, BlockType.MBoxObstacle1_4, BlockType.MBoxObstacle1_5); }
+	public static bool IsMBoxObstacle2(BlockType type) { return type == BlockType.MBoxObstacle1_4; }
 	/// <summary>
-	/// Any metal box variant (MBoxObstacle1_1 to 1_5).
+	/// The metal box that breaks and counts toward its goal (MBoxObstacle1_5, made with a shield).
 	/// </summary>
-	public static bool IsMBoxObstacle3(BlockType type) { return In(type, BlockType.MBoxObstacle1_1, BlockType.MBoxObstacle1_5); }
+	public static bool IsMBoxObstacle3(BlockType type) { return type == BlockType.MBoxObstacle1_5; }
 	public static bool IsHurricane(BlockType type) { return In(type, BlockType.Hurricane1, BlockType.Hurricane1_1); }
 	public static bool IsTransparent(BlockType type) { return In(type, BlockType.Transparent1, BlockType.Transparent1_1); }
 

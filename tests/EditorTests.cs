@@ -71,6 +71,15 @@ namespace Tests
             host.Execute("tap 2 1");
             Assert.Null(StaticValues._tiles[1][2]._block);
             Assert.Equal(0, StaticValues._breakObsCount[1]);
+            // Only the shielded metal box counts, so erasing an unbreakable one takes nothing back.
+            host.Execute("call UIScript.OnSelectedMBoxObstacle1");
+            host.Execute("tap 3 3");
+            host.Execute("call UIScript.OnSelectedMBoxObstacle5");
+            host.Execute("tap 5 5");
+            Assert.Equal(1, StaticValues._breakObsCount[6]);
+            host.Execute("tap 3 3");
+            host.Execute("tap 5 5");
+            Assert.Equal(0, StaticValues._breakObsCount[6]);
             host.DumpErrors(_out);
         }
 

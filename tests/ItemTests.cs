@@ -57,7 +57,12 @@ namespace Tests
             Assert.Equal(Define.SHOP_GAME_ITEM1_IDS[0].quantity, StaticValues._user.gameItemCount[0]);
             Assert.Equal(5000 - Define.SHOP_GAME_ITEM1_IDS[0].needCoin, StaticValues._user.coinCount);
 
-            // Too few coins for the x10 pack: the coin shop opens with its packs, bought for money (unpaid).
+            // Too few coins for the x30 pack, which has its coin price, or the x10 one: the coin shop opens with its
+            // packs, bought for money (unpaid).
+            Transform x30 = shop.GetChild(0).GetChild(5).GetChild(3);
+            Assert.Equal(Define.SHOP_GAME_ITEM1_IDS[2].needCoin.ToString("N0"), x30.GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
+            host.Press(x30);
+            Assert.Equal(Define.SHOP_GAME_ITEM1_IDS[0].quantity, StaticValues._user.gameItemCount[0]);
             host.Press(shop.GetChild(0).GetChild(4).GetChild(3));
             Transform packs = GameUIObjects.Instance._panelsParent.Cast<Transform>().Last().GetChild(0).GetChild(2).GetChild(0).GetChild(0);
             Assert.Equal(Define.SHOP_COIN_IDS.Count, packs.childCount);

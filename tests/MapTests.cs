@@ -105,7 +105,7 @@ namespace Tests
         [Fact]
         public void StagePanelShowsGoalAndStartItemIsChargedThenRefunded()
         {
-            using GameHost host = Map.Enter(1000);
+            using GameHost host = Map.Enter(1000, new[] { (3, 100), (3, 100) });
             Transform popup = OpenStage(host, 1);
             Assert.Equal("LEVEL 1", popup.GetChild(7).GetChild(0).GetComponent<Text>().text);
             Assert.Equal("Make 1000 Scores.", popup.GetChild(4).GetChild(5).GetComponent<Text>().text);
@@ -116,6 +116,7 @@ namespace Tests
             host.Press(popup.GetChild(1));
             Assert.Equal(1000, StaticValues._user.coinCount);
             Assert.Empty(Map.Panels());
+            Assert.Equal("Deliver the ingredients!", OpenStage(host, 3).GetChild(4).GetChild(5).GetComponent<Text>().text);
         }
 
         [Fact]
@@ -193,15 +194,25 @@ namespace Tests
         }
 
         [Fact]
-        public void LastStageOfAreaUnlocksNextAreaFor3000Coins()
+        public void ClearingAnAreasLastStageAsksToUnlockTheNextForCoinsOrTheShop()
         {
-            var cleared = Enumerable.Repeat((3, 100), 29).ToArray();
-            using GameHost host = Map.Enter(5000, cleared);
-            Map.CloseAll();
+            using GameHost host = Board.Start(30, u =>
+            {
+                for (int i = 0; i < 29; i++) StaticValues._stages.Add(new StageClearData { getStars = 3, bestScore = 100 });
+                (u.stageNum, u.preStageNum, u.coinCount) = (30, 30, 2000);
+            }, () => MapData._mapData[29] = MapData._mapData[0]);
+            StaticValues._currentScore = StaticValues._makeScore2;
+            var (x, y, dir) = Board.FindSwap(true).Value;
+            host.Execute($"drag {x} {y} {dir}");
+            host.Wait(20f);
+            host.Press(GameUIObjects.Instance._panelsParent.Cast<Transform>().Single().GetChild(0).GetChild(4), 6f);
             Assert.Equal(30, StaticValues._user.stageNum);
-            StaticValues._stages.Add(new StageClearData());
-            MapUIEvent.Instance.OnShowPanelUnlockMap(0);
-            Transform popup = Map.Panels().Single().GetChild(0);
+            Transform popup = Map.Panels().Single(p => p.name.StartsWith("_panelUnlockMapMini")).GetChild(0);
+            host.Press(popup.GetChild(3), 0.5f);
+            Assert.Contains(Map.Panels(), p => p.name.StartsWith("_panelShopObject"));
+            Assert.Equal(30, StaticValues._user.stageNum);
+
+            StaticValues._user.coinCount = 5000;
             host.Press(popup.GetChild(3), 3f);
             Assert.Equal(2000, StaticValues._user.coinCount);
             Assert.Equal(31, StaticValues._user.stageNum);

@@ -39,12 +39,40 @@ namespace Tests
         }
 
         [Fact]
+        public void ARunStartingOnChainedPiecesIsMatchedAndBreaksTheirChains() =>
+            Assert.Equal(0, After(new[] { "2 4 5 2 3", "5 3 4 3 5", "4 5 1 4 5", "201 201 3 4 2", "3 2 4 1 3" }, "2 1 up",
+                before: h => Assert.Equal(2, StaticValues._breakObsCount[1]))[1]);
+
+        [Fact]
         public void BoxBesideARunBreaksAndItsGoalCountsDown() =>
             Assert.Equal(0, After(Beside("401"), before: h => Assert.Equal(1, StaticValues._breakObsCount[0]))[0]);
 
+        [Theory]
+        [InlineData("701", 0)]
+        [InlineData("705", 1)]
+        public void OnlyTheShieldedMetalBoxBreaksBesideARun(string box, int goal)
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(Beside(box)));
+            Assert.Equal(goal, StaticValues._breakObsCount[6]);
+            host.Execute("drag 2 1 right");
+            host.Wait(4f);
+            host.DumpErrors(_out);
+            Assert.Equal(0, StaticValues._breakObsCount[6]);
+            BlockCover above = StaticValues._tiles[2][1]._block;
+            Assert.Equal(goal == 0, above && above._block._blockType == (BlockType)int.Parse(box));
+        }
+
         [Fact]
-        public void IceInTheRunBreaksAndItsGoalCountsDown() =>
-            Assert.Equal(0, After(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 421 2 1 4", "3 2 4 1 3" }, before: h => Assert.Equal(1, StaticValues._breakObsCount[4]))[4]);
+        public void IceInTheRunLosesOneLayerAMatch()
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 421 2 1 4", "3 2 4 1 3" }));
+            BlockCover ice = StaticValues._tiles[1][1]._block;
+            int layers = ice._shieldCount;
+            host.Execute("drag 2 1 right");
+            host.Wait(4f);
+            host.DumpErrors(_out);
+            Assert.Equal((layers - 1, 1), (ice._shieldCount, StaticValues._breakObsCount[4]));
+        }
 
         [Theory]
         [InlineData("321", 3)]
@@ -78,6 +106,23 @@ namespace Tests
             After(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 2 4 5", "1 " + piece + " 2 3 4", "3 3 4 3 1" }, "2 0 right", goal, tiles,
                 before: h => Assert.Equal(1, Left()));
             Assert.Equal(0, Left());
+        }
+
+        [Fact]
+        public void TheRescueStagesAliensLeaveThroughItsBottomRow()
+        {
+            using GameHost host = Board.Start(5);
+            Assert.Equal(2, StaticValues._rescueCount[0]);
+            bool BelowAlien(int x, int y) => Enumerable.Range(y + 1, StaticValues._blockLineCount - y - 1)
+                .Any(j => StaticValues._tiles[j][x]._block && StaticValues._tiles[j][x]._block._block._blockType == BlockType.Alien1);
+            for (int move = 0; move < 25 && StaticValues._rescueCount[0] > 0; move++)
+            {
+                var (x, y, dir) = (Board.FindSwap(true, at: BelowAlien) ?? Board.FindSwap(true)).Value;
+                host.Execute($"drag {x} {y} {dir}");
+                host.Wait(4f);
+            }
+            host.DumpErrors(_out);
+            Assert.Equal(0, StaticValues._rescueCount[0]);
         }
 
         [Fact]

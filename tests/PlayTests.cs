@@ -63,8 +63,9 @@ namespace Tests
             return h >= 3 || v >= 3;
         }
 
-        /// <summary>A swap of a cell with its right or upper neighbour: whether it makes a run of three (of that colour).</summary>
-        public static (int x, int y, string dir)? FindSwap(bool matching, int colour = 0)
+        /// <summary>A swap of a cell with its right or upper neighbour: whether it makes a run of three (of that colour, through a
+        /// swapped cell that at accepts).</summary>
+        public static (int x, int y, string dir)? FindSwap(bool matching, int colour = 0, Func<int, int, bool> at = null)
         {
             int w = StaticValues._tileChildCount, hgt = StaticValues._blockLineCount;
             var c = new int[w, hgt];
@@ -75,7 +76,8 @@ namespace Tests
                     {
                         if (c[x, y] == c[x + dx, y + dy]) continue;
                         (c[x, y], c[x + dx, y + dy]) = (c[x + dx, y + dy], c[x, y]);
-                        bool run = (colour == 0 || c[x, y] == colour) && Runs(c, x, y) || (colour == 0 || c[x + dx, y + dy] == colour) && Runs(c, x + dx, y + dy);
+                        bool Ok(int px, int py) => (colour == 0 || c[px, py] == colour) && (at == null || at(px, py)) && Runs(c, px, py);
+                        bool run = Ok(x, y) || Ok(x + dx, y + dy);
                         (c[x, y], c[x + dx, y + dy]) = (c[x + dx, y + dy], c[x, y]);
                         if (run == matching) return (x, y, dir);
                     }
@@ -167,6 +169,13 @@ namespace Tests
             host.Wait(4f);
             Assert.Contains(Map.Panels(), p => p.name == "Panel-Start");
             Assert.Equal(2, StaticValues._selectedStageNum);
+
+            // The next stage plays from a clean state: its first matching swap takes a move.
+            host.Press(Map.Panels().Single(p => p.name == "Panel-Start").GetChild(0).GetChild(3), 4f);
+            string moves = GameUIObjects.Instance._turnCountText.text;
+            MatchOnce(host);
+            host.Wait(3f);
+            Assert.Equal((int.Parse(moves) - 1).ToString(), GameUIObjects.Instance._turnCountText.text);
         }
 
         [Fact]
@@ -204,6 +213,7 @@ namespace Tests
         {
             using GameHost host = Board.Start(4);
             Assert.True(StaticValues._isFillBlock);
+            Assert.Equal("Collect the blocks!", GameUIObjects.Instance._popupGoal.GetChild(1).GetChild(5).GetComponent<Text>().text);
             int before = StaticValues._fillBlockCount[0];
             Text counter = GameUIObjects.Instance._missionBg.GetChild(1).GetChild(0).GetChild(0).GetComponent<Text>();
             Assert.Equal(before.ToString(), counter.text);

@@ -432,11 +432,13 @@ namespace Host
             tool.AddComponent<ToolEvent>().m_objects = fields;
         }
 
-        /// <summary>The prototype board (no scene name in the code holds it): a board of tiles, its mission and fail panels.</summary>
+        /// <summary>The prototype board (no scene name in the code holds it): an editor-style board that makes its own tiles
+        /// and block pool, without the game screen's UI, and its mission and fail panels.</summary>
         static void Prototype()
         {
             MainScript main = Add<MainScript>("PreLoadPrefab");
-            BlockController controller = Board(BoardCamera(), false);
+            BlockController controller = Board(BoardCamera(), true);
+            Root("Sounds").AddComponent<SoundResource>();
             GameObject ui = Root("UILayer");
             Game game = ui.AddComponent<Game>();
             game.mainScript = main;

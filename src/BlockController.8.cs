@@ -1208,7 +1208,7 @@ public partial class BlockController : MonoBehaviour
                                         _popupController.gameObject.SetActive(true);
                                     }).SetUpdate(true);
                                 }
-                                else
+                                else if (!_isMapEditor)
                                 {
                                     GameUIObjects.Instance._panelBonusTime.SetActive(false);
                                     // The highest threshold reached sets the stars. Three stars
@@ -1400,7 +1400,7 @@ public partial class BlockController : MonoBehaviour
                                                 _popupController.gameObject.SetActive(true);
                                             }).SetUpdate(true);
                                         }
-                                        else
+                                        else if (!_isMapEditor)
                                         {
                                             GameUIObjects.Instance._panelBonusTime.SetActive(false);
                                             if (StaticValues._currentScore >= StaticValues._makeScore3)
@@ -1512,7 +1512,7 @@ public partial class BlockController : MonoBehaviour
                                         StaticValues._playCount++;
                                     }).SetUpdate(true);
                                 }
-                                else
+                                else if (!_isMapEditor)
                                 {
                                     Time.timeScale = 1.0f;
                                     DOVirtual.DelayedCall(0.3f, () =>

@@ -206,7 +206,7 @@ public partial class BlockController : MonoBehaviour
 					StaticValues._playCount++;
 				});
 			}
-			else
+			else if (!_isMapEditor)
 			{
 				Time.timeScale = 1f;
 				DOVirtual.DelayedCall(0.3f, delegate

@@ -19,6 +19,12 @@ public class Game : MonoBehaviour {
 
 	private List<BlockCover> _tempBlocks = new List<BlockCover>();
 
+	void Awake () {
+		// As in the editor: the board's art is loaded before any block is made, and play runs on a fresh UserData.
+		MainScript.Instance.SetMainResource ();
+		StaticValues._user = new UserData ();
+	}
+
 	// Use this for initialization
 	void Start () {
 		DOTween.Init ();
@@ -85,6 +91,7 @@ public class Game : MonoBehaviour {
 		}
 		StaticValues._isRunning = true;
 		StaticValues._selectedItemNum = BlockType.None;
+		_blockController.StartGame ();
 	}
 
 	void Suffle()

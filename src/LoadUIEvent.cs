@@ -488,8 +488,11 @@ public class LoadUIEvent : MonoBehaviour
         LoadUIObject.Instance._btnFacebook.SetActive(false);
 
         LoadUIObject.Instance._loadingBar.gameObject.SetActive(true);
-        // Clearing the login user marks this session as a guest for the rest of the game.
+        // Clearing the login user marks this session as a guest for the rest of the game, and a
+        // Facebook session left by a failed log-in ends with it.
         StaticValues._loginUser = null;
+        if (FB.IsLoggedIn)
+            FB.LogOut();
 
         OnLoginGameCenter();
     }

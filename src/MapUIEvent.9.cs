@@ -41,6 +41,11 @@ public partial class MapUIEvent : MonoBehaviour
             fbObject.GetChild(9).gameObject.SetActive(false);
             fbObject.GetChild(10).gameObject.SetActive(false);
             fbObject.GetChild(11).gameObject.SetActive(false);
+
+            // The first page of the ask and send grids; their more buttons load the next ones.
+            OnStartLoadingImage();
+            WebManager.Instance.FBGetGameFriend(string.Empty, OnGetEventGameFriend, OnCloseLoadingImage);
+            WebManager.Instance.FBGetGameFriend(string.Empty, OnGetEventGameFriendSend, OnCloseLoadingImage);
         }
         else
         {

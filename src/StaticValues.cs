@@ -216,9 +216,12 @@ public static class StaticValues
 
 	/// <summary>
 	/// Every goal of the stage is met: the score, the obstacles, the blocks to fill, the ingredients, the aliens and the snow.
+	/// A stage with no goal is never met, so it ends when its moves run out (the prototype board).
 	/// </summary>
 	public static bool CheckConditionSuccess()
 	{
+		if (!(_isScore || _isBreakObs || _isFillBlock || _isDelivery || _isRescue || _isOnTile))
+			return false;
 		if (_isScore && _currentScore < _makeScore)
 			return false;
 		for (int i = 0; i < _breakObsCount.Length; i++)

@@ -91,15 +91,26 @@ namespace Tests
         }
 
         [Fact]
-        public void FacebookLoginWithServerDownFallsBackToGuest()
+        public void FacebookLoginWithServerDownFallsBackToAGuestsWholeMap()
         {
-            using GameHost host = Play.Start("LoadScene");
-            host.Wait(0.2f);
-            host.Server.Dispose();
-            host.Click("UILayer/_btnFacebook");
-            host.Wait(0.5f);
-            Assert.Null(StaticValues._loginUser);
-            Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
+            string prefs = NewPrefs();
+            using (GameHost host = Play.Start("LoadScene", prefs))
+            {
+                host.Wait(0.2f);
+                host.Server.Dispose();
+                host.Click("UILayer/_btnFacebook");
+                host.Wait(0.5f);
+                Assert.Null(StaticValues._loginUser);
+                Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
+                Assert.DoesNotContain(host.Log, l => l.Contains("Exception"));
+                Assert.NotNull(CarObject.Instance.transform.parent);
+            }
+            using (GameHost host = Play.Start("LoadScene", prefs))
+            {
+                host.Wait(0.5f);
+                Assert.True(host.Active("UILayer/_btnGuest") && host.Active("UILayer/_btnFacebook"));
+                Assert.False(host.Active("UILayer/_btnPlay"));
+            }
         }
 
         [Fact]

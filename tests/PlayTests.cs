@@ -230,7 +230,7 @@ namespace Tests
         {
             using GameHost host = Board.Start(1);
             GameUIEvent.Instance.OnReset();
-            Assert.True(StaticValues.CheckConditionSuccess());
+            Assert.False(StaticValues.CheckConditionSuccess());
             StaticValues._isScore = true; StaticValues._makeScore = 100; StaticValues._currentScore = 99;
             Assert.False(StaticValues.CheckConditionSuccess());
             StaticValues._currentScore = 100;

@@ -185,6 +185,35 @@ namespace Tests
             Assert.True(StaticValues._achieveReceivedRewards[0]);
             Assert.Equal("[true,false,false,false]", host.Server.Store.Users.Single().Achievements.ToJsonString());
         }
+
+        [Fact]
+        public void AFacebookPlayersClaimedCoinsReachASecondDevice()
+        {
+            using var server = new Server();
+            Store.User me = server.Store.NewUser();
+            me.FacebookId = StandInAccounts.Me.Id;
+            me.Themes[0] = System.Text.Json.Nodes.JsonNode.Parse("[" + string.Join(",", Enumerable.Repeat("[3,100]", 30)) + "]");
+            GameHost Device()
+            {
+                var host = new GameHost(new HostOptions { PrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "puzzle-tests", Guid.NewGuid().ToString("N")), Scene = "LoadScene", Server = server.Url });
+                host.Wait(0.2f);
+                host.Click("UILayer/_btnFacebook");
+                host.Wait(1f);
+                return host;
+            }
+            using (GameHost host = Device())
+            {
+                Map.CloseAll();
+                MapUIEvent.Instance.OnShowPanelAchieve();
+                host.Wait(0.7f);
+                host.Press(Map.Panels().Single().GetChild(0).GetChild(2).GetChild(0).GetChild(0).GetChild(1), 0.3f);
+            }
+            using (GameHost host = Device())
+            {
+                Assert.Equal(Define.ACHIEVE_ITEMS[0].coinCount, StaticValues._user.coinCount);
+                Assert.True(StaticValues._achieveReceivedRewards[0]);
+            }
+        }
     }
 }
 
@@ -225,13 +254,6 @@ namespace Tests
 {
     public class FriendPanelTests
     {
-        static JSONObject Friends()
-        {
-            JSONObject result = null;
-            FB.API("me/friends?fields=id,name,picture", HttpMethod.GET, r => result = new JSONObject(r.RawResult));
-            return result;
-        }
-
         [Fact]
         public void InvitePanelListsInvitableFriendsAndSendsToAllSelected()
         {
@@ -250,23 +272,23 @@ namespace Tests
         }
 
         [Fact]
-        public void EventViewAsksAndSendsHeartsThroughTheServer()
+        public void EventViewListsFriendsInBothTabsAndAsksAndSendsThroughTheServer()
         {
             using GameHost host = Map.EnterFacebook();
             Map.CloseAll();
-            MapUIEvent.Instance.OnGetEventGameFriend(Friends());
+            host.Execute("call MapUIEvent.OnEventDetailClick");
             Transform ask = MapUIObjects.Instance._panelEventObject.transform.GetChild(3).GetChild(2);
+            Transform send = MapUIObjects.Instance._panelEventObject.transform.GetChild(4).GetChild(2);
+            Assert.Equal((3, 3), (ask.childCount, send.childCount));
             ask.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn = true;
-            MapUIEvent.Instance.OnAskEventToFriends();
+            host.Execute("call MapUIEvent.OnAskEventToFriends");
             host.Wait(0.3f);
             string alice = StandInAccounts.Friends[0].Id, ben = StandInAccounts.Friends[1].Id;
-            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "ask" && m.Owner == alice);
+            Assert.Equal(new[] { alice }, host.Server.Store.Mails.Where(m => m.Kind == "ask").Select(m => m.Owner));
             Assert.True(StaticValues._friends.Single(f => f.facebookId == alice).isAskHeart);
 
-            MapUIEvent.Instance.OnGetEventGameFriendSend(Friends());
-            Transform send = MapUIObjects.Instance._panelEventObject.transform.GetChild(4).GetChild(2);
             send.GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = true;
-            MapUIEvent.Instance.OnSendEventToFriends();
+            host.Execute("call MapUIEvent.OnSendEventToFriends");
             host.Wait(0.3f);
             Assert.Contains(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == ben);
             Assert.True(StaticValues._friends.Single(f => f.facebookId == ben).isSendHeart);

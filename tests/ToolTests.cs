@@ -55,20 +55,32 @@ namespace Tests
     public class PrototypeTests
     {
         [Fact]
-        public void PrototypeBuildsItsBoardShowsTheMissionStartsPlayAndSwitchesGravity()
+        public void PrototypeFillsItsBoardCountsItsMovesDownAndEndsByPlay()
         {
             using GameHost host = Play.Start("Prototype");
-            host.Wait(0.5f);
-            Assert.Equal(81, StaticValues._tiles.SelectMany(r => r).Count(t => t.gameObject.activeSelf));
-            // No goal is set, so the first frame already counts as won and gives its energy back; play then spends one.
-            Assert.Equal(1, Static.Instance.Energy);
-            host.Wait(1f);
+            Static.Instance.Energy = 3;
+            host.Wait(1.5f);
             Game game = UnityEngine.Object.FindObjectOfType<Game>();
             Assert.True(game.missionInfoPanel.activeSelf);
+            Assert.Equal(3, Static.Instance.Energy);
             host.Wait(4f);
             Assert.False(game.missionInfoPanel.activeSelf);
-            Assert.True(StaticValues._isRunning);
-            Assert.Equal(0, Static.Instance.Energy);
+            Assert.Equal(2, Static.Instance.Energy);
+            Assert.Equal(81, StaticValues._tiles.SelectMany(r => r).Count(t => t._block));
+            for (int i = 0; i < 40 && StaticValues._turnCountLimit > 0; i++)
+            {
+                string before = game.txtMoveLeft.text;
+                var (x, y, dir) = Board.FindSwap(true).Value;
+                host.Execute($"drag {x} {y} {dir}");
+                host.Wait(5f);
+                if (i == 0) Assert.Equal(("20", "19"), (before, game.txtMoveLeft.text));
+            }
+            host.Wait(1f);
+            Assert.Equal("0", game.txtMoveLeft.text);
+            Assert.True(StaticValues._currentScore > 0);
+            Assert.True(game.missionFailPanel.activeSelf);
+            Assert.Equal(2, Static.Instance.Energy);
+            Assert.DoesNotContain(host.Log, l => l.Contains("Exception"));
             host.Execute("call Game.OnChangeGravity 3");
             Assert.Equal(GravityType.Right, game.mainScript._gravityType);
         }

@@ -81,6 +81,7 @@ namespace GameServer
                 JsonObject info = r.Packet("user_info");
                 Store.User u = Store.ById(Text(info["user_id"]));
                 if (u == null) return Status(1, "no_user");
+                u.Coins = Int(info["user_coins"]);
                 u.Achievements = Parsed(info["user_achievements"]);
                 return Ok();
             });
@@ -89,6 +90,7 @@ namespace GameServer
                 JsonObject info = r.Packet("user_info");
                 Store.User u = Store.ByFacebook(Text(info["facebook_id"]));
                 if (u == null) return Status(1, "no_user");
+                u.FacebookCoins = Int(info["coins"]);
                 u.FacebookAchievements = Parsed(info["achievements"]);
                 return Ok();
             });

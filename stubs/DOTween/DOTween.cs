@@ -1,6 +1,6 @@
 // Stand-in for DOTween: tweens and sequences advanced by the host's frames (StandIn.Engine.FrameUpdate). Intervals,
 // callbacks in order, delays, loops (-1 = forever, Restart, Yoyo), SetRelative, SetUpdate(true) on unscaled time,
-// easing, OnStart/OnUpdate/OnComplete, Kill(complete), Complete, DOKill by target. A tween starts on the next update;
+// easing, OnUpdate/OnComplete, Kill(complete), Complete, DOKill by target. A tween starts on the next update;
 // an exception in a callback is logged, not thrown (safe mode).
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace DG.Tweening
     public delegate void TweenCallback<in T>(T value);
 
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
     public enum LogBehaviour { Default, Verbose, ErrorsOnly }
     public enum PathType { Linear, CatmullRom }
     public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
@@ -35,22 +34,13 @@ namespace DG.Tweening
         internal LoopType _loopType;
         internal float _delay, _delayLeft;
         internal Ease _ease = Ease.OutQuad;
-        internal bool _relative, _unscaled, _autoKill = true;
-        internal TweenCallback _onStart, _onUpdate, _onComplete, _onKill, _onStepComplete;
-        internal object _target, _id;
+        internal bool _relative, _unscaled;
+        internal TweenCallback _onUpdate, _onComplete;
+        internal object _target;
         internal Sequence _parent;
-        internal bool _started, _playing = true, _complete, _killed, _backward;
+        internal bool _started, _complete, _killed, _backward;
         internal int _doneLoops, _bornFrame;
         internal float _loopPos, _consumed;
-
-        public object target { get => _target; set => _target = value; }
-        public object id { get => _id; set => _id = value; }
-        public float Duration(bool includeLoops = true) => includeLoops && _loops > 0 ? _duration * _loops : _duration;
-        public float Elapsed(bool includeLoops = true) => includeLoops ? _doneLoops * _duration + _loopPos : _loopPos;
-        public bool IsActive() => !_killed;
-        public bool IsPlaying() => !_killed && _playing && !_complete;
-        public bool IsComplete() => _complete;
-        public int CompletedLoops() => _doneLoops;
 
         internal float Full => _delay + (_loops < 0 ? float.PositiveInfinity : _duration * _loops);
 
@@ -71,7 +61,7 @@ namespace DG.Tweening
         internal bool Advance(float dt)
         {
             if (_killed) return true;
-            if (!_playing || _complete) return false;
+            if (_complete) return false;
             _consumed += dt;
             if (_delayLeft > 0)
             {
@@ -84,8 +74,6 @@ namespace DG.Tweening
             {
                 _started = true;
                 Startup();
-                Safe(_onStart);
-                if (_killed) return true;
             }
             int guard = 0;
             while (true)
@@ -103,13 +91,11 @@ namespace DG.Tweening
                 RenderLoop();
                 Safe(_onUpdate);
                 _doneLoops++;
-                Safe(_onStepComplete);
-                if (_killed) return true;
                 if (_loops >= 0 && _doneLoops >= _loops)
                 {
                     _complete = true;
                     Safe(_onComplete);
-                    if (_autoKill && _parent == null) Kill();
+                    if (_parent == null) Kill();
                     return _killed || _parent != null;
                 }
                 _loopPos = 0;
@@ -132,7 +118,6 @@ namespace DG.Tweening
             if (_killed) return;
             if (complete) Complete();
             _killed = true;
-            Safe(_onKill);
         }
 
         public void Complete()
@@ -141,21 +126,8 @@ namespace DG.Tweening
             Advance(Full - _consumed + 0.0001f);
         }
 
-        public void Play() => _playing = true;
-        public void Pause() => _playing = false;
-        public void TogglePause() => _playing = !_playing;
-        public void Restart(bool includeDelay = true)
-        {
-            Rewind();
-            if (!includeDelay) _delayLeft = 0;
-            _playing = true;
-        }
-        public void Goto(float to, bool andPlay = false)
-        {
-            Rewind();
-            Advance(to);
-            _playing = andPlay;
-        }
+        /// <summary>A tween plays from its creation; Play has nothing left to start.</summary>
+        public void Play() { }
     }
 
     public abstract class Tweener : Tween
@@ -203,7 +175,6 @@ namespace DG.Tweening
         }
 
         readonly List<Item> _items = new List<Item>();
-        float _lastAppendAt;
         int _order;
 
         internal Sequence() { _ease = Ease.Linear; }
@@ -222,22 +193,9 @@ namespace DG.Tweening
             else _duration = Math.Max(_duration, item.At);
         }
 
-        public Sequence Append(Tween t) { _lastAppendAt = _duration; Add(new Item { At = _duration, Tween = t }); return this; }
-        public Sequence Join(Tween t) { Add(new Item { At = _lastAppendAt, Tween = t }); return this; }
-        public Sequence Insert(float atPosition, Tween t) { Add(new Item { At = atPosition, Tween = t }); return this; }
-        public Sequence Prepend(Tween t) { Shift(t.Full); Add(new Item { At = 0, Tween = t }); return this; }
+        public Sequence Append(Tween t) { Add(new Item { At = _duration, Tween = t }); return this; }
         public Sequence AppendInterval(float interval) { _duration += interval; return this; }
-        public Sequence PrependInterval(float interval) { Shift(interval); return this; }
         public Sequence AppendCallback(TweenCallback callback) { Add(new Item { At = _duration, Callback = callback }); return this; }
-        public Sequence InsertCallback(float atPosition, TweenCallback callback) { Add(new Item { At = atPosition, Callback = callback }); return this; }
-        public Sequence PrependCallback(TweenCallback callback) { Add(new Item { At = 0, Callback = callback }); return this; }
-
-        void Shift(float by)
-        {
-            foreach (Item i in _items) i.At += by;
-            _duration += by;
-            _lastAppendAt += by;
-        }
 
         internal override void Startup() { }
 
@@ -303,8 +261,6 @@ namespace DG.Tweening
             foreach (Tween t in _active.Where(x => !x._killed && which(x)).ToArray()) { t.Kill(complete); n++; }
             return n;
         }
-
-        internal static IEnumerable<Tween> Active => _active.Where(t => !t._killed);
     }
 
     public interface IDOTweenInit
@@ -320,31 +276,17 @@ namespace DG.Tweening
         }
 
         public static Ease defaultEaseType = Ease.OutQuad;
-        public static bool useSafeMode = true;
 
         public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) => new Init_();
         public static Sequence Sequence() => TweenManager.Add(new Sequence());
 
         public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration) =>
             Tweens.Make(getter, setter, endValue, duration, null);
-        public static Tweener To(Func<int> getter, Action<int> setter, int endValue, float duration) =>
-            Tweens.Make(getter, setter, endValue, duration, null, (a, b, t) => (int)Math.Round(a + (b - a) * t), (a, b) => a + b);
-        public static Tweener To(Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration) =>
-            Tweens.Make(getter, setter, endValue, duration, null);
-        public static Tweener To(Func<Vector2> getter, Action<Vector2> setter, Vector2 endValue, float duration) =>
-            Tweens.Make(getter, setter, endValue, duration, null);
-        public static Tweener To(Func<Color> getter, Action<Color> setter, Color endValue, float duration) =>
-            Tweens.Make(getter, setter, endValue, duration, null);
         public static Tweener ToAlpha(Func<Color> getter, Action<Color> setter, float endValue, float duration) =>
             Tweens.Alpha(getter, setter, endValue, duration, null);
 
         public static int Kill(object targetOrId, bool complete = false) =>
-            TweenManager.Kill(t => Equals(t._target, targetOrId) || Equals(t._id, targetOrId), complete);
-        public static int KillAll(bool complete = false) => TweenManager.Kill(t => true, complete);
-        public static int Complete(object targetOrId) { int n = 0; foreach (Tween t in TweenManager.Active.Where(x => Equals(x._target, targetOrId) || Equals(x._id, targetOrId)).ToArray()) { t.Complete(); n++; } return n; }
-        public static bool IsTweening(object targetOrId) => TweenManager.Active.Any(t => (Equals(t._target, targetOrId) || Equals(t._id, targetOrId)) && t.IsPlaying());
-        public static int PauseAll() { foreach (Tween t in TweenManager.Active) t.Pause(); return 0; }
-        public static int PlayAll() { foreach (Tween t in TweenManager.Active) t.Play(); return 0; }
+            TweenManager.Kill(t => Equals(t._target, targetOrId), complete);
     }
 
     public static class DOVirtual
@@ -355,12 +297,6 @@ namespace DG.Tweening
             s._onComplete = callback;
             s._unscaled = ignoreTimeScale;
             return s;
-        }
-
-        public static Tween Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
-        {
-            float v = from;
-            return DOTween.To(() => v, x => { v = x; onVirtualUpdate(x); }, to, duration);
         }
     }
 
@@ -373,9 +309,6 @@ namespace DG.Tweening
             Make(g, s, end, duration, target, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
         internal static Tweener Make(Func<Vector2> g, Action<Vector2> s, Vector2 end, float duration, object target) =>
             Make(g, s, end, duration, target, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
-        internal static Tweener Make(Func<Color> g, Action<Color> s, Color end, float duration, object target) =>
-            Make(g, s, end, duration, target, (a, b, t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t),
-                (a, b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a));
         internal static Tweener Alpha(Func<Color> g, Action<Color> s, float alpha, float duration, object target) =>
             Make(() => g().a, a => { Color c = g(); c.a = a; s(c); }, alpha, duration, target);
 
@@ -389,28 +322,15 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t._ease = ease; return t; }
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween { t._ease = ease; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t._loops = loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t._loops = loops == 0 ? 1 : loops; t._loopType = loopType; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t._delay = t._delayLeft = delay; return t; }
         public static T SetRelative<T>(this T t) where T : Tween { t._relative = true; return t; }
         public static T SetRelative<T>(this T t, bool isRelative) where T : Tween { t._relative = isRelative; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t._unscaled = isIndependentUpdate; return t; }
-        public static T SetUpdate<T>(this T t, UpdateType updateType) where T : Tween => t;
-        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate) where T : Tween { t._unscaled = isIndependentUpdate; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t._autoKill = autoKill; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { t._id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { t._target = target; return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t._onStart = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t._onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t._onComplete = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t._onStepComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t._onKill = action; return t; }
-    }
-
-    public static class TweenExtensions
-    {
-        public static void PlayForward(this Tween t) => t.Play();
     }
 
     static class EaseMath

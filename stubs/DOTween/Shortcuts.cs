@@ -18,11 +18,9 @@ namespace DG.Tweening
         public static Tweener DOMoveY(this Transform t, float end, float d, bool snapping = false) => Move(t, p => p.y, (p, v) => new Vector3(p.x, v, p.z), end, d, false);
         public static Tweener DOMoveZ(this Transform t, float end, float d, bool snapping = false) => Move(t, p => p.z, (p, v) => new Vector3(p.x, p.y, v), end, d, false);
         public static Tweener DOLocalMove(this Transform t, Vector3 end, float d, bool snapping = false) => Tweens.Make(() => t.localPosition, v => t.localPosition = v, end, d, t);
-        public static Tweener DOLocalMoveX(this Transform t, float end, float d, bool snapping = false) => Move(t, p => p.x, (p, v) => new Vector3(v, p.y, p.z), end, d, true);
         public static Tweener DOLocalMoveY(this Transform t, float end, float d, bool snapping = false) => Move(t, p => p.y, (p, v) => new Vector3(p.x, v, p.z), end, d, true);
         public static Tweener DOScale(this Transform t, Vector3 end, float d) => Tweens.Make(() => t.localScale, v => t.localScale = v, end, d, t);
         public static Tweener DOScale(this Transform t, float end, float d) => DOScale(t, new Vector3(end, end, end), d);
-        public static Tweener DOScaleX(this Transform t, float end, float d) => Tweens.Make(() => t.localScale.x, v => t.localScale = new Vector3(v, t.localScale.y, t.localScale.z), end, d, t);
         public static Tweener DOScaleY(this Transform t, float end, float d) => Tweens.Make(() => t.localScale.y, v => t.localScale = new Vector3(t.localScale.x, v, t.localScale.z), end, d, t);
         public static Tweener DORotate(this Transform t, Vector3 end, float d, RotateMode mode = RotateMode.Fast) =>
             Tweens.Make(() => t.eulerAngles, v => t.eulerAngles = v, end, d, t);
@@ -77,16 +75,11 @@ namespace DG.Tweening
         public static Tweener DOSizeDelta(this RectTransform t, Vector2 end, float d, bool snapping = false) => Tweens.Make(() => t.sizeDelta, v => t.sizeDelta = v, end, d, t);
 
         public static Tweener DOFade(this Graphic g, float end, float d) => Tweens.Alpha(() => g.color, c => g.color = c, end, d, g);
-        public static Tweener DOColor(this Graphic g, Color end, float d) => Tweens.Make(() => g.color, c => g.color = c, end, d, g);
-        public static Tweener DOFillAmount(this Image g, float end, float d) => Tweens.Make(() => g.fillAmount, v => g.fillAmount = v, end, d, g);
         public static Tweener DOFade(this SpriteRenderer r, float end, float d) => Tweens.Alpha(() => r.color, c => r.color = c, end, d, r);
-        public static Tweener DOColor(this SpriteRenderer r, Color end, float d) => Tweens.Make(() => r.color, c => r.color = c, end, d, r);
         public static Tweener DOFade(this CanvasGroup g, float end, float d) => Tweens.Make(() => g.alpha, v => g.alpha = v, end, d, g);
         public static Tweener DOFade(this Material m, float end, float d) => Tweens.Alpha(() => m.color, c => m.color = c, end, d, m);
         public static Tweener DOOrthoSize(this Camera c, float end, float d) => Tweens.Make(() => c.orthographicSize, v => c.orthographicSize = v, end, d, c);
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
-        public static int DOKill(this Material target, bool complete = false) => DOTween.Kill(target, complete);
-        public static int DOComplete(this Component target) => DOTween.Complete(target);
     }
 }

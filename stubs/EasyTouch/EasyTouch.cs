@@ -17,12 +17,8 @@ namespace HedgehogTeam.EasyTouch
 
     public class Gesture
     {
-        public int fingerIndex;
-        public Vector2 position, startPosition, deltaPosition;
+        public Vector2 position, startPosition;
         public GameObject pickedObject;
-        public EasyTouch.SwipeDirection swipe;
-        public float swipeLength, actionTime;
-        public Vector3 GetTouchToWorldPoint(float z) => (Camera.main != null ? Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, z)) : new Vector3(position.x, position.y, z));
     }
 
     public class EasyTouch : MonoBehaviour
@@ -35,7 +31,6 @@ namespace HedgehogTeam.EasyTouch
         public static event TouchHandler On_DragStart, On_Drag, On_DragEnd;
 
         public List<ECamera> touchCameras = new List<ECamera>();
-        public bool enable = true;
         static EasyTouch _instance;
 
         void Awake() => _instance = this;
@@ -59,15 +54,10 @@ namespace HedgehogTeam.EasyTouch
             Raise(On_TouchDown, g);
             if (moves)
             {
-                Vector2 d = to - from;
-                g.swipe = Math.Abs(d.x) > Math.Abs(d.y) ? (d.x > 0 ? SwipeDirection.Right : SwipeDirection.Left) : (d.y > 0 ? SwipeDirection.Up : SwipeDirection.Down);
                 Raise(g.pickedObject != null ? On_DragStart : On_SwipeStart, g);
                 for (int i = 1; i <= frames; i++)
                 {
-                    Vector2 p = Vector2.Lerp(from, to, i / (float)frames);
-                    g.deltaPosition = p - g.position;
-                    g.position = p;
-                    g.swipeLength = (p - from).magnitude;
+                    g.position = Vector2.Lerp(from, to, i / (float)frames);
                     Raise(g.pickedObject != null ? On_Drag : On_Swipe, g);
                     StandIn.Engine.Step();
                 }

@@ -20,21 +20,18 @@ namespace Facebook.Unity
         string Error { get; }
         string RawResult { get; }
         bool Cancelled { get; }
-        IDictionary<string, object> ResultDictionary { get; }
     }
-    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface ILoginResult : IResult { }
     public interface IGraphResult : IResult { }
-    public interface IAppRequestResult : IResult { string RequestID { get; } IEnumerable<string> To { get; } }
+    public interface IAppRequestResult : IResult { }
     public interface IAppInviteResult : IResult { }
-    public interface IShareResult : IResult { string PostId { get; } }
+    public interface IShareResult : IResult { }
 
     class Result : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult, IShareResult
     {
         public string Error { get; set; }
         public string RawResult { get; set; } = "{}";
         public bool Cancelled { get; set; }
-        public IDictionary<string, object> ResultDictionary => JsonSerializer.Deserialize<Dictionary<string, object>>(RawResult);
-        public AccessToken AccessToken => AccessToken.CurrentAccessToken;
         public string RequestID { get; set; }
         public IEnumerable<string> To { get; set; } = Array.Empty<string>();
         public string PostId { get; set; }
@@ -45,7 +42,6 @@ namespace Facebook.Unity
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
         public IEnumerable<string> Permissions { get; private set; }
-        public DateTime ExpirationTime => DateTime.Now.AddDays(60);
 
         public static AccessToken CurrentAccessToken
         {

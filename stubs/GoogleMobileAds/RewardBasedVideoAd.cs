@@ -8,20 +8,16 @@ namespace GoogleMobileAds.Api
     {
         public class Builder
         {
-            public Builder AddTestDevice(string id) => this;
             public AdRequest Build() => new AdRequest();
         }
     }
 
     public class Reward : EventArgs
     {
-        public string Type = "coins";
-        public double Amount = 1;
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public class RewardBasedVideoAd
@@ -31,7 +27,7 @@ namespace GoogleMobileAds.Api
         public static RewardBasedVideoAd Instance => _instance ?? (_instance = new RewardBasedVideoAd());
 
         bool _loaded;
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed, OnAdLeavingApplication;
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
 

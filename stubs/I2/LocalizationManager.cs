@@ -27,8 +27,6 @@ namespace I2.Loc
             }
         }
 
-        public static string CurrentLanguage { get; set; } = "English";
-
         /// <summary>The term's text, or null when the file has no such term.</summary>
         public static string GetTermTranslation(string term) => Terms.TryGetValue(term, out string text) ? text : null;
 

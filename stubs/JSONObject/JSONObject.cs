@@ -26,7 +26,6 @@ public class JSONObject
         type = t;
     }
     public JSONObject(bool value) { type = Type.BOOL; b = value; }
-    public JSONObject(float value) { type = Type.NUMBER; n = value; i = (long)value; }
     public JSONObject(long value) { type = Type.NUMBER; n = value; i = value; useInt = true; }
     public JSONObject(int value) : this((long)value) { }
 
@@ -47,8 +46,6 @@ public class JSONObject
 
     public static JSONObject StringObject(string value) => new JSONObject(Type.STRING) { str = value ?? "" };
     public static JSONObject nullJO => new JSONObject(Type.NULL);
-    public static JSONObject obj => new JSONObject(Type.OBJECT);
-    public static JSONObject arr => new JSONObject(Type.ARRAY);
 
     void Load(JsonElement e)
     {
@@ -120,8 +117,6 @@ public class JSONObject
 
     public void AddField(string name, string value) => AddField(name, StringObject(value));
     public void AddField(string name, int value) => AddField(name, new JSONObject(value));
-    public void AddField(string name, long value) => AddField(name, new JSONObject(value));
-    public void AddField(string name, float value) => AddField(name, new JSONObject(value));
     public void AddField(string name, bool value) => AddField(name, new JSONObject(value));
     public void AddField(string name, JSONObject value)
     {
@@ -135,18 +130,6 @@ public class JSONObject
         int at = IsObject ? keys.IndexOf(name) : -1;
         if (at >= 0) list[at] = value ?? nullJO; else AddField(name, value);
     }
-    public void SetField(string name, string value) => SetField(name, StringObject(value));
-    public void SetField(string name, int value) => SetField(name, new JSONObject(value));
-    public void SetField(string name, float value) => SetField(name, new JSONObject(value));
-    public void SetField(string name, bool value) => SetField(name, new JSONObject(value));
-
-    public void RemoveField(string name)
-    {
-        int at = keys.IndexOf(name);
-        if (at < 0) return;
-        keys.RemoveAt(at);
-        list.RemoveAt(at);
-    }
 
     /// <summary>Adds an element; an object or empty value becomes an array, as the library does.</summary>
     public void Add(JSONObject value)
@@ -156,8 +139,6 @@ public class JSONObject
     }
     public void Add(string value) => Add(StringObject(value));
     public void Add(int value) => Add(new JSONObject(value));
-    public void Add(long value) => Add(new JSONObject(value));
-    public void Add(float value) => Add(new JSONObject(value));
     public void Add(bool value) => Add(new JSONObject(value));
 
     public void Clear()
@@ -168,8 +149,6 @@ public class JSONObject
         str = "";
         n = 0; i = 0; b = false;
     }
-
-    public JSONObject Copy() => new JSONObject(Print());
 
     public string Print(bool pretty = false)
     {

@@ -25,7 +25,5 @@ namespace Assets.SimpleAndroidNotifications
             Scheduled.Clear();
             StandIn.Engine.Output("[Notification] all cancelled");
         }
-
-        public static void Cancel(int id) => Scheduled.Remove(id);
     }
 }

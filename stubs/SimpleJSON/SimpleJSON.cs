@@ -33,7 +33,6 @@ namespace SimpleJSON
             set => Value = value ? "true" : "false";
         }
         public virtual JSONArray AsArray => this as JSONArray;
-        public virtual JSONClass AsObject => this as JSONClass;
 
         public static implicit operator JSONNode(string s) => new JSONData(s);
         public static implicit operator string(JSONNode d) => d?.Value;
@@ -89,7 +88,6 @@ namespace SimpleJSON
         public override JSONNode this[string key] { get => new JSONLazyCreator(this, null); set => _list.Add(value); }
         public override int Count => _list.Count;
         public override void Add(string key, JSONNode item) => _list.Add(item);
-        public IEnumerable<JSONNode> Childs => _list;
         internal override void Write(StringBuilder sb)
         {
             sb.Append('[');
@@ -181,7 +179,6 @@ namespace SimpleJSON
         public override float AsFloat { get => _made?.AsFloat ?? 0f; set { var d = Make(new JSONData("")); d.AsFloat = value; } }
         public override bool AsBool { get => _made?.AsBool ?? false; set { var d = Make(new JSONData("")); d.AsBool = value; } }
         public override JSONArray AsArray => _made as JSONArray ?? Make(new JSONArray());
-        public override JSONClass AsObject => _made as JSONClass ?? Make(new JSONClass());
         internal override void Write(StringBuilder sb) { if (_made != null) _made.Write(sb); else sb.Append("null"); }
     }
 }

@@ -8,5 +8,4 @@ namespace TMPro
         public void SetText(string value) => text = value;
     }
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }

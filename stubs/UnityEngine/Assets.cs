@@ -15,12 +15,7 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
-        public void Apply() { }
     }
-
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Sprite : Object
     {
@@ -28,32 +23,19 @@ namespace UnityEngine
         public Rect rect { get; internal set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
             new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
     }
 
     public class AudioClip : Object
     {
-        public float length { get; set; } = 1f;
     }
 
     public class Font : Object { }
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
 
     public class Material : Object
     {
         public Material() { }
         public Material(Material source) { name = source?.name ?? ""; color = source?.color ?? Color.white; }
-        public Material(Shader shader) { name = shader?.name ?? ""; }
         public Color color { get; set; } = Color.white;
-        public Shader shader { get; set; }
-        public void SetFloat(string property, float value) { }
-        public void SetColor(string property, Color value) { if (property == "_Color") color = value; }
-    }
-
-    public class TextAsset : Object
-    {
-        public string text { get; set; } = "";
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public class AnimationClip : Object
@@ -77,7 +59,6 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type type)
         {

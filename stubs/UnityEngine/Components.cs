@@ -12,62 +12,36 @@ namespace UnityEngine
         bool _enabled = true;
         public bool enabled { get => _enabled; set => _enabled = value; }
         public Material material { get; set; } = new Material();
-        public Material sharedMaterial { get => material; set => material = value; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible => _enabled && gameObject.activeInHierarchy;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
-
-    public class MeshRenderer : Renderer { }
 
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
-        public float speed { get; set; } = 1f;
         /// <summary>The state last played, for the host's screen.</summary>
         public string state { get; private set; } = "";
-        readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
             runtimeAnimatorController?.Ensure(stateName);
         }
         public void Stop() => state = "";
-        public void SetTrigger(string name) => _parameters[name] = true;
-        public void ResetTrigger(string name) => _parameters.Remove(name);
-        public void SetBool(string name, bool value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetInteger(string name, int value) => _parameters[name] = value;
-        public int GetInteger(string name) => _parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public void SetFloat(string name, float value) => _parameters[name] = value;
-        public float GetFloat(string name) => _parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
-        public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Play(ulong delay) => Play();
         public void PlayDelayed(float delay) => Play();
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
         public void UnPause() { isPlaying = true; }
@@ -75,8 +49,6 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }
 
@@ -85,26 +57,15 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-    }
-
-    public class Canvas : Behaviour
-    {
-        public int sortingOrder { get; set; }
-        public Camera worldCamera { get; set; }
     }
 
     /// <summary>An orthographic camera: world and screen points convert through its size and position.</summary>
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public Color backgroundColor { get; set; }
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
 
         float UnitsPerPixel => orthographicSize * 2f / Screen.height;
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -117,8 +78,6 @@ namespace UnityEngine
             Vector3 c = transform.position;
             return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
     }
 }
 
@@ -130,7 +89,6 @@ namespace UnityEngine
     {
         public Vector3 center, size;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents => size * 0.5f;
         public bool Contains(Vector3 p) =>
             Mathf.Abs(p.x - center.x) <= size.x / 2 && Mathf.Abs(p.y - center.y) <= size.y / 2;
     }

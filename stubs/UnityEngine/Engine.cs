@@ -255,7 +255,7 @@ namespace StandIn
             if (c is MonoBehaviour mb)
             {
                 StopCoroutines(mb, r => true);
-                CancelInvoke(mb, null);
+                _invokes.RemoveAll(i => i.Owner == (object)mb);
                 _behaviours.Remove(mb);
             }
         }
@@ -273,8 +273,6 @@ namespace StandIn
                     .Where(m => m.Name == name && !list.Any(o => o.GetBaseDefinition() == m.GetBaseDefinition())));
             return _methods[(type, name)] = list.ToArray();
         }
-
-        public static bool HasMethod(object target, string name) => Methods(target.GetType(), name).Length > 0;
 
         /// <summary>Calls the named method (public or not) with these arguments, as Unity's messages do; an exception is logged.</summary>
         public static object CallMessage(object target, string name, params object[] args)
@@ -302,7 +300,7 @@ namespace StandIn
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            var r = new Coroutine { Owner = owner, Root = routine, MethodName = methodName };
+            var r = new Coroutine { Owner = owner, MethodName = methodName };
             if (routine == null) { r.Done = true; return r; }
             r.Stack.Push(routine);
             if (owner._destroyed || !owner._gameObject.activeInHierarchy)
@@ -332,8 +330,6 @@ namespace StandIn
                 {
                     case null: r.ResumeFrame = Time.frameCount + 1; return;
                     case WaitForSeconds w: r.ResumeTime = Time.time + w._seconds; return;
-                    case WaitForSecondsRealtime w: r.ResumeRealTime = Time.unscaledTime + w._seconds; return;
-                    case WaitForEndOfFrame _: return;
                     case Coroutine c: if (c.Done) continue; return;
                     case AsyncOperation op: if (op.isDone) continue; return;
                     case IEnumerator nested: r.Stack.Push(nested); r.Wait = null; continue;
@@ -351,8 +347,6 @@ namespace StandIn
         static bool Ready(Coroutine r) => r.Wait switch
         {
             WaitForSeconds _ => Time.time >= r.ResumeTime - 1e-5f,
-            WaitForSecondsRealtime _ => Time.unscaledTime >= r.ResumeRealTime - 1e-5f,
-            WaitForEndOfFrame _ => false,
             Coroutine c => c.Done,
             AsyncOperation op => op.isDone,
             _ => Time.frameCount >= r.ResumeFrame,
@@ -363,14 +357,10 @@ namespace StandIn
             foreach (Coroutine r in _routines.Where(x => x.Owner == (object)owner && which(x)).ToArray()) Finish(r);
         }
 
-        class InvokeCall { public MonoBehaviour Owner; public string Method; public float Time; public float Repeat; }
+        class InvokeCall { public MonoBehaviour Owner; public string Method; public float Time; }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat) =>
-            _invokes.Add(new InvokeCall { Owner = owner, Method = method, Time = Time.time + time, Repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-            _invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            _invokes.Any(i => i.Owner == (object)owner && i.Method == method);
+        internal static void Invoke(MonoBehaviour owner, string method, float time) =>
+            _invokes.Add(new InvokeCall { Owner = owner, Method = method, Time = Time.time + time });
 
         // ---------------------------------------------------------------- frames
 
@@ -387,20 +377,15 @@ namespace StandIn
             foreach (MonoBehaviour b in _behaviours.ToArray())
                 if (!b._destroyed && b._started && b.isActiveAndEnabled) CallMessage(b, "Update");
             foreach (Coroutine r in _routines.ToArray())
-                if (!r.Done && !(r.Wait is WaitForEndOfFrame) && Ready(r)) Advance(r);
+                if (!r.Done && Ready(r)) Advance(r);
             foreach (InvokeCall i in _invokes.Where(x => Time.time >= x.Time - 1e-5f).ToArray())
             {
-                if (i.Repeat > 0) i.Time += i.Repeat; else _invokes.Remove(i);
+                _invokes.Remove(i);
                 if (!i.Owner._destroyed) CallMessage(i.Owner, i.Method);
             }
             FrameUpdate?.Invoke();
             foreach (MonoBehaviour b in _behaviours.ToArray())
                 if (!b._destroyed && b._started && b.isActiveAndEnabled) CallMessage(b, "LateUpdate");
-            foreach (Coroutine r in _routines.Where(x => x.Wait is WaitForEndOfFrame).ToArray())
-            {
-                r.Wait = null;
-                Advance(r);
-            }
             foreach (var d in _destroys.Where(x => Time.time >= x.time - 1e-5f).ToArray())
             {
                 _destroys.Remove(d);

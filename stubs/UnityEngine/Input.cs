@@ -13,11 +13,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => _pressed.Contains(key);
         public static bool GetKeyUp(KeyCode key) => _pressed.Contains(key);
-        public static bool GetKey(KeyCode key) => _pressed.Contains(key);
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static int touchCount => 0;
 
         /// <summary>Presses and releases the key over one frame.</summary>
         public static void Press(KeyCode key)

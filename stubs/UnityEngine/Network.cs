@@ -15,7 +15,6 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", _fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
     }
 
     public class WWW : CustomYieldInstruction, IDisposable
@@ -31,7 +30,6 @@ namespace UnityEngine
         public byte[] bytes { get; private set; } = Array.Empty<byte>();
         public string error { get; private set; }
         public bool isDone => _done;
-        public float progress => _done ? 1f : 0f;
         public Texture2D texture => new Texture2D(64, 64) { name = url };
         public override bool keepWaiting => !_done;
 

@@ -9,15 +9,12 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        string id { get; }
-        string userName { get; }
         void Authenticate(Action<bool> callback);
     }
 
     public interface IAchievement
     {
         string id { get; set; }
-        double percentCompleted { get; set; }
         bool completed { get; }
     }
 }
@@ -29,7 +26,6 @@ namespace UnityEngine
         sealed class LocalUser : ILocalUser
         {
             public bool authenticated { get; set; }
-            public string id => "standin-local-user";
             public string userName => "Stand-in Player";
             public void Authenticate(Action<bool> callback)
             {
@@ -44,12 +40,5 @@ namespace UnityEngine
 
         public static ILocalUser localUser => _user;
         public static void ShowAchievementsUI() => Engine.Output("[GameService] achievements view shown");
-        public static void ShowLeaderboardUI() => Engine.Output("[GameService] leaderboard view shown");
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            Engine.Output($"[GameService] achievement {achievementID} {progress:0}%");
-            callback?.Invoke(_user.authenticated);
-        }
-        public static void ReportScore(long score, string board, Action<bool> callback) => callback?.Invoke(_user.authenticated);
     }
 }

@@ -60,8 +60,6 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string n) => Find(n);
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-        public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : 0;
         public void SetSiblingIndex(int i)
         {
             if (_parent == null) return;
@@ -101,14 +99,6 @@ namespace UnityEngine
             if (!self) return position + rotation * Vector3.Scale(lossyScale, p);
             return _parent != null ? _parent.TransformPoint(local, false) : local;
         }
-        public Vector3 TransformPoint(Vector3 p) => TransformPoint(p, false);
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
-        public void Translate(Vector3 v) => _localPosition += v;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler) => _localRotation = _localRotation * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
     }
 
     public class RectTransform : Transform
@@ -121,19 +111,7 @@ namespace UnityEngine
             get => new Vector2(_localPosition.x, _localPosition.y);
             set => _localPosition = new Vector3(value.x, value.y, _localPosition.z);
         }
-        public Vector3 anchoredPosition3D { get => _localPosition; set => _localPosition = value; }
         public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }
-        public Vector2 anchorMin { get => _anchorMin; set => _anchorMin = value; }
-        public Vector2 anchorMax { get => _anchorMax; set => _anchorMax = value; }
-        public Vector2 pivot { get => _pivot; set => _pivot = value; }
-        public Vector2 offsetMin { get; set; }
-        public Vector2 offsetMax { get; set; }
-        public Rect rect => new Rect(-_sizeDelta.x * _pivot.x, -_sizeDelta.y * _pivot.y, _sizeDelta.x, _sizeDelta.y);
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) _sizeDelta.x = size; else _sizeDelta.y = size;
-        }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
     }
 
     public class UnityException : Exception

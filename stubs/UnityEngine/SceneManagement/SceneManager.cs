@@ -12,15 +12,7 @@ namespace UnityEngine.SceneManagement
         readonly string _name;
         internal Scene(int handle, string name) { _handle = handle; _name = name; }
         public string name => _name;
-        public int handle => _handle;
-        public int buildIndex => _handle;
-        public bool isLoaded => IsValid() && (Engine._scenes.Contains(this) || _handle == -1);
         public bool IsValid() => _name != null;
-        public GameObject[] GetRootGameObjects()
-        {
-            Scene self = this;
-            return Engine.Roots().Where(g => g._scene == self).ToArray();
-        }
         public static bool operator ==(Scene a, Scene b) => a._handle == b._handle && a._name == b._name;
         public static bool operator !=(Scene a, Scene b) => !(a == b);
         public override bool Equals(object o) => o is Scene s && s == this;
@@ -29,16 +21,12 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static int sceneCount => Engine._scenes.Count;
         public static void LoadScene(string sceneName) => Engine.QueueLoad(sceneName, LoadSceneMode.Single, false);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.QueueLoad(sceneName, mode, false);
         public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.QueueLoad(sceneName, LoadSceneMode.Single, true);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Engine.QueueLoad(sceneName, mode, true);
         public static AsyncOperation UnloadSceneAsync(string sceneName) => Engine.QueueUnload(sceneName);
-        public static bool UnloadScene(string sceneName) { Engine.QueueUnload(sceneName); return true; }
         public static Scene GetActiveScene() => Engine._activeScene;
         public static Scene GetSceneByName(string name) => Engine._scenes.FirstOrDefault(s => s.name == name);
-        public static Scene GetSceneAt(int index) => Engine._scenes[index];
         public static bool SetActiveScene(Scene scene)
         {
             if (!Engine._scenes.Contains(scene)) return false;

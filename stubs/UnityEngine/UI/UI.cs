@@ -21,17 +21,13 @@ namespace UnityEngine.Events
         }
         public void RemoveAllListeners() => Clear();
         protected abstract void Clear();
-        public abstract int ListenerCount { get; }
-        public int GetPersistentEventCount() => 0;
     }
 
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> _listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
         protected override void Clear() => _listeners.Clear();
-        public override int ListenerCount => _listeners.Count;
         public void Invoke() { InvokePersistent(); foreach (UnityAction a in _listeners.ToArray()) a(); }
     }
 
@@ -39,9 +35,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
         protected override void Clear() => _listeners.Clear();
-        public override int ListenerCount => _listeners.Count;
         public void Invoke(T0 arg) { InvokePersistent(arg); foreach (UnityAction<T0> a in _listeners.ToArray()) a(arg); }
     }
 }
@@ -55,17 +49,9 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
-        public RectTransform rectTransform => (RectTransform)transform;
-        public virtual void SetAllDirty() { }
     }
 
     public abstract class MaskableGraphic : Graphic { }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public class Text : MaskableGraphic
     {
@@ -73,30 +59,13 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public float preferredWidth => m_Text.Length * fontSize * 0.5f;
-        public float preferredHeight => fontSize;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         [SerializeField] Sprite m_Sprite;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
         public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
-        public void SetNativeSize() { }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Selectable : UIBehaviour
@@ -106,7 +75,6 @@ namespace UnityEngine.UI
         /// <summary>The graphic a scene's button shows: its own Image unless another is set.</summary>
         public Graphic targetGraphic { get => _targetGraphic ?? GetComponent<Image>(); set => _targetGraphic = value; }
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
-        public virtual void Select() { }
     }
 
     public class Button : Selectable
@@ -165,7 +133,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
         public int characterLimit { get; set; }
         /// <summary>Setting it cuts it to characterLimit (0: none), shows it in the text component and raises
         /// onValueChanged when it changes.</summary>
@@ -189,13 +156,10 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
-        public Vector2 spacing { get; set; }
-        public int constraintCount { get; set; }
     }
 
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public float matchWidthOrHeight { get; set; }
     }
 }

@@ -267,14 +267,14 @@ namespace Host
         }
 
         /// <summary>The board: the block controller (in the game or the editor) with its pool of tiles.</summary>
-        static BlockController Board(Camera camera, bool editor)
+        static BlockController Board(Camera camera, bool editor, int tilePool = TilePool)
         {
             GameObject blocks = Root("Blocks");
             // The tiles list themselves (BlockTiles.Start) before the editor's controller builds its board from them.
             GameObject tiles = Child(blocks.transform, "Tiles");
             BlockTiles blockTiles = tiles.AddComponent<BlockTiles>();
             GameObject goal = Engine.Asset("GoalDown");
-            for (int i = 0; i < (editor ? EditorTilePool : TilePool); i++)
+            for (int i = 0; i < tilePool; i++)
             {
                 // A tile is not a placeholder: the code looks for its children by name to know what it holds.
                 var tile = new GameObject("Tile" + i);
@@ -351,7 +351,7 @@ namespace Host
         {
             MainScript main = Add<MainScript>("PreLoadPrefab");
             Camera camera = BoardCamera();
-            BlockController controller = Board(camera, true);
+            BlockController controller = Board(camera, true, EditorTilePool);
             var popup = Root("Popup").AddComponent<PopupController>();
             popup._text = Child(popup.transform, "Text").AddComponent<Text>();
             Wire(Child(popup.transform, "Close"), popup.CloseEvent);

@@ -119,7 +119,7 @@ public partial class BlockController : MonoBehaviour
 
             // The destination must be inside the grid, on a visible tile, hold a piece, and that
             // piece must not be fixed. If any test fails, nothing is swapped, and _isAvailableSwap
-            // and _isMovingBlocks stay as set above.
+            // and _isMovingBlocks are given back so that another cell can be picked.
             if ((int)destPos.y >= 0 && (int)destPos.y < StaticValues._blockLineCount && (int)destPos.x >= 0 &&
                 (int)destPos.x < StaticValues._tileChildCount && StaticValues._tiles[(int)destPos.y][(int)destPos.x]._isVisible &&
                 _arrayBlocks[(int)destPos.y][(int)destPos.x] && !_arrayBlocks[(int)destPos.y][(int)destPos.x]._isFixed)
@@ -232,6 +232,11 @@ public partial class BlockController : MonoBehaviour
                             GameUIEvent.Instance.OnCancelItem(3);
                         }
                     });
+            }
+            else
+            {
+                _isAvailableSwap = true;
+                StaticValues._isMovingBlocks = false;
             }
         }
     }

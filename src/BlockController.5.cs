@@ -405,9 +405,12 @@ public partial class BlockController : MonoBehaviour
 								seq.AppendInterval(delayTime);
 								seq.AppendCallback(delegate
 								{
-									StaticValues._tiles[_h][_w].OnBombEffect(_arrayBlocks[_h][_w]._blockNumber);
-									_arrayBlocks[_h][_w]._transform.DOMoveZ(-1f, 0);
-									_arrayBlocks[_h][_w].OnBlockScale();
+									if (_arrayBlocks[_h][_w] != null)
+									{
+										StaticValues._tiles[_h][_w].OnBombEffect(_arrayBlocks[_h][_w]._blockNumber);
+										_arrayBlocks[_h][_w]._transform.DOMoveZ(-1f, 0);
+										_arrayBlocks[_h][_w].OnBlockScale();
+									}
 								}).OnComplete(delegate
 								{
 									_seqList.Remove(seq);

@@ -270,7 +270,7 @@ public partial class BlockController : MonoBehaviour
 										isNextTileLeftDown = false;
 										break;
 									}
-									else if (h == _topIndex[j])
+									else if (h == _topIndex[j + 1])
 									{
 										isNextTileLeftDown = false;
 									}
@@ -301,7 +301,7 @@ public partial class BlockController : MonoBehaviour
 										isNextTileRightDown = false;
 										break;
 									}
-									else if (h == _topIndex[j])
+									else if (h == _topIndex[j - 1])
 									{
 										isNextTileRightDown = false;
 									}

@@ -966,7 +966,7 @@ public partial class BlockController : MonoBehaviour
                         // when every eligible block is taken. Example: 5 moves and 3 eligible
                         // blocks give 3 picks.
                         List<Vector2> randomBlockNumbers = new List<Vector2>();
-                        for (int i = 0; i < StaticValues._turnCountLimit; i++)
+                        for (int i = 0; i < StaticValues._turnCountLimit && randomBlockNumbers.Count < blockCount; i++)
                         {
                             bool isContinued = true;
                             while (isContinued)

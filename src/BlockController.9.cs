@@ -530,7 +530,7 @@ public partial class BlockController : MonoBehaviour
 				{
 					return;
 				}
-				if (dx < dy && gesture.position.x - gesture.startPosition.x > 0f)
+				if (dx < dy && gesture.position.y - gesture.startPosition.y > 0f)
 				{
 					return;
 				}

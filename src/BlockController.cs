@@ -39,15 +39,16 @@ public partial class BlockController : MonoBehaviour
     private List<Sequence> _seqList = new List<Sequence>();
 
     /// <summary>
-    /// Kill(true) completes each sequence before killing it, so their OnComplete callbacks run. The
-    /// list is then emptied.
+    /// Kill(true) completes each sequence before killing it, so their OnComplete callbacks run. They
+    /// remove their sequence from the list, so a copy of it is walked. The list is then emptied.
     /// </summary>
     public void KillAllSequence()
     {
-        for (int i = 0; i < _seqList.Count; i++)
+        Sequence[] seqs = _seqList.ToArray();
+        for (int i = 0; i < seqs.Length; i++)
         {
-            if (_seqList[i] != null)
-                _seqList[i].Kill(true);
+            if (seqs[i] != null)
+                seqs[i].Kill(true);
         }
         _seqList.Clear();
     }
@@ -140,6 +141,7 @@ public partial class BlockController : MonoBehaviour
 
     int _colorBombCount;
     int _shufflingCount;
+    int _preShuffleCount;
 
     static BlockController _instance;
 
@@ -309,6 +311,7 @@ public partial class BlockController : MonoBehaviour
     public void SetBlocks()
     {
         StaticValues._tempBlocks.Clear();
+        _preShuffleCount = 0;
 
         _arrayBlocks = new BlockCover[StaticValues._blockLineCount][];
         for (int i = 0; i < StaticValues._blockLineCount; i++)
@@ -381,7 +384,8 @@ public partial class BlockController : MonoBehaviour
     /// <summary>
     /// Repeats until the board has no ready-made match, then repeats again if no move exists. Each
     /// pass re-inits the matched plain pieces, and a shuffle is followed by a fresh match check,
-    /// because shuffling can create new lines.
+    /// because shuffling can create new lines. A board that five shuffles give no move is left as
+    /// it is, as play gives up after five shuffles.
     /// </summary>
     void PreCheckMatch()
     {
@@ -420,7 +424,7 @@ public partial class BlockController : MonoBehaviour
         }
         else
         {
-            if (PreCheckShuffle())
+            if (PreCheckShuffle() && _preShuffleCount++ < 5)
             {
                 PreShuffleBlocks();
                 PreCheckMatch();
@@ -764,12 +768,13 @@ public partial class BlockController : MonoBehaviour
 
     /// <summary>
     /// For each column, records the highest and lowest visible row. For each row, records the
-    /// leftmost and rightmost visible column.
+    /// leftmost and rightmost visible column. A line with no visible tile keeps -1.
     /// </summary>
     void CheckTopBottom()
     {
         for (int i = 0; i < StaticValues._tileChildCount; i++)
         {
+            _topIndex[i] = -1;
             for (int j = StaticValues._blockLineCount - 1; j >= 0; j--)
             {
                 if (StaticValues._tiles[j][i]._isVisible)
@@ -781,6 +786,7 @@ public partial class BlockController : MonoBehaviour
         }
         for (int i = 0; i < StaticValues._tileChildCount; i++)
         {
+            _bottomIndex[i] = -1;
             for (int j = 0; j < StaticValues._blockLineCount; j++)
             {
                 if (StaticValues._tiles[j][i]._isVisible)
@@ -793,6 +799,7 @@ public partial class BlockController : MonoBehaviour
 
         for (int i = 0; i < StaticValues._blockLineCount; i++)
         {
+            _leftIndex[i] = -1;
             for (int j = 0; j < StaticValues._tileChildCount; j++)
             {
                 if (StaticValues._tiles[i][j]._isVisible)
@@ -804,6 +811,7 @@ public partial class BlockController : MonoBehaviour
         }
         for (int i = 0; i < StaticValues._blockLineCount; i++)
         {
+            _rightIndex[i] = -1;
             for (int j = StaticValues._tileChildCount - 1; j >= 0; j--)
             {
                 if (StaticValues._tiles[i][j]._isVisible)

@@ -382,8 +382,7 @@ public class GameController : MonoBehaviour
             if (StaticValues._isBreakObs == true)
             {
                 // The mission background child is chosen by the full count, but at most 4 icons
-                // are filled; with more than 4 entries the goal child chosen below this would not
-                // match.
+                // are filled, on the goal layout for that many.
                 missionParent.GetChild(breakObsIndex.Count).gameObject.SetActive(true);
                 Transform tempMissionParent = missionParent.GetChild(breakObsIndex.Count);
                 Sprite[] sprs = new Sprite[] { MainResources._boxs[0], MainResources._chain, MainResources._cloud, MainResources._lavas[0], MainResources._ices[2], MainResources._poisons[2], MainResources._mboxs[4], MainResources._bubbles[0] };
@@ -402,7 +401,7 @@ public class GameController : MonoBehaviour
                     // The label reads _breakObsCount, while parsing filled _saveBreakObsCount.
                     tempMissionParent.GetChild(k).GetChild(0).GetComponent<Text>().text = StaticValues._breakObsCount[breakObsIndex[k]].ToString();
 
-                    goalParent.GetChild(breakObsIndex.Count).GetChild(k).GetComponent<Image>().sprite = sprs[breakObsIndex[k]];
+                    goalParent.GetChild(loopmax).GetChild(k).GetComponent<Image>().sprite = sprs[breakObsIndex[k]];
                 }
                 goalParent.GetChild(5).GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTermTranslation("UI_Mission_Descript1");
                 goalParent.GetChild(5).GetComponent<Text>().font = I2.Loc.LocalizationManager.FindAsset(I2.Loc.LocalizationManager.GetTermTranslation("FONT")) as Font;
@@ -425,7 +424,7 @@ public class GameController : MonoBehaviour
                     tempMissionParent.GetChild(k).GetComponent<Image>().sprite = sprs[fillBlockIndex[k]];
                     tempMissionParent.GetChild(k).GetChild(0).GetComponent<Text>().text = StaticValues._fillBlockCount[fillBlockIndex[k]].ToString();
 
-                    goalParent.GetChild(fillBlockIndex.Count).GetChild(k).GetComponent<Image>().sprite = sprs[fillBlockIndex[k]];
+                    goalParent.GetChild(loopmax).GetChild(k).GetComponent<Image>().sprite = sprs[fillBlockIndex[k]];
                 }
                 goalParent.GetChild(5).GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTermTranslation("UI_Mission_Descript2");
                 goalParent.GetChild(5).GetComponent<Text>().font = I2.Loc.LocalizationManager.FindAsset(I2.Loc.LocalizationManager.GetTermTranslation("FONT")) as Font;
@@ -446,7 +445,7 @@ public class GameController : MonoBehaviour
                     tempMissionParent.GetChild(k).GetComponent<Image>().sprite = MainResources._ingredient[deliveryIndex[k]];
                     tempMissionParent.GetChild(k).GetChild(0).GetComponent<Text>().text = StaticValues._ingredientCount[deliveryIndex[k]].ToString();
 
-                    goalParent.GetChild(deliveryIndex.Count).GetChild(k).GetComponent<Image>().sprite = MainResources._ingredient[deliveryIndex[k]];
+                    goalParent.GetChild(loopmax).GetChild(k).GetComponent<Image>().sprite = MainResources._ingredient[deliveryIndex[k]];
                 }
                 goalParent.GetChild(5).GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTermTranslation("UI_Mission_Descript3");
                 goalParent.GetChild(5).GetComponent<Text>().font = I2.Loc.LocalizationManager.FindAsset(I2.Loc.LocalizationManager.GetTermTranslation("FONT")) as Font;

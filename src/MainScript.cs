@@ -247,13 +247,13 @@ public class MainScript : MonoBehaviour {
 		}
 	}
 	void Awake() {
+		// Copies gravity before any Start runs, so code that reads StaticValues in its own Start
+		// sees the inspector value.
+		StaticValues._gravityType = _gravityType;
 	}
 
 	// Use this for initialization
 	void Start () {
-		// Copies gravity before the first frame so code that reads StaticValues in its own Start
-		// sees the inspector value.
-		StaticValues._gravityType = _gravityType;
 	}
 	
 	// Update is called once per frame

@@ -832,11 +832,11 @@ public class Tile : MonoBehaviour {
         else if (StaticValues._selectedItemNum == BlockType.TileObstacle1)
         {
             // Tapping again with a shield already on removes it and takes its layers back off the
-            // tile counter. The counter is clamped at 0.
+            // tile counter, whichever brush laid it. The counter is clamped at 0.
             if (_shieldCount > 0)
             {
+                StaticValues._tileCount -= _shieldCount;
                 _shieldCount = 0;
-                StaticValues._tileCount--;
 
                 if (StaticValues._tileCount < 0)
                 {
@@ -858,8 +858,8 @@ public class Tile : MonoBehaviour {
         {
             if (_shieldCount > 0)
             {
+                StaticValues._tileCount -= _shieldCount;
                 _shieldCount = 0;
-                StaticValues._tileCount-=2;
 
                 if (StaticValues._tileCount < 0)
                 {
@@ -879,8 +879,8 @@ public class Tile : MonoBehaviour {
         {
             if (_shieldCount > 0)
             {
+                StaticValues._tileCount -= _shieldCount;
                 _shieldCount = 0;
-                StaticValues._tileCount-=3;
 
                 if (StaticValues._tileCount < 0)
                 {

@@ -134,7 +134,7 @@ public class Tweener : MonoBehaviour
         }
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         // Kills all tweens targeting this transform so infinite loops stop.
         transform.DOKill();

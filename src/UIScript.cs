@@ -2079,7 +2079,7 @@ public class UIScript : MonoBehaviour
                 _scrollView.transform.parent.parent.gameObject.SetActive(true);
                 _loadingPanel.SetActive(false);              
             }, () => {
-                // fail                
+                _loadingPanel.SetActive(false);
              });
     }
 

@@ -68,6 +68,13 @@ namespace Tests
             host.Execute("call UIScript.OnSelectedTileObstacle 1");
             host.Execute("tap 4 4");
             Assert.Equal((1, 1), (StaticValues._tiles[4][4]._shieldCount, StaticValues._tileCount));
+            // Any shield brush on a shield takes all of that tile's layers back off the goal.
+            host.Execute("call UIScript.OnSelectedTileObstacle 3");
+            host.Execute("tap 5 4");
+            Assert.Equal(4, StaticValues._tileCount);
+            host.Execute("call UIScript.OnSelectedTileObstacle 1");
+            host.Execute("tap 5 4");
+            Assert.Equal((0, 1), (StaticValues._tiles[4][5]._shieldCount, StaticValues._tileCount));
             host.Execute("tap 2 1");
             Assert.Null(StaticValues._tiles[1][2]._block);
             Assert.Equal(0, StaticValues._breakObsCount[1]);
@@ -186,6 +193,17 @@ namespace Tests
             Assert.False(host.Active("UILayer/MapList"));
             Assert.Equal(goals, Goals());
             Assert.Equal(cells, Cells());
+        }
+
+        [Fact]
+        public void AMapListThatCannotBeFetchedTakesTheLoadingPanelAway()
+        {
+            using GameHost host = Open();
+            host.Server.Dispose();
+            host.Execute("call UIScript.OnLoadMap");
+            host.Wait(1f);
+            host.DumpErrors(_out);
+            Assert.False(Object.FindObjectOfType<UIScript>()._loadingPanel.activeSelf);
         }
 
         [Fact]

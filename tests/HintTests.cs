@@ -45,6 +45,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ABoardThatNoShuffleCanHelpStillStarts()
+        {
+            // Five colours in one row: no order of them gives a move.
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(new[] { "1 2 3 4 5" }));
+            host.DumpErrors(_out);
+            Assert.True(StaticValues._isRunning);
+            Assert.Equal("20", GameUIObjects.Instance._turnCountText.text);
+        }
+
+        [Fact]
         public void TheSixthShuffleInARowEndsTheStageAsAFail()
         {
             // After the run the row holds no colour three times, so no shuffle can give a move.

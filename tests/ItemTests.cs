@@ -46,6 +46,21 @@ namespace Tests
         }
 
         [Fact]
+        public void SwitchRefusedByAFixedCellLeavesTheBoardFreeForAnotherPick()
+        {
+            using GameHost host = Board.Start(1, u => u.gameItemCount[3] = 1, () => Board.Stage(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5", "3 4 1 704 4", "1 2 4 1 3" }));
+            GameUIEvent.Instance.OnSelectItem(3);
+            host.Execute("tap 0 0");
+            host.Execute("tap 3 1");
+            host.Wait(2f);
+            host.Execute("tap 1 0");
+            host.Wait(3f);
+            host.DumpErrors(_out);
+            Assert.Equal((2, 1), (Board.Colour(0, 0), Board.Colour(1, 0)));
+            Assert.False(StaticValues._isMovingBlocks);
+        }
+
+        [Fact]
         public void NoItemLeftOpensTheShopWhereCoinsBuyThem()
         {
             using GameHost host = Play(0, 0, 5000);

@@ -195,6 +195,19 @@ namespace Tests
         }
 
         [Fact]
+        public void LeavingWhileALinePieceSweepsStopsEveryRunningSequence()
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5", "3 4 1 5 4", "601 1 2 3 4" }));
+            host.Execute("drag 2 0 up");
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var list = (System.Collections.Generic.List<DG.Tweening.Sequence>)typeof(BlockController).GetField("_seqList", flags).GetValue(BlockController.Instance);
+            for (int frame = 0; frame < 60 && list.Count < 10; frame++) host.Wait(1f / 30f);
+            DG.Tweening.Sequence[] running = list.ToArray();
+            BlockController.Instance.KillAllSequence();
+            Assert.All(running, s => Assert.True((bool)typeof(DG.Tweening.Tween).GetField("_killed", flags).GetValue(s)));
+        }
+
+        [Fact]
         public void WithNoHeartLeftTheEndIsEmptyHeartAndTheMapOpensTheShop()
         {
             using GameHost host = Board.Start(1, u => u.heartTime = (int)StaticValues.nowTime() + 4 * StaticValues._refillTime);
@@ -223,6 +236,31 @@ namespace Tests
             host.DumpErrors(_out);
             Assert.True(StaticValues._fillBlockCount[0] <= before - 3);
             Assert.Equal(StaticValues._fillBlockCount[0].ToString(), counter.text);
+        }
+
+        [Theory]
+        [InlineData(",\"breakObsCount\":[true,true,true,true,true,false,false,false]")]
+        [InlineData(",\"fillBlockCount\":[9,9,9,9,9,0]")]
+        [InlineData(",\"ingredientCount\":[1,1,1,1,1,0]")]
+        public void AGoalOfFiveKindsShowsItsFirstFourIconsInTheFourIconLayout(string goals)
+        {
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(new[] { "2 4 5 2 3", "5 3 4 3 1", "4 5 3 4 5" }, extra: goals));
+            host.DumpErrors(_out);
+            Transform layout = GameUIObjects.Instance._popupGoal.GetChild(1).GetChild(4);
+            Assert.True(layout.gameObject.activeSelf);
+            Assert.All(Enumerable.Range(0, 4), k => Assert.NotNull(layout.GetChild(k).GetComponent<Image>().sprite));
+        }
+
+        [Fact]
+        public void AGoalMetWithMovesLeftButNoPlainBlockEndsWithTheResult()
+        {
+            // Fixed boxes on top keep the board from refilling; the run leaves only the line piece.
+            using GameHost host = Board.Start(1, layout: () => Board.Stage(new[] { "704 704 704 704", "1 1 602 1" }, score: 1));
+            host.Execute("drag 2 0 right");
+            host.Wait(20f);
+            host.DumpErrors(_out);
+            Assert.Single(GameUIObjects.Instance._panelsParent.Cast<Transform>());
+            Assert.Equal(2, StaticValues._user.stageNum);
         }
 
         [Fact]

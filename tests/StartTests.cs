@@ -43,6 +43,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ALoopingTweenerStopsWithItsObject()
+        {
+            using GameHost host = Play.Start("LoadScene");
+            var go = new GameObject("Pulse");
+            Tweener tweener = go.AddComponent<Tweener>();
+            (tweener.m_tweenType, tweener.m_isLoop, tweener.m_duration, tweener.m_value) = (TweenType.LocalScale, true, 1f, Vector3.one * 2f);
+            host.Wait(0.5f);
+            Transform t = go.transform;
+            Object.Destroy(go);
+            host.Wait(0.1f);
+            Assert.Equal(0, DG.Tweening.DOTween.Kill(t));
+        }
+
+        [Fact]
         public void JapaneseSystemShowsJapaneseTitle()
         {
             Application.systemLanguage = SystemLanguage.Japanese;

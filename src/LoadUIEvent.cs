@@ -245,7 +245,7 @@ public class LoadUIEvent : MonoBehaviour
         if (StaticValues.InternetStatus() == true)
         {
             // Read and publish permissions are asked for in two requests, one after the other; any
-            // failure before the profile call falls back to guest login.
+            // failure up to the profile call falls back to guest login.
             FB.LogInWithReadPermissions(read_perms, (ILoginResult result) =>
             {
                 if (FB.IsLoggedIn && StaticValues.InternetStatus() == true)
@@ -257,6 +257,11 @@ public class LoadUIEvent : MonoBehaviour
                         UnityEngine.Debug.Log("login 2 success");
                         FB.API("me?fields=id,name,picture.type(square),gender,locale,email", HttpMethod.GET, (gResult) =>
                         {
+                            if (gResult.Error != null)
+                            {
+                                OnLoginGuest();
+                                return;
+                            }
                             JSONObject node = new JSONObject(gResult.RawResult);
                             MakeFacebookData(node);
                             // DOKill(true) finishes the running tween before the bar is reset, so

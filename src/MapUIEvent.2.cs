@@ -395,7 +395,7 @@ public partial class MapUIEvent : MonoBehaviour
     }
 
     /// <summary>
-    /// While under 50, unticking a toggle does not remove it from the list, so it is still sent.
+    /// A ticked toggle joins the list and an unticked one leaves it, so only ticked friends are sent.
     /// </summary>
     public void OnAddInviteList(Toggle t)
     {
@@ -403,7 +403,11 @@ public partial class MapUIEvent : MonoBehaviour
         // every toggle is forced off, so no new one can be picked until the list shrinks.
         if (_inviteList.Count < 50)
         {
-            if (_inviteList.Contains(t) == false)
+            if (t.isOn == false)
+            {
+                _inviteList.Remove(t);
+            }
+            else if (_inviteList.Contains(t) == false)
             {
                 _inviteList.Add(t);
             }
@@ -455,7 +459,11 @@ public partial class MapUIEvent : MonoBehaviour
     {
         if (_askList.Count < 50)
         {
-            if (_askList.Contains(t) == false)
+            if (t.isOn == false)
+            {
+                _askList.Remove(t);
+            }
+            else if (_askList.Contains(t) == false)
             {
                 _askList.Add(t);
             }
@@ -501,7 +509,11 @@ public partial class MapUIEvent : MonoBehaviour
     {
         if (_sendList.Count < 50)
         {
-            if (_sendList.Contains(t) == false)
+            if (t.isOn == false)
+            {
+                _sendList.Remove(t);
+            }
+            else if (_sendList.Contains(t) == false)
             {
                 _sendList.Add(t);
             }

@@ -470,13 +470,11 @@ public partial class MapUIEvent : MonoBehaviour
 
 								WebManager.Instance.SendHeartToFriends(obj, (sendResult) => {
 									
-									for(int j = 0; j < StaticValues._friends.Count; j++) {
-										rankList.transform.GetChild(3).gameObject.SetActive(false);
-										rankList.transform.GetChild(4).gameObject.SetActive(true);
+									rankList.transform.GetChild(3).gameObject.SetActive(false);
+									rankList.transform.GetChild(4).gameObject.SetActive(true);
 
-										if(index >= 0) {
-											StaticValues._friends[index].isSendHeart = true;
-										}
+									if(index >= 0) {
+										StaticValues._friends[index].isSendHeart = true;
 									}
 									
 								}, () => {

@@ -343,92 +343,97 @@ public partial class MapUIEvent : MonoBehaviour {
                                 GameObject tempMailList = mailList;
                                 mailList.transform.GetChild(2).GetComponent<Button>().onClick.AddListener(() =>
                                 {
-                                    bool isCountDown = true;
-                                    // Rewards are granted and saved locally before the server
-                                    // accepts the gift; the row is removed only in the success
-                                    // callback, and nothing is undone on failure.
-                                    if (item_type.CompareTo("COIN") == 0)
+                                    // With full hearts a heart gift waits. Otherwise the button waits for the server,
+                                    // and the reward is granted and saved only once the server has accepted the gift;
+                                    // a failure leaves the row to be claimed again.
+                                    if (item_type.CompareTo("HEART") == 0 && StaticValues._user.heartCount >= 5)
                                     {
-                                        StaticValues._user.coinCount += quantity;
-                                        OnSetCoinText(StaticValues._user.coinCount - quantity, StaticValues._user.coinCount);
-                                        StaticValues.SaveUserData();
+                                        OnShowPanelMessage(LocalizationManager.GetTermTranslation("UI_Message_FullHeart"));
+                                        return;
                                     }
-                                    else if (item_type.CompareTo("HEART") == 0)
+                                    Button claim = tempMailList.transform.GetChild(2).GetComponent<Button>();
+                                    claim.interactable = false;
+                                    WebManager.Instance.AcceptFriendGiftMail(id, sender_id, () =>
                                     {
-                                        if (StaticValues._user.heartCount < 5)
+                                        bool isCountDown = true;
+                                        if (item_type.CompareTo("COIN") == 0)
                                         {
-                                            StaticValues._user.heartTime -= StaticValues._refillTime * quantity;
-                                            RefillHeart();
+                                            StaticValues._user.coinCount += quantity;
+                                            OnSetCoinText(StaticValues._user.coinCount - quantity, StaticValues._user.coinCount);
+                                            StaticValues.SaveUserData();
                                         }
-                                        else
+                                        else if (item_type.CompareTo("HEART") == 0)
                                         {
-                                            isCountDown = false;
-                                            string waitTimeEnough = LocalizationManager.GetTermTranslation("UI_Message_FullHeart");
-                                            OnShowPanelMessage(waitTimeEnough);
+                                            if (StaticValues._user.heartCount < 5)
+                                            {
+                                                StaticValues._user.heartTime -= StaticValues._refillTime * quantity;
+                                                RefillHeart();
+                                            }
+                                            else
+                                            {
+                                                isCountDown = false;
+                                                string waitTimeEnough = LocalizationManager.GetTermTranslation("UI_Message_FullHeart");
+                                                OnShowPanelMessage(waitTimeEnough);
+                                            }
                                         }
-                                    }
-                                    else if (item_type.CompareTo("HEARTTIME") == 0)
-                                    {
-                                        long currenttime = StaticValues.nowTime();
-                                        if (StaticValues._user.unlimitedTime > currenttime)
+                                        else if (item_type.CompareTo("HEARTTIME") == 0)
                                         {
-                                            StaticValues._user.unlimitedTime += quantity;
+                                            long currenttime = StaticValues.nowTime();
+                                            if (StaticValues._user.unlimitedTime > currenttime)
+                                            {
+                                                StaticValues._user.unlimitedTime += quantity;
+                                            }
+                                            else
+                                            {
+                                                StaticValues._user.unlimitedTime = (int)currenttime + quantity;
+                                            }
+                                            StaticValues.SaveUserData();
                                         }
-                                        else
+                                        else if (item_type.Contains("ITEM"))
                                         {
-                                            StaticValues._user.unlimitedTime = (int)currenttime + quantity;
+                                            int theItem = 0;
+                                            if (item_type.CompareTo("ITEM1") == 0)
+                                            {
+                                                theItem = 0;
+                                            }
+                                            if (item_type.CompareTo("ITEM2") == 0)
+                                            {
+                                                theItem = 1;
+                                            }
+                                            if (item_type.CompareTo("ITEM3") == 0)
+                                            {
+                                                theItem = 2;
+                                            }
+                                            if (item_type.CompareTo("ITEM4") == 0)
+                                            {
+                                                theItem = 3;
+                                            }
+                                            if (item_type.CompareTo("ITEM5") == 0)
+                                            {
+                                                theItem = 4;
+                                            }
+                                            StaticValues._user.gameItemCount[theItem] += quantity;
+                                            StaticValues.SaveUserData();
                                         }
-                                        StaticValues.SaveUserData();
-                                    }
-                                    else if (item_type.Contains("ITEM"))
-                                    {
-                                        int theItem = 0;
-                                        if (item_type.CompareTo("ITEM1") == 0)
+                                        if (isCountDown)
                                         {
-                                            theItem = 0;
-                                        }
-                                        if (item_type.CompareTo("ITEM2") == 0)
-                                        {
-                                            theItem = 1;
-                                        }
-                                        if (item_type.CompareTo("ITEM3") == 0)
-                                        {
-                                            theItem = 2;
-                                        }
-                                        if (item_type.CompareTo("ITEM4") == 0)
-                                        {
-                                            theItem = 3;
-                                        }
-                                        if (item_type.CompareTo("ITEM5") == 0)
-                                        {
-                                            theItem = 4;
-                                        }
-                                        StaticValues._user.gameItemCount[theItem] += quantity;
-                                        StaticValues.SaveUserData();
-                                    }
-                                    if (isCountDown)
-                                    {
-                                        StaticValues._mailCount -= 1;
-                                        if (StaticValues._mailCount <= 0)
-                                        {
-                                            StaticValues._mailCount = 0;
-                                            MapUIObjects.Instance._mailDot.SetActive(false);
-                                        }
-                                        // The id and sender_id captured for this row identify the
-                                        // gift on the server.
-                                        WebManager.Instance.AcceptFriendGiftMail(id, sender_id, () =>
-                                        {
+                                            StaticValues._mailCount -= 1;
+                                            if (StaticValues._mailCount <= 0)
+                                            {
+                                                StaticValues._mailCount = 0;
+                                                MapUIObjects.Instance._mailDot.SetActive(false);
+                                            }
                                             DestroyImmediate(tempMailList.gameObject);
                                             // The empty-state panel is shown when the last row is
                                             // gone.
                                             if (grid.childCount == 0) {
                                                 popup.GetChild(2).GetChild(4).gameObject.SetActive(true);
                                             }
-                                        }, () =>
-                                        {
-
-                                        });
-                                    }
+                                        }
+                                    }, () =>
+                                    {
+                                        claim.interactable = true;
+                                    });
                                 });
                             }
                         }
@@ -529,90 +534,95 @@ public partial class MapUIEvent : MonoBehaviour {
 
                                 mailList.transform.GetChild(2).GetComponent<Button>().onClick.AddListener(() =>
                                 {
-                                    bool isCountDown = true;
-                                    if (item_type.CompareTo("COIN") == 0)
+                                    // As with gifts, the reward is granted only once the server has accepted the
+                                    // mail.
+                                    if (item_type.CompareTo("HEART") == 0 && StaticValues._user.heartCount >= 5)
                                     {
-                                        StaticValues._user.coinCount += quantity;
-                                        OnSetCoinText(StaticValues._user.coinCount - quantity, StaticValues._user.coinCount);
-                                        StaticValues.SaveUserData();
+                                        OnShowPanelMessage(LocalizationManager.GetTermTranslation("UI_Message_FullHeart"));
+                                        return;
                                     }
-                                    else if (item_type.CompareTo("HEART") == 0)
+                                    Button claim = tempMailList.transform.GetChild(2).GetComponent<Button>();
+                                    claim.interactable = false;
+                                    WebManager.Instance.AcceptFacebookMail(id, sender_id, () =>
                                     {
-                                        if (StaticValues._user.heartCount < 5)
+                                        bool isCountDown = true;
+                                        if (item_type.CompareTo("COIN") == 0)
                                         {
-                                            StaticValues._user.heartTime -= StaticValues._refillTime * quantity;
-                                            RefillHeart();
+                                            StaticValues._user.coinCount += quantity;
+                                            OnSetCoinText(StaticValues._user.coinCount - quantity, StaticValues._user.coinCount);
+                                            StaticValues.SaveUserData();
                                         }
-                                        else
+                                        else if (item_type.CompareTo("HEART") == 0)
                                         {
-                                            isCountDown = false;
-                                            string waitTimeEnough = LocalizationManager.GetTermTranslation("UI_Message_FullHeart");
-                                            OnShowPanelMessage(waitTimeEnough);
+                                            if (StaticValues._user.heartCount < 5)
+                                            {
+                                                StaticValues._user.heartTime -= StaticValues._refillTime * quantity;
+                                                RefillHeart();
+                                            }
+                                            else
+                                            {
+                                                isCountDown = false;
+                                                string waitTimeEnough = LocalizationManager.GetTermTranslation("UI_Message_FullHeart");
+                                                OnShowPanelMessage(waitTimeEnough);
+                                            }
                                         }
-                                    }
-                                    else if (item_type.CompareTo("HEARTTIME") == 0)
-                                    {
-                                        long currenttime = StaticValues.nowTime();
-                                        if (StaticValues._user.unlimitedTime > currenttime)
+                                        else if (item_type.CompareTo("HEARTTIME") == 0)
                                         {
-                                            StaticValues._user.unlimitedTime += quantity;
+                                            long currenttime = StaticValues.nowTime();
+                                            if (StaticValues._user.unlimitedTime > currenttime)
+                                            {
+                                                StaticValues._user.unlimitedTime += quantity;
+                                            }
+                                            else
+                                            {
+                                                StaticValues._user.unlimitedTime = (int)currenttime + quantity;
+                                            }
+                                            StaticValues.SaveUserData();
                                         }
-                                        else
+                                        else if (item_type.Contains("ITEM"))
                                         {
-                                            StaticValues._user.unlimitedTime = (int)currenttime + quantity;
+                                            int theItem = 0;
+                                            if (item_type.CompareTo("ITEM1") == 0)
+                                            {
+                                                theItem = 0;
+                                            }
+                                            if (item_type.CompareTo("ITEM2") == 0)
+                                            {
+                                                theItem = 1;
+                                            }
+                                            if (item_type.CompareTo("ITEM3") == 0)
+                                            {
+                                                theItem = 2;
+                                            }
+                                            if (item_type.CompareTo("ITEM4") == 0)
+                                            {
+                                                theItem = 3;
+                                            }
+                                            if (item_type.CompareTo("ITEM5") == 0)
+                                            {
+                                                theItem = 4;
+                                            }
+                                            StaticValues._user.gameItemCount[theItem] += quantity;
+                                            StaticValues.SaveUserData();
                                         }
-                                        StaticValues.SaveUserData();
-                                    }
-                                    else if (item_type.Contains("ITEM"))
-                                    {
-                                        int theItem = 0;
-                                        if (item_type.CompareTo("ITEM1") == 0)
+                                        if (isCountDown)
                                         {
-                                            theItem = 0;
-                                        }
-                                        if (item_type.CompareTo("ITEM2") == 0)
-                                        {
-                                            theItem = 1;
-                                        }
-                                        if (item_type.CompareTo("ITEM3") == 0)
-                                        {
-                                            theItem = 2;
-                                        }
-                                        if (item_type.CompareTo("ITEM4") == 0)
-                                        {
-                                            theItem = 3;
-                                        }
-                                        if (item_type.CompareTo("ITEM5") == 0)
-                                        {
-                                            theItem = 4;
-                                        }
-                                        StaticValues._user.gameItemCount[theItem] += quantity;
-                                        StaticValues.SaveUserData();
-                                    }
-                                    if (isCountDown)
-                                    {
-                                    
-                                        StaticValues._mailCount -= 1;
-                                        if (StaticValues._mailCount <= 0)
-                                        {
-                                            StaticValues._mailCount = 0;
-                                            MapUIObjects.Instance._mailDot.SetActive(false);
-                                        }
-                                        // As with gifts, rewards are already granted locally when
-                                        // the server accept is sent, and the row stays if the
-                                        // accept fails.
-                                        WebManager.Instance.AcceptFacebookMail(id, sender_id, () =>
-                                        {
+                                            StaticValues._mailCount -= 1;
+                                            if (StaticValues._mailCount <= 0)
+                                            {
+                                                StaticValues._mailCount = 0;
+                                                MapUIObjects.Instance._mailDot.SetActive(false);
+                                            }
                                             DestroyImmediate(tempMailList.gameObject);
                                             if (grid.childCount == 0)
                                             {
                                                 popup.GetChild(2).GetChild(4).gameObject.SetActive(true);
                                             }
-                                        }, () =>
-                                        {
-
-                                        });
-                                    }
+                                        }
+                                    }, () =>
+                                    {
+                                        claim.interactable = true;
+                                    });
                                 });
                             }
                         }
@@ -654,14 +664,6 @@ public partial class MapUIEvent : MonoBehaviour {
                                     GameObject groupList = friendList;
                                     friendList.transform.GetChild(6).GetComponent<Button>().onClick.AddListener(() =>
                                     {
-                                        StaticValues._mailCount -= 1;
-
-                                        if (StaticValues._mailCount <= 0)
-                                        {
-                                            StaticValues._mailCount = 0;
-                                            MapUIObjects.Instance._mailDot.SetActive(false);
-                                        }
-
                                         JSONObject ids = new JSONObject(JSONObject.Type.OBJECT);
                                         // The ids are read when the button is pressed, so they
                                         // include every sender added to this row after it was
@@ -672,10 +674,18 @@ public partial class MapUIEvent : MonoBehaviour {
                                         }
 
                                         GameObject tempFriendList = groupList;
-                                        // The badge count is lowered before the server call, so a
-                                        // failed accept still lowers it while the row stays.
+                                        // The badge count is lowered once the server has accepted,
+                                        // so a failed accept leaves both it and the row.
                                         WebManager.Instance.AcceptMailAsk(ids, ()=>
                                         {
+                                            StaticValues._mailCount -= 1;
+
+                                            if (StaticValues._mailCount <= 0)
+                                            {
+                                                StaticValues._mailCount = 0;
+                                                MapUIObjects.Instance._mailDot.SetActive(false);
+                                            }
+
                                             DestroyImmediate(tempFriendList.gameObject);
                                             if (grid.childCount == 0)
                                             {

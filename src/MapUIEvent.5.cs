@@ -83,11 +83,6 @@ public partial class MapUIEvent : MonoBehaviour
                                     if (StaticValues._user.heartCount < 5)
                                     {
                                         isProecced = true;
-                                        // Winding heartTime back by one refill period per gift
-                                        // lets RefillHeart grant that many hearts. For example, 3
-                                        // gifts move it back by 3 × _refillTime.
-                                        StaticValues._user.heartTime -= StaticValues._refillTime * count;
-                                        RefillHeart();
                                     }
                                     else
                                     {
@@ -99,22 +94,29 @@ public partial class MapUIEvent : MonoBehaviour
 
                                 if(isProecced)
                                 {
-                                    // The counter and the red dot are updated before the server
-                                    // confirms. The floor at 0 keeps repeated claims from going
-                                    // negative.
-                                    StaticValues._mailCount -= 1;
-
-                                    if (StaticValues._mailCount <= 0)
-                                    {
-                                        StaticValues._mailCount = 0;
-                                        MapUIObjects.Instance._mailDot.SetActive(false);
-                                    }
-
+                                    // The hearts, the counter and the red dot wait for the server,
+                                    // and so does the button: if the request fails, the row stays
+                                    // and can be claimed again.
+                                    Button claim = tempFriendList.transform.GetChild(6).GetComponent<Button>();
+                                    claim.interactable = false;
                                     WebManager.Instance.AcceptMailSend(ids, () =>
                                     {
-                                        // The row is removed only after the server accepts the
-                                        // gifts. If the request fails, the row stays and can be
-                                        // claimed again.
+                                        if (item_type.CompareTo("HEART") == 0)
+                                        {
+                                            // Winding heartTime back by one refill period per gift
+                                            // lets RefillHeart grant that many hearts. For example,
+                                            // 3 gifts move it back by 3 × _refillTime.
+                                            StaticValues._user.heartTime -= StaticValues._refillTime * count;
+                                            RefillHeart();
+                                        }
+                                        StaticValues._mailCount -= 1;
+
+                                        if (StaticValues._mailCount <= 0)
+                                        {
+                                            StaticValues._mailCount = 0;
+                                            MapUIObjects.Instance._mailDot.SetActive(false);
+                                        }
+
                                         DestroyImmediate(tempFriendList.gameObject);
                                         // The empty notice is shown when this claim removed the
                                         // last row.
@@ -134,7 +136,7 @@ public partial class MapUIEvent : MonoBehaviour
                                         });
                                     }, () => 
                                     {
-
+                                        claim.interactable = true;
                                     });
                                 }
                             });
@@ -197,7 +199,8 @@ public partial class MapUIEvent : MonoBehaviour
 
             // The counter is reset to the local mail count here, and the server mail count is
             // added to it at line 322.
-            StaticValues._mailCount = StaticValues._mailInGame.Count;
+            if (StaticValues._mailInGame != null)
+                StaticValues._mailCount = StaticValues._mailInGame.Count;
 
             if(StaticValues._mailInGame != null && StaticValues._mailInGame.Count >0)
             {
@@ -463,75 +466,79 @@ public partial class MapUIEvent : MonoBehaviour
                             }
 
                             GameObject tempMailList = friendList;
-                            // For server mail, the reward is applied and saved locally before the
-                            // server accepts it.
+                            // For server mail, the reward is applied and saved only once the server
+                            // has accepted it; the button waits for the reply, and a failure leaves
+                            // the row to be claimed again. With full hearts a heart mail waits.
                             friendList.transform.GetChild(2).GetComponent<Button>().onClick.AddListener(() =>
                             {
-                                bool isProecced = true;
-
-                                if (item_type.CompareTo("COIN") == 0)
+                                if (item_type.CompareTo("HEART") == 0 && StaticValues._user.heartCount >= 5)
                                 {
-                                    StaticValues._user.coinCount += quantity;
-                                    this.OnSetCoinText(StaticValues._user.coinCount - quantity, StaticValues._user.coinCount);
-                                    StaticValues.SaveUserData();
+                                    OnShowPanelMessage(LocalizationManager.GetTermTranslation("UI_Message_FullHeart"));
+                                    return;
                                 }
-                                else if (item_type.CompareTo("HEART") == 0)
+                                Button claim = tempMailList.transform.GetChild(2).GetComponent<Button>();
+                                claim.interactable = false;
+                                WebManager.Instance.AcceptGuestMail(mailID, receiver_id, () =>
                                 {
-                                    if (StaticValues._user.heartCount < 5)
+                                    bool isProecced = true;
+                                    if (item_type.CompareTo("COIN") == 0)
                                     {
-                                        isProecced = true;
-                                        StaticValues._user.heartTime -= StaticValues._refillTime * quantity;
-                                        RefillHeart();
+                                        StaticValues._user.coinCount += quantity;
+                                        this.OnSetCoinText(StaticValues._user.coinCount - quantity, StaticValues._user.coinCount);
+                                        StaticValues.SaveUserData();
                                     }
-                                    else
+                                    else if (item_type.CompareTo("HEART") == 0)
                                     {
-                                        isProecced = false;
-                                        string msg = LocalizationManager.GetTermTranslation("UI_Message_FullHeart");
-                                        OnShowPanelMessage(msg);
+                                        if (StaticValues._user.heartCount < 5)
+                                        {
+                                            isProecced = true;
+                                            StaticValues._user.heartTime -= StaticValues._refillTime * quantity;
+                                            RefillHeart();
+                                        }
+                                        else
+                                        {
+                                            isProecced = false;
+                                            string msg = LocalizationManager.GetTermTranslation("UI_Message_FullHeart");
+                                            OnShowPanelMessage(msg);
+                                        }
                                     }
-                                }
-                                else if (item_type.CompareTo("HEARTTIME") == 0)
-                                {
-                                    long nowTimeStamp = StaticValues.nowTime();
-                                    if (StaticValues._user.unlimitedTime > nowTimeStamp)
+                                    else if (item_type.CompareTo("HEARTTIME") == 0)
                                     {
-                                        StaticValues._user.unlimitedTime += quantity;
+                                        long nowTimeStamp = StaticValues.nowTime();
+                                        if (StaticValues._user.unlimitedTime > nowTimeStamp)
+                                        {
+                                            StaticValues._user.unlimitedTime += quantity;
+                                        }
+                                        else
+                                        {
+                                            StaticValues._user.unlimitedTime = (int)nowTimeStamp + quantity;
+                                        }
+
+                                        StaticValues.SaveUserData();
                                     }
-                                    else
+                                    else if(item_type.Contains("ITEM"))
                                     {
-                                        StaticValues._user.unlimitedTime = (int)nowTimeStamp + quantity;
+                                        int num = 0;
+                                        if (item_type.CompareTo("ITEM1") == 0) { num = 0; }
+                                        if (item_type.CompareTo("ITEM2") == 0) { num = 1; }
+                                        if (item_type.CompareTo("ITEM3") == 0) { num = 2; }
+                                        if (item_type.CompareTo("ITEM4") == 0) { num = 3; }
+                                        if (item_type.CompareTo("ITEM5") == 0) { num = 4; }
+                                        StaticValues._user.gameItemCount[num] += quantity;
+
+                                        StaticValues.SaveUserData();
                                     }
 
-                                    StaticValues.SaveUserData();
-                                }
-                                else if(item_type.Contains("ITEM"))
-                                {
-                                    int num = 0;
-                                    if (item_type.CompareTo("ITEM1") == 0) { num = 0; }
-                                    if (item_type.CompareTo("ITEM2") == 0) { num = 1; }
-                                    if (item_type.CompareTo("ITEM3") == 0) { num = 2; }
-                                    if (item_type.CompareTo("ITEM4") == 0) { num = 3; }
-                                    if (item_type.CompareTo("ITEM5") == 0) { num = 4; }
-                                    StaticValues._user.gameItemCount[num] += quantity;
-
-                                    StaticValues.SaveUserData();
-                                }
-
-                                if (isProecced)
-                                {
-                                    StaticValues._mailCount -= 1;
-
-                                    if (StaticValues._mailCount <= 0)
+                                    if (isProecced)
                                     {
-                                        StaticValues._mailCount = 0;
-                                        MapUIObjects.Instance._mailDot.SetActive(false);
-                                    }
+                                        StaticValues._mailCount -= 1;
 
-                                    // The row is removed only after the server accepts the mail.
-                                    // If the request fails, the row stays even though the reward
-                                    // was already granted.
-                                    WebManager.Instance.AcceptGuestMail(mailID, receiver_id,() =>
-                                    {
+                                        if (StaticValues._mailCount <= 0)
+                                        {
+                                            StaticValues._mailCount = 0;
+                                            MapUIObjects.Instance._mailDot.SetActive(false);
+                                        }
+
                                         DestroyImmediate(tempMailList.gameObject);
                                         // When the last row is gone, the list is hidden and the
                                         // empty-state children 1 and 2 are shown.
@@ -541,11 +548,11 @@ public partial class MapUIEvent : MonoBehaviour
                                             popup.GetChild(3).GetChild(1).gameObject.SetActive(true);
                                             popup.GetChild(3).GetChild(2).gameObject.SetActive(true);
                                         }
-                                    }, () =>
-                                    {
-
-                                    });
-                                }
+                                    }
+                                }, () =>
+                                {
+                                    claim.interactable = true;
+                                });
                             });
                         }
                     }
@@ -720,6 +727,7 @@ public partial class MapUIEvent : MonoBehaviour
                 },
                 () =>
                 {
+                    OnCloseLoadingImage();
                 });
 
             fbObject.gameObject.SetActive(true);

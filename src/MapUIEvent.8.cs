@@ -59,7 +59,7 @@ public partial class MapUIEvent : MonoBehaviour
                 if (fResult != null)
                 {
                     // An empty result hides the confirm button, since there is nobody to pick.
-                    if (fResult.Count == 0)
+                    if (fResult["data"].Count == 0)
                     {
                         popup.GetChild(3).gameObject.SetActive(false);
                         return;

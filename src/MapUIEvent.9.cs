@@ -395,8 +395,9 @@ public partial class MapUIEvent : MonoBehaviour
 
 
                             // When a page arrives, the button is moved after the new rows so it
-                            // stays last. If the page has no cursor, the button stays where it is
-                            // and the stored cursor is not advanced.
+                            // stays last. If the page has no cursor, the stored cursor is not
+                            // advanced.
+                            moreButton.GetComponent<RectTransform>().SetAsLastSibling();
                             JSONObject pagingData12 = fResult1["paging"];
                             if (null != pagingData12)
                             {
@@ -404,7 +405,6 @@ public partial class MapUIEvent : MonoBehaviour
                                 if (null != cursorsData)
                                 {
                                     StaticValues._afterUrl = "?after=" + cursorsData["after"].str;
-                                    moreButton.GetComponent<RectTransform>().SetAsLastSibling();
                                 }
                             }
                         }
@@ -561,6 +561,7 @@ public partial class MapUIEvent : MonoBehaviour
                                 }
                             }
 
+                            moreButton.GetComponent<RectTransform>().SetAsLastSibling();
                             JSONObject pagingData12 = fResult1["paging"];
                             if (null != pagingData12)
                             {
@@ -568,7 +569,6 @@ public partial class MapUIEvent : MonoBehaviour
                                 if (null != cursorsData)
                                 {
                                     StaticValues._afterUrl = "?after=" + cursorsData["after"].str;
-                                    moreButton.GetComponent<RectTransform>().SetAsLastSibling();
                                 }
                             }
                         }

@@ -1065,6 +1065,11 @@ public class WebManager
                 DGSingleton<DGWWW>.Instance.POST(Define.SERVER + Define.AcceptGuestMail, form,
                 (WWW response) => {
                     if (response != null && response.error == null) {
+                        JSONObject jsonObj = new JSONObject(response.text);
+                        if (jsonObj == null || jsonObj.IsNull == true || jsonObj["result_packet"]["status"].n != 0) {
+                            Fail();
+                            return;
+                        }
                         Ok();
                     }
                     else {
@@ -1094,6 +1099,11 @@ public class WebManager
             DGSingleton<DGWWW>.Instance.POST(Define.SERVER + Define.AcceptFacebookMail, form,
             (WWW response) => {
                 if (response != null && response.error == null) {
+                    JSONObject jsonObj = new JSONObject(response.text);
+                    if (jsonObj == null || jsonObj.IsNull == true || jsonObj["result_packet"]["status"].n != 0) {
+                        Fail();
+                        return;
+                    }
                     Ok();
                 }
                 else {
@@ -1123,6 +1133,11 @@ public class WebManager
             DGSingleton<DGWWW>.Instance.POST(Define.SERVER + Define.AcceptFriendGiftMail, form,
             (WWW response) => {
                 if (response != null && response.error == null) {
+                    JSONObject jsonObj = new JSONObject(response.text);
+                    if (jsonObj == null || jsonObj.IsNull == true || jsonObj["result_packet"]["status"].n != 0) {
+                        Fail();
+                        return;
+                    }
                     Ok();
                 }
                 else {
@@ -1151,6 +1166,11 @@ public class WebManager
             DGSingleton<DGWWW>.Instance.POST(Define.SERVER + Define.AcceptMailAsk, form,
             (WWW response) => {
                 if (response != null && response.error == null) {
+                    JSONObject jsonObj = new JSONObject(response.text);
+                    if (jsonObj == null || jsonObj.IsNull == true || jsonObj["result_packet"]["status"].n != 0) {
+                        Fail();
+                        return;
+                    }
                     Ok();
                 }
                 else {
@@ -1179,6 +1199,11 @@ public class WebManager
             DGSingleton<DGWWW>.Instance.POST(Define.SERVER + Define.AcceptMailSend, form,
             (WWW response) => {
                 if (response != null && response.error == null) {
+                    JSONObject jsonObj = new JSONObject(response.text);
+                    if (jsonObj == null || jsonObj.IsNull == true || jsonObj["result_packet"]["status"].n != 0) {
+                        Fail();
+                        return;
+                    }
                     Ok();
                 }
                 else {
@@ -1241,6 +1266,8 @@ public class WebManager
                                 }
 
                             }, 10.0f);
+                        } else {
+                            Fail();
                         }
                     }
                 );
@@ -1304,6 +1331,8 @@ public class WebManager
                                 }
 
                             }, 10.0f);
+                        } else {
+                            Fail();
                         }
                     }
                 );
@@ -1335,6 +1364,10 @@ public class WebManager
                     toIds: tosList,
                     title: title,
                     callback: delegate (IAppRequestResult aResult) {
+                        if (aResult.Error != null || aResult.Cancelled) {
+                            Fail();
+                            return;
+                        }
                         JSONObject fJson = new JSONObject(JSONObject.Type.OBJECT);
                         fJson.AddField("facebook_id", StaticValues._loginUser.facebookId);
                         fJson.AddField("descript", friendName + " sent you a gift");

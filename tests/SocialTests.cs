@@ -99,6 +99,64 @@ namespace Tests
         }
 
         [Fact]
+        public void AClaimCountsOnlyOnceTheServerHasAcceptedIt()
+        {
+            using GameHost host = Map.EnterFacebook(seed: store =>
+            {
+                string me = StandInAccounts.Me.Id, alice = StandInAccounts.Friends[0].Id;
+                store.Send(me, "facebook", "coupon", "Coupon reward", "COIN", 100);
+                store.Send(me, "gift", alice, "Alice sent you a gift", "ITEM2", 2);
+                store.Send(me, "heart", alice, "sent you a heart", "HEART", 1);
+            });
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelMail();
+            host.Wait(0.5f);
+            Transform grid = Map.Panels().Single().GetChild(0).GetChild(2).GetChild(1).GetChild(0);
+            Transform[] rows = grid.Cast<Transform>().ToArray();
+            var mails = host.Server.Store.Mails.ToList();
+
+            // Claimed on another device meanwhile: the server refuses, and nothing is granted.
+            host.Server.Store.Mails.Clear();
+            foreach (Transform row in rows) host.Press(row.GetChild(2), 0.3f);
+            Assert.Equal((0, 0), (StaticValues._user.coinCount, StaticValues._user.gameItemCount[1]));
+            Assert.Equal(2, grid.childCount);
+
+            // A second tap before the server's reply counts once.
+            host.Server.Store.Mails.AddRange(mails);
+            host.Press(rows[1].GetChild(2), 0f);
+            host.Press(rows[1].GetChild(2), 0.3f);
+            Assert.Equal(100, StaticValues._user.coinCount);
+
+            // Nor is a friend's heart while the server cannot be reached.
+            StaticValues._user.heartTime = (int)StaticValues.nowTime() + 2 * StaticValues._refillTime - 60;
+            host.Wait(1.1f);
+            int hearts = StaticValues._user.heartCount;
+            const string tabs = "MapCanvas/UILayer/_panelsParent/_panelMailObject(Clone)/Child0/Child2";
+            host.Click(tabs + "/Child0/Child1");
+            host.Wait(0.3f);
+            host.Server.Dispose();
+            host.Click(tabs + "/Child2/Child0/_noteListMail(Clone)/Child6");
+            host.Wait(0.3f);
+            Assert.Equal(hearts, StaticValues._user.heartCount);
+            Assert.True(host.Active(tabs + "/Child2/Child0/_noteListMail(Clone)"));
+        }
+
+        [Fact]
+        public void AGuestsMailRefusedByTheServerGrantsNothing()
+        {
+            using GameHost host = Map.Enter();
+            host.Server.Store.Send(StaticValues._user.userId, "guest", "coupon", "Coupon reward", "COIN", 100);
+            Map.CloseAll();
+            MapUIEvent.Instance.OnShowPanelMail();
+            host.Wait(0.5f);
+            Transform grid = Map.Panels().Single().GetChild(0).GetChild(3).GetChild(0).GetChild(0);
+            host.Server.Store.Mails.Clear();
+            host.Press(grid.GetChild(0).GetChild(2), 0.3f);
+            Assert.Equal(0, StaticValues._user.coinCount);
+            Assert.Equal(1, grid.childCount);
+        }
+
+        [Fact]
         public void CouponCodesGiveTheirMessagesAndAGoodOneLightsMail()
         {
             using GameHost host = Map.Enter();
@@ -280,6 +338,9 @@ namespace Tests
             Transform ask = MapUIObjects.Instance._panelEventObject.transform.GetChild(3).GetChild(2);
             Transform send = MapUIObjects.Instance._panelEventObject.transform.GetChild(4).GetChild(2);
             Assert.Equal((3, 3), (ask.childCount, send.childCount));
+            // A friend ticked and unticked again is left out.
+            ask.GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = true;
+            ask.GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = false;
             ask.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn = true;
             host.Execute("call MapUIEvent.OnAskEventToFriends");
             host.Wait(0.3f);
@@ -287,10 +348,12 @@ namespace Tests
             Assert.Equal(new[] { alice }, host.Server.Store.Mails.Where(m => m.Kind == "ask").Select(m => m.Owner));
             Assert.True(StaticValues._friends.Single(f => f.facebookId == alice).isAskHeart);
 
+            send.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn = true;
+            send.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn = false;
             send.GetChild(1).GetChild(0).GetComponent<Toggle>().isOn = true;
             host.Execute("call MapUIEvent.OnSendEventToFriends");
             host.Wait(0.3f);
-            Assert.Contains(host.Server.Store.Mails, m => m.Kind == "heart" && m.Owner == ben);
+            Assert.Equal(new[] { ben }, host.Server.Store.Mails.Where(m => m.Kind == "heart").Select(m => m.Owner));
             Assert.True(StaticValues._friends.Single(f => f.facebookId == ben).isSendHeart);
         }
 

@@ -73,6 +73,7 @@ public partial class MapUIEvent : MonoBehaviour
                                     OnShowPanelDailyBonus();
                                     StaticValues._isOpenEvent = true;
                                 });
+                                Destroy(panel);
                                 return;
                             }
                             else
@@ -133,9 +134,7 @@ public partial class MapUIEvent : MonoBehaviour
                                     }
                                 }
                             }
-                            // This line is only reached from stage 15 on. The early return in the
-                            // stage under 15 branch skips it, so in that case the popup object is
-                            // not destroyed here.
+                            // The stage under 15 branch destroys the popup before its early return.
                             Destroy(panel);
                         });
                     }

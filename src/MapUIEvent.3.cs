@@ -507,7 +507,10 @@ public partial class MapUIEvent : MonoBehaviour
 				}, ()=>{
 
 				// On request failure the leaderboard and invite are hidden and the login button
-				// shown.
+				// shown, unless the panel was closed meanwhile.
+				if(!gridFriendScores || !buttonInvite || !buttonFacebook) {
+					return;
+				}
 				gridFriendScores.gameObject.SetActive(false);
 				buttonInvite.gameObject.SetActive(false);
 				buttonFacebook.gameObject.SetActive(true);

@@ -297,13 +297,14 @@ public partial class MapUIEvent : MonoBehaviour
             // The wheel is split into eight 45-degree slots, and this aims at the middle of slot
             // randNum. For randNum 3 the value is 3*45 - 45 + 22.5 = 112.5 degrees.
             float endValue = ((randNum * 45.0f) - 45.0f + 22.5f);
-            // Ten full turns are added so the wheel visibly spins before it stops. The rotation is
-            // negated, so the target is measured clockwise.
+            // Ten full turns are added so the wheel visibly spins before it stops; FastBeyond360
+            // keeps them instead of taking the shortest way. The rotation is negated, so the
+            // target is measured clockwise.
             float val = 360.0f * 10f;
             float lastVal = val + endValue;
             // The target is absolute, so the random start angle set above does not shift where the
             // wheel lands.
-            spinGroup.GetChild(0).DORotate(new Vector3(0.0f, 0.0f, -lastVal), 10.0f, RotateMode.Fast).SetEase(Ease.OutCubic).OnComplete(delegate ()
+            spinGroup.GetChild(0).DORotate(new Vector3(0.0f, 0.0f, -lastVal), 10.0f, RotateMode.FastBeyond360).SetEase(Ease.OutCubic).OnComplete(delegate ()
             {
                 spinBg.GetChild(1).gameObject.SetActive(false);
                 spinGroup.GetComponent<CanvasGroup>().alpha = 1.0f;

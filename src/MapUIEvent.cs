@@ -41,6 +41,10 @@ public partial class MapUIEvent : MonoBehaviour
         // Reminders are scheduled when the app goes to the background and all cleared when it
         // returns, so no stale reminder fires while the game is open.
         if (pauseStatus) {
+            // As on quit, nothing is scheduled before a user is loaded.
+            if (StaticValues._user == null) {
+                return;
+            }
             long nowTime = StaticValues.nowTime ();
             if (StaticValues._user.unlimitedTime <= nowTime) {
                 long time = StaticValues._user.heartTime - nowTime;
@@ -192,8 +196,8 @@ public partial class MapUIEvent : MonoBehaviour
 
                             if (FB.IsLoggedIn && StaticValues.InternetStatus())
                             {
-                                // If invites are not open, this branch never shows the daily bonus
-                                // and never sets _isOpenEvent.
+                                // With invites closed, the daily bonus follows the event panel
+                                // directly.
                                 if (StaticValues.IsOpenInvite())
                                 {
                                     OnShowPanelFriend(() =>
@@ -204,6 +208,15 @@ public partial class MapUIEvent : MonoBehaviour
                                             OnShowPanelDailyBonus();
                                             StaticValues._isOpenEvent = true;
                                         });
+                                    });
+                                }
+                                else
+                                {
+                                    Sequence s = DOTween.Sequence();
+                                    s.AppendInterval(0.2f);
+                                    s.AppendCallback(()=>{
+                                        OnShowPanelDailyBonus();
+                                        StaticValues._isOpenEvent = true;
                                     });
                                 }
                             }
@@ -220,8 +233,7 @@ public partial class MapUIEvent : MonoBehaviour
                     }
                     else if (FB.IsLoggedIn && StaticValues.InternetStatus())
                     {
-                        // Same gap as above: a logged-in player with invites closed gets no daily
-                        // bonus here.
+                        // As above: with invites closed, the daily bonus comes at once.
                         if (StaticValues.IsOpenInvite())
                         {
                             OnShowPanelFriend(() =>
@@ -232,6 +244,15 @@ public partial class MapUIEvent : MonoBehaviour
                                     OnShowPanelDailyBonus();
                                     StaticValues._isOpenEvent = true;
                                 });
+                            });
+                        }
+                        else
+                        {
+                            Sequence s = DOTween.Sequence();
+                            s.AppendInterval(0.2f);
+                            s.AppendCallback(()=>{
+                                OnShowPanelDailyBonus();
+                                StaticValues._isOpenEvent = true;
                             });
                         }
                     }
@@ -295,9 +316,9 @@ public partial class MapUIEvent : MonoBehaviour
             {
                 long time = StaticValues._user.unlimitedTime - nowTime;
                 
-                // Over 24 hours left shows whole days rounded up; a partial day counts as one.
+                // 24 hours or more left shows whole days rounded up; a partial day counts as one.
                 // Example: 90000 s is 1 day plus 3600 s, shown as "2 days".
-                if(time/3600 > 24){
+                if(time/3600 >= 24){
                     int day = ((int)time)/86400;
                     int restTime = 0;
                     if (((int)time) % 86400 > 0){
@@ -309,8 +330,8 @@ public partial class MapUIEvent : MonoBehaviour
                     }
                     MapUIObjects.Instance._textHeartTime.text = txtDay;
                 }else{
-                    // Up to a day shows total minutes and seconds, so minutes can reach 1440 and
-                    // exceed two digits.
+                    // Under a day shows total minutes and seconds, so minutes can exceed two
+                    // digits.
                     int mm = (int)time / 60;
                     int ss = (int)time % 60;
 
@@ -701,10 +722,11 @@ public partial class MapUIEvent : MonoBehaviour
                         {
                             for (int j = 0; j < friendPics[index].Count; j++)
                             {
+                                friendPics[index][j].transform.rectTransform().DOKill(true);
                                 Vector2 v = friendPics[index][j].transform.rectTransform().anchoredPosition;
                                 // Face j moves 52·j units (62 − 10) each way, with later faces
                                 // animating longer, so spreading and collapsing cancel out
-                                // exactly.
+                                // exactly; a move still running is finished first.
                                 friendPics[index][j].transform.rectTransform().DOAnchorPosY(v.y + 62 * j - 10 * j, 0.2f + j * 0.1f);
                             }
                         }
@@ -712,6 +734,7 @@ public partial class MapUIEvent : MonoBehaviour
                         {
                             for (int j = 0; j < friendPics[index].Count; j++)
                             {
+                                friendPics[index][j].transform.rectTransform().DOKill(true);
                                 Vector2 v = friendPics[index][j].transform.rectTransform().anchoredPosition;
                                 friendPics[index][j].transform.rectTransform().DOAnchorPosY(v.y - 62 * j + 10 * j, 0.2f + j * 0.1f);
                             }

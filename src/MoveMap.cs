@@ -15,8 +15,10 @@ public class MoveMap : MonoBehaviour
     public void OnSwipeStart(HedgehogTeam.EasyTouch.Gesture g)
     {
         // Stopping the running glide lets a new swipe take over the camera at once instead of
-        // fighting the tween.
-        Camera.main.DOKill();
+        // fighting the tween. The glide's tween is on the camera's transform, and a glide
+        // stopped this way gives the next one its turn.
+        Camera.main.transform.DOKill();
+        _isTouchable = true;
 
         // Screen points are turned into world points at depth 1 so finger movement maps to world
         // units.
@@ -45,15 +47,16 @@ public class MoveMap : MonoBehaviour
 
     private void MoveCamera(float posY)
     {
-        // The camera moves only while it sits at or above y 0; once below, swipes stop moving it.
-        if (Camera.main.transform.position.y >= 0f)
+        // The camera moves down only while it sits at or above y 0; once below, only swipes that
+        // bring it back up move it.
+        if (Camera.main.transform.position.y >= 0f || posY < 0f)
             Camera.main.transform.position += new Vector3(0f, -posY);
     }
 
     private void MoveCameraDst(float posY)
     {
         var v_curPos = Camera.main.transform.position;
-        if (v_curPos.y >= 0f)
+        if (v_curPos.y >= 0f || posY < 0f)
         {
             _isTouchable = false;
             // The camera glides on by the last swipe offset over 1 second. With an offset of 2

@@ -194,7 +194,10 @@ public class ScrollPanel : MonoBehaviour
         // scrolls up to 3634.667 before the orthographicSize allowance.
         _scrollMaxHeight = _scrollOriginHeight - 1365.333f;
 
+        // The last drag's glide and the sequence that would end its hold are both stopped, so
+        // they don't release this drag early.
         Camera.main.transform.DOKill();
+        DOTween.Kill(this);
     }
 
     public void OnDraging(Gesture g)
@@ -267,18 +270,23 @@ public class ScrollPanel : MonoBehaviour
 
     public void OnDragEnd(Gesture g)
     {
+        // A drag that a panel or the side view interrupted ends without a glide, and lets go of
+        // the map.
         if (StaticValues._isOnPromotionPanel)
         {
+            _isTouched = false;
             return;
         }
 
         if (MapUIObjects.Instance._panelsParent != null && MapUIObjects.Instance._panelsParent.childCount > 0)
         {
+            _isTouched = false;
             return;
         }
 
         if (MapUIEvent.Instance._isActiveSide)
         {
+            _isTouched = false;
             return;
         }
 
@@ -321,8 +329,8 @@ public class ScrollPanel : MonoBehaviour
             });
 
             // _isTouched stays true for the length of the glide, which holds off
-            // OnChangeScrollPosY until then.
-            Sequence _s = DOTween.Sequence();
+            // OnChangeScrollPosY until then; a new drag stops this sequence (it targets the panel).
+            Sequence _s = DOTween.Sequence().SetTarget(this);
             _s.AppendInterval(2f);
             _s.AppendCallback(delegate ()
             {
@@ -337,7 +345,7 @@ public class ScrollPanel : MonoBehaviour
                 ShowImages();
             });
 
-            Sequence _s = DOTween.Sequence();
+            Sequence _s = DOTween.Sequence().SetTarget(this);
             _s.AppendInterval(2f);
             _s.AppendCallback(delegate ()
             {
@@ -364,7 +372,7 @@ public class ScrollPanel : MonoBehaviour
                     ShowImages();
                 });
 
-                Sequence _s = DOTween.Sequence();
+                Sequence _s = DOTween.Sequence().SetTarget(this);
                 _s.AppendInterval(4f);
                 _s.AppendCallback(delegate ()
                 {

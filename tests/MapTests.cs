@@ -174,6 +174,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondSwipeKeepsTheMapUntilItsOwnGlideEnds()
+        {
+            using GameHost host = Map.Enter(stages: new[] { (3, 100) });
+            Map.CloseAll();
+            host.Wait(2f);
+            host.Execute("drag 0 300 down");
+            host.Wait(1f);
+            host.Execute("drag 0 300 down");
+            host.Wait(3.2f);
+            // The first swipe's hold has run out, the second's has not: a car move doesn't take the camera yet.
+            float y = Camera.main.transform.position.y;
+            ScrollPanel.Instance.OnChangeScrollPosY(0f);
+            host.Wait(1f);
+            Assert.True(Camera.main.transform.position.y >= y, "the camera stays with the swipe's glide");
+        }
+
+        [Fact]
         public void DailyWheelGrantsPrizeOncePerDay()
         {
             using GameHost host = Map.Enter();
@@ -268,6 +285,31 @@ namespace Tests
             host.Click(root.GetChild(7));
             Assert.Equal(1, StaticValues.LoadOpenEvent());
             Assert.False(StaticValues.IsOpenEvent());
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void WithInvitesClosedAFacebookPlayersOpeningEndsWithTheDailyBonus(int eventClosed)
+        {
+            using GameHost host = Map.EnterFacebook(seed: store =>
+            {
+                // A player past stage 15 on the server, with invites closed on this device.
+                GameServer.Store.User me = store.NewUser();
+                (me.FacebookId, me.MapLevel) = (Facebook.Unity.StandInAccounts.Me.Id, 20);
+                me.Themes[0] = System.Text.Json.Nodes.JsonNode.Parse("[" + string.Join(",", Enumerable.Repeat("[3,100]", 19)) + "]");
+                PlayerPrefs.SetInt("OpenInvite", 1);
+                StaticValues.SaveOpenEvent(eventClosed);
+            });
+            host.Wait(0.5f);
+            Assert.Equal((20, false), (StaticValues._user.stageNum, StaticValues.IsOpenInvite()));
+            if (eventClosed == 0)
+            {
+                Transform eventPanel = Map.Panels().Single();
+                host.Press(eventPanel.GetChild(0).GetChild(0), 0.5f);
+            }
+            Assert.Single(Map.Panels(), p => p.name.StartsWith("_panelDailyBonusObject"));
+            Assert.True(StaticValues._isOpenEvent);
         }
 
         [Fact]

@@ -7,13 +7,13 @@ public partial class BlockController : MonoBehaviour
 {
 	private bool Remove_N_move()
 	{
-		bool flag = false;
+		bool isFallScheduled = false;
 		// When the hammer item is selected, this branch runs even with no match, so the combo
 		// count still goes up.
 		if (CheckMatch() > 0 || StaticValues._selectedItemNum == BlockType.ItemHammer)
 		{
 			// controll to even not combo to run hammer
-			flag = true;
+			isFallScheduled = true;
 			// This is set before the delay starts, so other code can see that a match is being
 			// handled while the blocks wait to fall.
 			StaticValues._isCheckingMatch = true;
@@ -43,7 +43,7 @@ public partial class BlockController : MonoBehaviour
 			innerSeq.AppendInterval(delay);
 			innerSeq.AppendCallback(delegate
 			{
-				MoveBocks();
+				MoveBlocks();
 			});
 			innerSeq.OnComplete(delegate
 			{
@@ -52,7 +52,7 @@ public partial class BlockController : MonoBehaviour
 		}
 		// The result is true when a fall was scheduled, even though the blocks only move after the
 		// delay.
-		return flag;
+		return isFallScheduled;
 	}
 
 	private Vector2 FindStartBelt(Vector2 endPos)
@@ -60,7 +60,7 @@ public partial class BlockController : MonoBehaviour
 		// If endPos is off the board, the method returns default(Vector2), which is (0, 0), not
 		// the sentinel, so callers cannot tell it apart from a real tile at the origin.
 		Vector2 result = default(Vector2);
-		if (endPos.y >= 0f && endPos.y < (float)StaticValues._blockLineCount && endPos.x >= 0f && endPos.x < (float)StaticValues._tileChildCount)
+		if (endPos.y >= 0f && endPos.y < StaticValues._blockLineCount && endPos.x >= 0f && endPos.x < StaticValues._tileChildCount)
 		{
 			if (StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveRight)
 			{
@@ -83,7 +83,7 @@ public partial class BlockController : MonoBehaviour
 			}
 			else if (StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveLeft)
 			{
-				if (endPos.x + 1f < (float)StaticValues._tileChildCount)
+				if (endPos.x + 1f < StaticValues._tileChildCount)
 				{
 					result = FindStartBelt(new Vector2(endPos.x + 1f, endPos.y));
 				}
@@ -113,7 +113,7 @@ public partial class BlockController : MonoBehaviour
 			}
 			else if (StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveDown)
 			{
-				if (endPos.y + 1f < (float)StaticValues._blockLineCount)
+				if (endPos.y + 1f < StaticValues._blockLineCount)
 				{
 					result = FindStartBelt(new Vector2(endPos.x, endPos.y + 1f));
 				}
@@ -130,7 +130,7 @@ public partial class BlockController : MonoBehaviour
 			{
 				// Cross tiles try the tile below first. The tile above is searched only when that
 				// branch finds no belt, so below takes priority when both sides hold belt tiles.
-				if (endPos.y + 1f < (float)StaticValues._blockLineCount)
+				if (endPos.y + 1f < StaticValues._blockLineCount)
 				{
 					result = FindStartBelt(new Vector2(endPos.x, endPos.y + 1f));
 				}
@@ -138,12 +138,7 @@ public partial class BlockController : MonoBehaviour
 				{
 					result = new Vector2(-100f, -100f);
 				}
-				bool flag = true;
 				if (result.x == -100f && result.y == -100f)
-				{
-					flag = false;
-				}
-				if (!flag)
 				{
 					if (endPos.y - 1f >= 0f)
 					{
@@ -161,7 +156,7 @@ public partial class BlockController : MonoBehaviour
 			}
 			else if (StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveLeftCross || StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveLeftUpCross || StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveLeftDownCross)
 			{
-				if (endPos.y + 1f < (float)StaticValues._blockLineCount)
+				if (endPos.y + 1f < StaticValues._blockLineCount)
 				{
 					result = FindStartBelt(new Vector2(endPos.x, endPos.y + 1f));
 				}
@@ -169,12 +164,7 @@ public partial class BlockController : MonoBehaviour
 				{
 					result = new Vector2(-100f, -100f);
 				}
-				bool flag2 = true;
 				if (result.x == -100f && result.y == -100f)
-				{
-					flag2 = false;
-				}
-				if (!flag2)
 				{
 					if (endPos.y - 1f >= 0f)
 					{
@@ -192,7 +182,7 @@ public partial class BlockController : MonoBehaviour
 			}
 			else if (StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveUpCross || StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveUpLeftCross || StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveUpRightCross)
 			{
-				if (endPos.x + 1f < (float)StaticValues._tileChildCount)
+				if (endPos.x + 1f < StaticValues._tileChildCount)
 				{
 					result = FindStartBelt(new Vector2(endPos.x + 1f, endPos.y));
 				}
@@ -200,12 +190,7 @@ public partial class BlockController : MonoBehaviour
 				{
 					result = new Vector2(-100f, -100f);
 				}
-				bool flag3 = true;
 				if (result.x == -100f && result.y == -100f)
-				{
-					flag3 = false;
-				}
-				if (!flag3)
 				{
 					if (endPos.x - 1f >= 0f)
 					{
@@ -223,7 +208,7 @@ public partial class BlockController : MonoBehaviour
 			}
 			else if (StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveDownCross || StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveDownLeftCross || StaticValues._tiles[(int)endPos.y][(int)endPos.x]._tileType == TileType.MoveDownRightCross)
 			{
-				if (endPos.x + 1f < (float)StaticValues._tileChildCount)
+				if (endPos.x + 1f < StaticValues._tileChildCount)
 				{
 					result = FindStartBelt(new Vector2(endPos.x + 1f, endPos.y));
 				}
@@ -231,12 +216,7 @@ public partial class BlockController : MonoBehaviour
 				{
 					result = new Vector2(-100f, -100f);
 				}
-				bool flag4 = true;
 				if (result.x == -100f && result.y == -100f)
-				{
-					flag4 = false;
-				}
-				if (!flag4)
 				{
 					if (endPos.x - 1f >= 0f)
 					{

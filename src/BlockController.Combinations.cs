@@ -13,8 +13,7 @@ public partial class BlockController : MonoBehaviour
         // Width1Line tells RemoveSameColors what kind of piece to make them.
         if (_arrayBlocks[h][w]._block._helperType == HelperType.ColorBomb)
         {
-            BlockCover blockCover = _arrayBlocks[o_h][o_w];
-            int blockNumber = blockCover._blockNumber;
+            int blockNumber = _arrayBlocks[o_h][o_w]._blockNumber;
             RemoveSameColors(new Vector2(w, h), 0f, 0f, blockNumber, HelperType.Width1Line);
             return;
         }
@@ -105,8 +104,7 @@ public partial class BlockController : MonoBehaviour
         {
             // The line piece's colour decides which colour the colour bomb clears; the partner's
             // position is where that clear starts.
-            BlockCover blockCover = _arrayBlocks[o_h][o_w];
-            int blockNumber = blockCover._blockNumber;
+            int blockNumber = _arrayBlocks[o_h][o_w]._blockNumber;
             RemoveSameColors(new Vector2(w, h), 0f, 0f, blockNumber, HelperType.Height1Line);
             return;
         }
@@ -209,14 +207,14 @@ public partial class BlockController : MonoBehaviour
                 // array bounds. The check uses the length of row o_h for columns, so every row is
                 // taken to be as wide as that one. Example: an offset of (-2, 1) at origin (1, 4)
                 // gives column -1 and is skipped.
-                if (!((float)o_w + _bigCheckPos[m].x < 0f) && !((float)o_w + _bigCheckPos[m].x >= (float)_arrayBlocks[o_h].Length) && !((float)o_h + _bigCheckPos[m].y < 0f) && !((float)o_h + _bigCheckPos[m].y >= (float)_arrayBlocks.Length))
+                if (o_w + _bigCheckPos[m].x >= 0f && o_w + _bigCheckPos[m].x < _arrayBlocks[o_h].Length && o_h + _bigCheckPos[m].y >= 0f && o_h + _bigCheckPos[m].y < _arrayBlocks.Length)
                 {
                     int row = o_h + (int)_bigCheckPos[m].y;
                     int col = o_w + (int)_bigCheckPos[m].x;
                     // Only cells holding a block that is not an M-box, hurricane or transparent
                     // type are hit. A non-block cell counts only when its tile is a web, so webs
                     // on empty cells still get cleared.
-                    if (!(_arrayBlocks[row][col] == null) && !StaticValues.IsMBoxObstacle1(_arrayBlocks[row][col]._block._blockType) && !StaticValues.IsMBoxObstacle2(_arrayBlocks[row][col]._block._blockType) && !StaticValues.IsHurricane(_arrayBlocks[row][col]._block._blockType) && !StaticValues.IsTransparent(_arrayBlocks[row][col]._block._blockType) && (!StaticValues.IsNotBlock(_arrayBlocks[row][col]._block._blockType) || (StaticValues.IsNotBlock(_arrayBlocks[row][col]._block._blockType) && IsTileWeb(row, col))))
+                    if (_arrayBlocks[row][col] != null && !StaticValues.IsMBoxObstacle1(_arrayBlocks[row][col]._block._blockType) && !StaticValues.IsMBoxObstacle2(_arrayBlocks[row][col]._block._blockType) && !StaticValues.IsHurricane(_arrayBlocks[row][col]._block._blockType) && !StaticValues.IsTransparent(_arrayBlocks[row][col]._block._blockType) && (!StaticValues.IsNotBlock(_arrayBlocks[row][col]._block._blockType) || (StaticValues.IsNotBlock(_arrayBlocks[row][col]._block._blockType) && IsTileWeb(row, col))))
                     {
                         // A cell already flagged by a row or column match is not processed again.
                         // It only gets its delay reset and the bomb flag, so one block never
@@ -326,8 +324,7 @@ public partial class BlockController : MonoBehaviour
     {
         if (_arrayBlocks[h][w]._block._helperType == HelperType.ColorBomb)
         {
-            BlockCover blockCover = _arrayBlocks[o_h][o_w];
-            int blockNumber = blockCover._blockNumber;
+            int blockNumber = _arrayBlocks[o_h][o_w]._blockNumber;
             // The bomb's colour is passed in, so the blocks of that colour become bombs when they
             // are cleared.
             RemoveSameColors(new Vector2(w, h), 0f, 0f, blockNumber, HelperType.Bomb);
@@ -394,7 +391,7 @@ public partial class BlockController : MonoBehaviour
             for (int m = 0; m < _bigCheckPos.Length; m++)
             {
                 // Same bounds check as the type-only overload, here using the width of row h.
-                if ((float)o_w + _bigCheckPos[m].x >= 0f && (float)o_w + _bigCheckPos[m].x < (float)_arrayBlocks[h].Length && (float)o_h + _bigCheckPos[m].y >= 0f && (float)o_h + _bigCheckPos[m].y < (float)_arrayBlocks.Length)
+                if (o_w + _bigCheckPos[m].x >= 0f && o_w + _bigCheckPos[m].x < _arrayBlocks[h].Length && o_h + _bigCheckPos[m].y >= 0f && o_h + _bigCheckPos[m].y < _arrayBlocks.Length)
                 {
                     int row = o_h + (int)_bigCheckPos[m].y;
                     int col = o_w + (int)_bigCheckPos[m].x;

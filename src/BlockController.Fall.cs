@@ -787,7 +787,7 @@ public partial class BlockController : MonoBehaviour
 	/// Starts the fall after a break: the pieces left on the board drop this turn's marks (runs, blast and move
 	/// state), then the pieces fall and the board refills.
 	/// </summary>
-	private void MoveBocks()
+	private void MoveBlocks()
 	{
 		_delayTime = 0f;
 		for (int h = 0; h < StaticValues._blockLineCount; h++)

@@ -92,10 +92,10 @@ public partial class BlockController : MonoBehaviour
     /// <summary>
     /// Swaps two board pieces as a power-up. It does nothing unless _isAvailableSwap is set, and it
     /// clears that flag until the final callback, so a second call while the swap is running is
-    /// ignored. Only pos2 is bounds-checked; pos1 is used as an index without a check, so it must
-    /// already be a valid cell holding a piece.
+    /// ignored. Only destPos is bounds-checked; originPos is used as an index without a check, so it
+    /// must already be a valid cell holding a piece.
     /// </summary>
-    public void UseSwitch(Vector2 pos1, Vector2 pos2)
+    public void UseSwitch(Vector2 originPos, Vector2 destPos)
     {
         if (_isAvailableSwap)
         {
@@ -114,9 +114,6 @@ public partial class BlockController : MonoBehaviour
 
             StaticValues._isMovingBlocks = true;
 
-            var tempPos = pos1;
-            var destPos = pos2;
-
             // The destination must be inside the grid, on a visible tile, hold a piece, and that
             // piece must not be fixed. If any test fails, nothing is swapped, and _isAvailableSwap
             // and _isMovingBlocks are given back so that another cell can be picked.
@@ -124,12 +121,12 @@ public partial class BlockController : MonoBehaviour
                 (int)destPos.x < StaticValues._tileChildCount && StaticValues._tiles[(int)destPos.y][(int)destPos.x]._isVisible &&
                 _arrayBlocks[(int)destPos.y][(int)destPos.x] && !_arrayBlocks[(int)destPos.y][(int)destPos.x]._isFixed)
             {
-                BlockCover temp = _arrayBlocks[(int)destPos.y][(int)destPos.x];
-                BlockCover block = _arrayBlocks[(int)tempPos.y][(int)tempPos.x];
+                BlockCover destBlock = _arrayBlocks[(int)destPos.y][(int)destPos.x];
+                BlockCover block = _arrayBlocks[(int)originPos.y][(int)originPos.x];
 
                 // The original sorting orders are read before anything is raised, because the
                 // completion callback restores them as absolute values rather than undoing the +3.
-                var originOrder1 = _arrayBlocks[(int)tempPos.y][(int)tempPos.x].transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder;
+                var originOrder1 = _arrayBlocks[(int)originPos.y][(int)originPos.x].transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder;
                 var originOrder2 = _arrayBlocks[(int)destPos.y][(int)destPos.x].transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder;
 
                 Sequence seq = DOTween.Sequence();
@@ -140,10 +137,10 @@ public partial class BlockController : MonoBehaviour
                 seq.AppendCallback ( delegate
                     {
                         block._overImage.transform.DOKill(true);
-                        temp._overImage.transform.DOKill(true);
+                        destBlock._overImage.transform.DOKill(true);
 
                         block._overImage.gameObject.SetActive(false);
-                        temp._overImage.gameObject.SetActive(false);
+                        destBlock._overImage.gameObject.SetActive(false);
 
                         // Both pieces and their child renderers are raised by 3 so they draw above
                         // their neighbours while they arc across the board. Children without a
@@ -158,10 +155,10 @@ public partial class BlockController : MonoBehaviour
                             }
                         }
 
-                        temp.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = originOrder2 + 3;
-                        for (int i = 0; i < temp.transform.GetChild(0).childCount; i++)
+                        destBlock.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = originOrder2 + 3;
+                        for (int i = 0; i < destBlock.transform.GetChild(0).childCount; i++)
                         {
-                            var render = temp.transform.GetChild(0).GetChild(i).GetComponent<SpriteRenderer>();
+                            var render = destBlock.transform.GetChild(0).GetChild(i).GetComponent<SpriteRenderer>();
                             if (render)
                             {
                                 render.sortingOrder += 3;
@@ -173,20 +170,20 @@ public partial class BlockController : MonoBehaviour
                         // Only the second tween's completion swaps the array entries. Both jumps
                         // have the same 0.6 second linear timing, so the grid is updated once both
                         // pieces have landed.
-                        temp.transform.DOJump(new Vector3(tempPos.x, tempPos.y), 1, 1, 0.6f, false)
+                        destBlock.transform.DOJump(new Vector3(originPos.x, originPos.y), 1, 1, 0.6f, false)
                             .SetEase(Ease.Linear).OnComplete(() =>
                             {
                                 // The swap goes through _arrayBlocks rather than the captured
-                                // block and temp references, so the grid ends up with pos1 and
-                                // pos2 exchanged.
-                                BlockCover blk = _arrayBlocks[(int)tempPos.y][(int)tempPos.x];
-                                _arrayBlocks[(int)tempPos.y][(int)tempPos.x] =_arrayBlocks[(int)destPos.y][(int)destPos.x];
+                                // block and destBlock references, so the grid ends up with
+                                // originPos and destPos exchanged.
+                                BlockCover blk = _arrayBlocks[(int)originPos.y][(int)originPos.x];
+                                _arrayBlocks[(int)originPos.y][(int)originPos.x] =_arrayBlocks[(int)destPos.y][(int)destPos.x];
                                 _arrayBlocks[(int)destPos.y][(int)destPos.x] = blk;
 
                                 // The parents return to their saved orders, and each child is
                                 // lowered by the same 3 it was raised by earlier.
                                 block.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = originOrder1;
-                                temp.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = originOrder2;
+                                destBlock.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = originOrder2;
 
                                 for (int i = 0; i < block.transform.GetChild(0).childCount; i++)
                                 {
@@ -196,9 +193,9 @@ public partial class BlockController : MonoBehaviour
                                         render.sortingOrder -= 3;
                                     }
                                 }
-                                for (int i = 0; i < temp.transform.GetChild(0).childCount; i++)
+                                for (int i = 0; i < destBlock.transform.GetChild(0).childCount; i++)
                                 {
-                                    var render = temp.transform.GetChild(0).GetChild(i).GetComponent<SpriteRenderer>();
+                                    var render = destBlock.transform.GetChild(0).GetChild(i).GetComponent<SpriteRenderer>();
                                     if (render)
                                     {
                                         render.sortingOrder -= 3;
@@ -207,7 +204,7 @@ public partial class BlockController : MonoBehaviour
                             });
                     });
                 // Board resolution waits until the jump and the re-layering are surely done;
-                // MoveBocks then runs on the new layout.
+                // MoveBlocks then runs on the new layout.
                 seq.AppendInterval(0.8f);
                 seq.AppendCallback(() =>
                     {
@@ -218,7 +215,7 @@ public partial class BlockController : MonoBehaviour
                         {
                             GameUIEvent.Instance.OnSetScoreText(StaticValues._currentScore);
                         }
-                        MoveBocks();
+                        MoveBlocks();
                         // Swapping is re-enabled and the moving-block flag is cleared only here,
                         // after the whole animation, so input stays locked for about 1.1 seconds.
                         _isAvailableSwap = true;
@@ -384,8 +381,8 @@ public partial class BlockController : MonoBehaviour
                                 blockSeq.AppendInterval(_arrayBlocks[h][w]._delayTime);
                                 blockSeq.AppendCallback(() =>
                                     {
-                                        bool IsHelperRemove = false;
-                                        bool IsHelperColorRemove = false;
+                                        bool isHelperRemove = false;
+                                        bool isHelperColorRemove = false;
 
                                         if (_arrayBlocks[index_h][index_w] == null)
                                         {
@@ -458,8 +455,8 @@ public partial class BlockController : MonoBehaviour
                                                 return;
                                             }
 
-                                            IsHelperRemove = _arrayBlocks[index_h][index_w]._isHelperRemove;
-                                            IsHelperColorRemove = _arrayBlocks[index_h][index_w]._isHelperColorRemove;
+                                            isHelperRemove = _arrayBlocks[index_h][index_w]._isHelperRemove;
+                                            isHelperColorRemove = _arrayBlocks[index_h][index_w]._isHelperColorRemove;
 
                                             // A piece flagged _isBomb is removed a further 0.3
                                             // seconds later so its blast effect can play first.
@@ -467,14 +464,12 @@ public partial class BlockController : MonoBehaviour
                                             // and does not check it for null.
                                             if (_arrayBlocks[index_h][index_w]._isBomb)
                                             {
-                                                int tempH = index_h;
-                                                int tempW = index_w;
                                                 Sequence bombseq = DOTween.Sequence();
                                                 _seqList.Add(bombseq);
                                                 bombseq.AppendInterval(0.3f);
                                                 bombseq.AppendCallback(() =>
                                                     {
-                                                        StaticValues._tiles[tempH][tempW].ParticleNormal(_arrayBlocks[tempH][tempW]._blockNumber, _arrayBlocks[tempH][tempW]._brokenScore);
+                                                        StaticValues._tiles[index_h][index_w].ParticleNormal(_arrayBlocks[index_h][index_w]._blockNumber, _arrayBlocks[index_h][index_w]._brokenScore);
                                                         BlockCover blk = _arrayBlocks[index_h][index_w];
                                                         // A collection goal only counts down for real,
                                                         // non-obstacle pieces with a colour index of 1 or
@@ -556,7 +551,7 @@ public partial class BlockController : MonoBehaviour
                                         // removed by a plain helper. A colour-helper removal, or
                                         // an ordinary match, still breaks what lies next to it.
                                         // The row bound uses _topIndex of this column.
-                                        if (!(IsHelperRemove && !IsHelperColorRemove))
+                                        if (!(isHelperRemove && !isHelperColorRemove))
                                         {
                                             for (int i = 0; i < 4; i++)
                                             {

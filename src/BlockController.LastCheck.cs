@@ -198,14 +198,14 @@ public partial class BlockController : MonoBehaviour
             // this turn.
             if (cloudBlockList.Count > 0 && !_isBrokenCloud)
             {
-                bool isPoisonMake = true;
+                bool isCloudMake = true;
                 bool[] checkBoolList = new bool[cloudBlockList.Count];
                 for (int i = 0; i < cloudBlockList.Count; i++)
                 {
                     checkBoolList[i] = false;
                 }
 
-                while (isPoisonMake)
+                while (isCloudMake)
                 {
                     int randIndex = UnityEngine.Random.Range(0, cloudBlockList.Count);
                     checkBoolList[randIndex] = true;
@@ -234,7 +234,7 @@ public partial class BlockController : MonoBehaviour
                             {
                                 GameUIEvent.Instance.OnCheckMission(scaleDelay);
                             }
-                            isPoisonMake = false;
+                            isCloudMake = false;
                             scaleDelay = 0.4f;
                             break;
                         }
@@ -251,7 +251,7 @@ public partial class BlockController : MonoBehaviour
                     }
                     if (isChecked)
                     {
-                        isPoisonMake = false;
+                        isCloudMake = false;
                     }
                 }
             }
@@ -826,20 +826,20 @@ public partial class BlockController : MonoBehaviour
             }
         }
 
-        // Setting the flag first means any LastCheck re-entered through MoveBocks or the shuffle
+        // Setting the flag first means any LastCheck re-entered through MoveBlocks or the shuffle
         // skips the hazard, belt and special-tile steps.
         seq.AppendCallback(() =>
         {
             _isLastCheckBlocks = true;
 
             // If Remove_N_move returns false, nothing more was removed. The board then gets one
-            // MoveBocks pass, guarded by _isLastMoved, before the turn is judged.
+            // MoveBlocks pass, guarded by _isLastMoved, before the turn is judged.
             if (!Remove_N_move())
             {
                 if (!_isLastMoved)
                 {
                     _isLastMoved = true;
-                    MoveBocks();
+                    MoveBlocks();
                 }
                 else
                 {

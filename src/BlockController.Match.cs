@@ -92,7 +92,7 @@ public partial class BlockController : MonoBehaviour
                         // and break delays 0 instead of _helperBreakTime.
                         _isHelperDelete = true;
                         _isHelperColorDelete = true;
-                        // isNormalChanged skips the per-block helper firing and the changeItems
+                        // isNormalChanged skips the per-block helper firing and the ChangeItems
                         // pass. A combination already decided what breaks.
                         isNormalChanged = true;
                     }
@@ -347,25 +347,25 @@ public partial class BlockController : MonoBehaviour
             }
 
             // Items are converted only on a normal move. A selected board item ends the pass
-            // without running changeItems.
+            // without running ChangeItems.
             if (StaticValues._selectedItemNum != BlockType.ItemHammer &&
                 StaticValues._selectedItemNum != BlockType.ItemHLine &&
                 StaticValues._selectedItemNum != BlockType.ItemWLine &&
                 StaticValues._selectedItemNum != BlockType.ItemCrossBomb)
             {
-                Sequence _inseq = DOTween.Sequence();
-                _seqList.Add(_inseq);
-                _inseq
+                Sequence itemSeq = DOTween.Sequence();
+                _seqList.Add(itemSeq);
+                itemSeq
                     .AppendInterval(removeCheckTime)
                     .AppendCallback(() =>
                     {
                         for (int h = 0; h < StaticValues._blockLineCount; h++)
                         {
                             for (int w = 0; w < StaticValues._tileChildCount; w++)
-                                changeItems(w, h);
+                                ChangeItems(w, h);
                         }
                     })
-                    .OnComplete(() => { _seqList.Remove(_inseq); });
+                    .OnComplete(() => { _seqList.Remove(itemSeq); });
             }
         }
 
@@ -661,16 +661,14 @@ public partial class BlockController : MonoBehaviour
                                             !StaticValues.IsColorBHelper(_arrayBlocks[hindex][windex]._block._blockType) &&
                                             !StaticValues.IsLineWHelper(_arrayBlocks[hindex][windex]._block._blockType))
                                         {
-                                            int _hindex = hindex;
-                                            int _windex = windex;
                                             Sequence bombseq = DOTween.Sequence();
                                             _seqList.Add(bombseq);
                                             bombseq.AppendInterval(0.1f)
                                                 .AppendCallback(() =>
                                                 {
-                                                    if (!_arrayBlocks[_hindex][_windex]) return;
-                                                    StaticValues._tiles[_hindex][_windex].ParticleNormal(_arrayBlocks[_hindex][_windex]._blockNumber, _arrayBlocks[_hindex][_windex]._brokenScore);
-                                                    BlockCover cover = _arrayBlocks[_hindex][_windex];
+                                                    if (!_arrayBlocks[hindex][windex]) return;
+                                                    StaticValues._tiles[hindex][windex].ParticleNormal(_arrayBlocks[hindex][windex]._blockNumber, _arrayBlocks[hindex][windex]._brokenScore);
+                                                    BlockCover cover = _arrayBlocks[hindex][windex];
                                                     // The goal count for this colour drops only for a
                                                     // real, non-obstacle block with a colour number of
                                                     // at least 1, and only while the count is still
@@ -696,9 +694,9 @@ public partial class BlockController : MonoBehaviour
                                                     // refilling.
                                                     cover.Reset();
                                                     _blocks.Add(cover);
-                                                    _arrayBlocks[_hindex][_windex] = null;
-                                                    StaticValues._tiles[_hindex][_windex]._block = null;
-                                                    StaticValues._tiles[_hindex][_windex]._isEmpty = true;
+                                                    _arrayBlocks[hindex][windex] = null;
+                                                    StaticValues._tiles[hindex][windex]._block = null;
+                                                    StaticValues._tiles[hindex][windex]._isEmpty = true;
                                                 })
                                                 .OnComplete(() => { _seqList.Remove(bombseq); });
                                         }
@@ -910,7 +908,7 @@ public partial class BlockController : MonoBehaviour
     /// T a bomb, four in a row a line piece along the run. The piece goes where the player swapped, else on the
     /// run's first plain cell; it stays on the board (_isChangeItems) while the rest of the run breaks.
     /// </summary>
-    private void changeItems(int w, int h)
+    private void ChangeItems(int w, int h)
     {
         BlockCover cell = _arrayBlocks[h][w];
         if (!cell || cell._isChangeItems || cell._block._isHelper || (!cell._isCheckWItem && !cell._isCheckHItem)) return;

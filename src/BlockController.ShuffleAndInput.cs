@@ -1,6 +1,7 @@
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
+using HedgehogTeam.EasyTouch;
 using UnityEngine;
 
 public partial class BlockController : MonoBehaviour
@@ -37,7 +38,7 @@ public partial class BlockController : MonoBehaviour
 				}
 				blockTypes[i][j] = (int)_arrayBlocks[i][j]._block._blockType;
 				blockNumbers[i][j] = _arrayBlocks[i][j]._blockNumber;
-				if (_arrayBlocks[i][j]._block._helperType != 0)
+				if (_arrayBlocks[i][j]._block._helperType != HelperType.None)
 				{
 					isHelpers[i][j] = true;
 					if (_arrayBlocks[i][j]._block._helperType == HelperType.ColorBomb)
@@ -47,7 +48,7 @@ public partial class BlockController : MonoBehaviour
 				}
 				if (StaticValues.IsBlock(_arrayBlocks[i][j]._block._blockType))
 				{
-					_blockFaceAniPos.Add(new Vector2((float)j, (float)i));
+					_blockFaceAniPos.Add(new Vector2(j, i));
 				}
 			}
 		}
@@ -66,7 +67,7 @@ public partial class BlockController : MonoBehaviour
 					// either end is one of the listed obstacles, or when the tile numbered 702
 					// would move sideways or 701 would move vertically; those numbers appear to
 					// allow movement along one axis only.
-					if (k + (int)_checkPos[m].y < 0 || k + (int)_checkPos[m].y >= blockNumbers.Length || l + (int)_checkPos[m].x < 0 || l + (int)_checkPos[m].x >= blockNumbers[k].Length || blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] < 0 || (!(_checkPos[m].y != 0f) && _checkPos[m].x != 0f && (blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] == 702 || blockNumbers[k][l] == 702)) || (!(_checkPos[m].y == 0f) && _checkPos[m].x == 0f && (blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] == 701 || blockNumbers[k][l] == 701)) || StaticValues.IsChainObstacle1((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsBubbleObstacle1((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsBoxObstacle2((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsCloudObstacle2((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsChainObstacle1((BlockType)blockTypes[k][l]) || StaticValues.IsBubbleObstacle1((BlockType)blockTypes[k][l]) || StaticValues.IsBoxObstacle2((BlockType)blockTypes[k][l]) || StaticValues.IsCloudObstacle2((BlockType)blockTypes[k][l]))
+					if (k + (int)_checkPos[m].y < 0 || k + (int)_checkPos[m].y >= blockNumbers.Length || l + (int)_checkPos[m].x < 0 || l + (int)_checkPos[m].x >= blockNumbers[k].Length || blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] < 0 || (_checkPos[m].y == 0f && _checkPos[m].x != 0f && (blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] == 702 || blockNumbers[k][l] == 702)) || (_checkPos[m].y != 0f && _checkPos[m].x == 0f && (blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] == 701 || blockNumbers[k][l] == 701)) || StaticValues.IsChainObstacle1((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsBubbleObstacle1((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsBoxObstacle2((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsCloudObstacle2((BlockType)blockTypes[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x]) || StaticValues.IsChainObstacle1((BlockType)blockTypes[k][l]) || StaticValues.IsBubbleObstacle1((BlockType)blockTypes[k][l]) || StaticValues.IsBoxObstacle2((BlockType)blockTypes[k][l]) || StaticValues.IsCloudObstacle2((BlockType)blockTypes[k][l]))
 					{
 						continue;
 					}
@@ -77,14 +78,14 @@ public partial class BlockController : MonoBehaviour
 					blockNumbers[k][l] = blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x];
 					blockNumbers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x] = temp;
 					List<Vector2> wMatch = new List<Vector2>();
-					wMatch.Add(new Vector2((float)l, (float)k));
+					wMatch.Add(new Vector2(l, k));
 					// The runs are measured from the neighbour's cell, which now holds the moved
 					// tile. Left and right each count the start cell, so a run of n tiles gives n
 					// + 1 and the test below uses count - 1 >= 3.
 					int wCount = CheckSameWLeftBlocks(blockNumbers, 0, l + (int)_checkPos[m].x, k + (int)_checkPos[m].y, wMatch);
 					wCount = CheckSameWRightBlocks(blockNumbers, wCount, l + (int)_checkPos[m].x, k + (int)_checkPos[m].y, wMatch);
 					List<Vector2> hMatch = new List<Vector2>();
-					hMatch.Add(new Vector2((float)l, (float)k));
+					hMatch.Add(new Vector2(l, k));
 					int hCount = CheckSameHDownBlocks(blockNumbers, 0, l + (int)_checkPos[m].x, k + (int)_checkPos[m].y, hMatch);
 					hCount = CheckSameHUpBlocks(blockNumbers, hCount, l + (int)_checkPos[m].x, k + (int)_checkPos[m].y, hMatch);
 					// Any hit marks the board as still playable and stores the cells so Update can
@@ -105,8 +106,8 @@ public partial class BlockController : MonoBehaviour
 					if (isHelpers[k][l] && isHelpers[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x])
 					{
 						List<Vector2> helperMatch = new List<Vector2>();
-						helperMatch.Add(new Vector2((float)l, (float)k));
-						helperMatch.Add(new Vector2((float)(l + (int)_checkPos[m].x), (float)(k + (int)_checkPos[m].y)));
+						helperMatch.Add(new Vector2(l, k));
+						helperMatch.Add(new Vector2(l + (int)_checkPos[m].x, k + (int)_checkPos[m].y));
 						_matchBlocks.Add(helperMatch);
 						result = false;
 					}
@@ -115,8 +116,8 @@ public partial class BlockController : MonoBehaviour
 					if (!isHelpers[k][l] && temp > 0 && temp < 7 && isColorBombs[k + (int)_checkPos[m].y][l + (int)_checkPos[m].x])
 					{
 						List<Vector2> colorBombMatch = new List<Vector2>();
-						colorBombMatch.Add(new Vector2((float)l, (float)k));
-						colorBombMatch.Add(new Vector2((float)(l + (int)_checkPos[m].x), (float)(k + (int)_checkPos[m].y)));
+						colorBombMatch.Add(new Vector2(l, k));
+						colorBombMatch.Add(new Vector2(l + (int)_checkPos[m].x, k + (int)_checkPos[m].y));
 						_matchBlocks.Add(colorBombMatch);
 						result = false;
 					}
@@ -145,7 +146,7 @@ public partial class BlockController : MonoBehaviour
 		sameCount++;
 		if (w - 1 >= 0 && tempBlocksNum[h][w] > 0 && tempBlocksNum[h][w] < 7 && tempBlocksNum[h][w - 1] > 0 && tempBlocksNum[h][w - 1] < 7 && tempBlocksNum[h][w] == tempBlocksNum[h][w - 1])
 		{
-			posx.Add(new Vector2((float)(w - 1), (float)h));
+			posx.Add(new Vector2(w - 1, h));
 			sameCount = CheckSameWLeftBlocks(tempBlocksNum, sameCount, w - 1, h, posx);
 		}
 		return sameCount;
@@ -156,7 +157,7 @@ public partial class BlockController : MonoBehaviour
 		sameCount++;
 		if (w + 1 < tempBlocksNum[h].Length && tempBlocksNum[h][w] > 0 && tempBlocksNum[h][w] < 7 && tempBlocksNum[h][w + 1] > 0 && tempBlocksNum[h][w + 1] < 7 && tempBlocksNum[h][w] == tempBlocksNum[h][w + 1])
 		{
-			posx.Add(new Vector2((float)(w + 1), (float)h));
+			posx.Add(new Vector2(w + 1, h));
 			sameCount = CheckSameWRightBlocks(tempBlocksNum, sameCount, w + 1, h, posx);
 		}
 		return sameCount;
@@ -167,7 +168,7 @@ public partial class BlockController : MonoBehaviour
 		sameCount++;
 		if (h - 1 >= 0 && tempBlocksNum[h][w] > 0 && tempBlocksNum[h][w] < 7 && tempBlocksNum[h - 1][w] > 0 && tempBlocksNum[h - 1][w] < 7 && tempBlocksNum[h][w] == tempBlocksNum[h - 1][w])
 		{
-			posy.Add(new Vector2((float)w, (float)(h - 1)));
+			posy.Add(new Vector2(w, h - 1));
 			sameCount = CheckSameHDownBlocks(tempBlocksNum, sameCount, w, h - 1, posy);
 		}
 		return sameCount;
@@ -178,7 +179,7 @@ public partial class BlockController : MonoBehaviour
 		sameCount++;
 		if (h + 1 < tempBlocksNum.Length && tempBlocksNum[h][w] > 0 && tempBlocksNum[h][w] < 7 && tempBlocksNum[h + 1][w] > 0 && tempBlocksNum[h + 1][w] < 7 && tempBlocksNum[h][w] == tempBlocksNum[h + 1][w])
 		{
-			posy.Add(new Vector2((float)w, (float)(h + 1)));
+			posy.Add(new Vector2(w, h + 1));
 			sameCount = CheckSameHUpBlocks(tempBlocksNum, sameCount, w, h + 1, posy);
 		}
 		return sameCount;
@@ -202,7 +203,7 @@ public partial class BlockController : MonoBehaviour
 				DOVirtual.DelayedCall(0.3f, delegate
 				{
 					_popupController._text.text = "Game Over";
-					_popupController.gameObject.SetActive(value: true);
+					_popupController.gameObject.SetActive(true);
 					StaticValues._playCount++;
 				});
 			}
@@ -242,7 +243,7 @@ public partial class BlockController : MonoBehaviour
 		// restarted.
 		if (!_isMapEditor && !GameUIObjects.Instance._panelShuffling.activeSelf)
 		{
-			GameUIObjects.Instance._panelShuffling.SetActive(value: true);
+			GameUIObjects.Instance._panelShuffling.SetActive(true);
 			GameUIObjects.Instance._shuffleStuff.color = new Color(1f, 1f, 1f, 0f);
 			GameUIObjects.Instance._shuffleStuff.DOFade(1f, 0.3f);
 			SoundResource.Instance.PlayShuffle();
@@ -251,7 +252,7 @@ public partial class BlockController : MonoBehaviour
 			_seqList.Add(seq);
 			seq.AppendInterval(_shuffleSpeed).AppendCallback(delegate
 			{
-				GameUIObjects.Instance._panelShuffling.SetActive(value: false);
+				GameUIObjects.Instance._panelShuffling.SetActive(false);
 			});
 			seq.OnComplete(delegate
 			{
@@ -267,11 +268,9 @@ public partial class BlockController : MonoBehaviour
 					Vector2 target = default(Vector2);
 					for (int n = 0; n < positions.Count; n++)
 					{
-						Vector2 rowPos = positions[n];
-						if ((int)rowPos.y == l)
+						if ((int)positions[n].y == l)
 						{
-							Vector2 colPos = positions[n];
-							if ((int)colPos.x == m)
+							if ((int)positions[n].x == m)
 							{
 								target = shuffledPositions[n];
 								break;
@@ -370,11 +369,8 @@ public partial class BlockController : MonoBehaviour
 					{
 						if (_arrayBlocks[(int)_matchBlocks[_guideBlockIndex][i].y][(int)_matchBlocks[_guideBlockIndex][i].x] != null)
 						{
-							int index = i;
-							Vector2 rowPos = _matchBlocks[_guideBlockIndex][index];
-							int y = (int)rowPos.y;
-							Vector2 colPos = _matchBlocks[_guideBlockIndex][index];
-							int x = (int)colPos.x;
+							int y = (int)_matchBlocks[_guideBlockIndex][i].y;
+							int x = (int)_matchBlocks[_guideBlockIndex][i].x;
 							_arrayBlocks[y][x]._block.OnStopFaceAnimation();
 							// Tweens are completed before rescaling so a half-finished pulse does
 							// not become the base size. Six yoyo loops of 0.5 s give three pulses
@@ -428,13 +424,13 @@ public partial class BlockController : MonoBehaviour
 		// ends.
 		if (type == 0)
 		{
-			GameObject startItem = UnityEngine.Object.Instantiate<GameObject>(GameUIObjects.Instance._startItemImage, new Vector3(4f, 4f), Quaternion.identity);
+			GameObject startItem = Instantiate(GameUIObjects.Instance._startItemImage, new Vector3(4f, 4f), Quaternion.identity);
 			startItem.transform.localScale = new Vector3(4f, 4f);
 			startItem.GetComponent<SpriteRenderer>().sprite = GameUIObjects.Instance._startItemImages[type];
 			startItem.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
 			startItem.GetComponent<SpriteRenderer>().DOFade(1f, 0.3f).SetDelay(delay);
 			StaticValues._turnCountLimit += 5;
-			GameUIObjects.Instance._more5Move.gameObject.SetActive(value: true);
+			GameUIObjects.Instance._more5Move.gameObject.SetActive(true);
 			GameUIObjects.Instance._more5Move.DOFade(1f, 0.3f).SetDelay(delay);
 			GameUIObjects.Instance._more5Move.transform.rectTransform().DOAnchorPosY(40f, 0.8f).SetDelay(delay);
 			GameUIObjects.Instance._more5Move.DOFade(0f, 0.3f).SetDelay(0.2f + delay).OnComplete(delegate
@@ -444,13 +440,13 @@ public partial class BlockController : MonoBehaviour
 			startItem.GetComponent<SpriteRenderer>().DOFade(0f, 0.3f).SetDelay(0.8f + delay)
 				.OnComplete(delegate
 				{
-					UnityEngine.Object.Destroy(startItem);
+					Destroy(startItem);
 				});
 			return 0.8f + delay;
 		}
 		if (type > 0)
 		{
-			GameObject startItem = UnityEngine.Object.Instantiate<GameObject>(GameUIObjects.Instance._startItemImage, new Vector3(4f, 4f), Quaternion.identity);
+			GameObject startItem = Instantiate(GameUIObjects.Instance._startItemImage, new Vector3(4f, 4f), Quaternion.identity);
 			startItem.transform.localScale = new Vector3(5f, 5f);
 			startItem.GetComponent<SpriteRenderer>().sprite = GameUIObjects.Instance._startItemImages[type];
 			startItem.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
@@ -461,18 +457,18 @@ public partial class BlockController : MonoBehaviour
 			int posX = (int)_useItemPos[index].x;
 			_useItemPos.RemoveAt(index);
 			startItem.transform.DOScale(new Vector3(1f, 1f), 0.3f).SetDelay(delay);
-			startItem.transform.DOMove(new Vector3((float)posX, (float)posY), 0.3f).SetDelay(delay)
+			startItem.transform.DOMove(new Vector3(posX, posY), 0.3f).SetDelay(delay)
 				.OnComplete(delegate
 				{
 					_arrayBlocks[posY][posX]._block.OnChangeBlock(_useItemTypes[type], true);
-					UnityEngine.Object.Destroy(startItem);
+					Destroy(startItem);
 				});
 			return 0.3f + delay;
 		}
 		return 0f;
 	}
 
-	public void SwapBlocks(HedgehogTeam.EasyTouch.Gesture gesture)
+	public void SwapBlocks(Gesture gesture)
 	{
 		// Swipes are ignored while a board-targeting item is selected, so the gesture is used by
 		// that item instead.
@@ -556,27 +552,27 @@ public partial class BlockController : MonoBehaviour
 		{
 			if (gesture.position.x - gesture.startPosition.x > 0f)
 			{
-				SwapAnimation(position, HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Right);
+				SwapAnimation(position, EasyTouch.SwipeDirection.Right);
 			}
 			else if (gesture.position.x - gesture.startPosition.x < 0f)
 			{
-				SwapAnimation(position, HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Left);
+				SwapAnimation(position, EasyTouch.SwipeDirection.Left);
 			}
 		}
 		else if (dy > dx)
 		{
 			if (gesture.position.y - gesture.startPosition.y > 0f)
 			{
-				SwapAnimation(position, HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Up);
+				SwapAnimation(position, EasyTouch.SwipeDirection.Up);
 			}
 			else if (gesture.position.y - gesture.startPosition.y < 0f)
 			{
-				SwapAnimation(position, HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Down);
+				SwapAnimation(position, EasyTouch.SwipeDirection.Down);
 			}
 		}
 	}
 
-	public void SwapDragEnd(HedgehogTeam.EasyTouch.Gesture g)
+	public void SwapDragEnd(Gesture g)
 	{
 		_isAvailableSwap = true;
 	}

@@ -105,7 +105,7 @@ public partial class BlockController : MonoBehaviour
             for (int i = 0; i < 100; i++)
             {
                 GameObject block = Instantiate(_blockImage, new Vector3(10000f, 10000f, 1f), Quaternion.identity);
-                block.gameObject.SetActive(true);
+                block.SetActive(true);
                 block.GetComponent<BlockCover>().Init();
                 block.GetComponent<BlockCover>()._block.Init();
                 _blocks.Add(block.GetComponent<BlockCover>());
@@ -282,8 +282,8 @@ public partial class BlockController : MonoBehaviour
         // Centres the camera on the grid. With 9 columns xPos = 9 - 5 = 4, and with 7 columns xPos
         // = 7 - (5 - 1) = 3. With 9 rows yPos = 9 - 4.4 = 4.6, and with 8 rows yPos = 8 - (4.4 -
         // 0.5) = 4.1.
-        float xPos = (float)StaticValues._tileChildCount - ((5f - (float)(9 - StaticValues._tileChildCount) / 2f));
-        float yPos = (float)StaticValues._blockLineCount - ((4.4f - (float)(9 - StaticValues._blockLineCount) / 2f));
+        float xPos = StaticValues._tileChildCount - (5f - (9 - StaticValues._tileChildCount) / 2f);
+        float yPos = StaticValues._blockLineCount - (4.4f - (9 - StaticValues._blockLineCount) / 2f);
 
         _mainCamera.transform.DOMove(new Vector3(xPos, yPos, _mainCamera.transform.position.z), 0f);
     }
@@ -545,8 +545,7 @@ public partial class BlockController : MonoBehaviour
                     {
                         if (!StaticValues.IsMBoxObstacle1(_arrayBlocks[i][j]._block._blockType) && !StaticValues.IsMBoxObstacle2(_arrayBlocks[i][j]._block._blockType) && !StaticValues.IsMBoxObstacle3(_arrayBlocks[i][j]._block._blockType) && !StaticValues.IsHurricane(_arrayBlocks[i][j]._block._blockType) && !StaticValues.IsBubbleObstacle1(_arrayBlocks[i][j]._block._blockType) && !StaticValues.IsTransparent(_arrayBlocks[i][j]._block._blockType) && !StaticValues.IsNotBlock(_arrayBlocks[i][j]._block._blockType))
                         {
-                            Vector2 changePos;
-                            changePos = Vector2.zero;
+                            Vector2 changePos = Vector2.zero;
                             for (int k = 0; k < origin.Count; k++)
                             {
                                 // For example, a block at origin (2,3) whose shuffled entry is

@@ -347,7 +347,7 @@ public class BlockCover : MonoBehaviour
                                 {
                                     return;
                                 }
-                                _overImage.gameObject.SetActive(value: true);
+                                _overImage.gameObject.SetActive(true);
                                 _overImage.sprite = MainResources._selectedBlock2;
                                 _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
                                 // Endless relative spin that marks the selected cell. It keeps
@@ -363,7 +363,7 @@ public class BlockCover : MonoBehaviour
                                 {
                                     return;
                                 }
-                                _overImage.gameObject.SetActive(value: true);
+                                _overImage.gameObject.SetActive(true);
                                 _overImage.sprite = MainResources._selectedBlock1;
                                 _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
                                 _overImage.transform.DOLocalRotate(new Vector3(0f, 0f, -360f), 3f, RotateMode.Fast).SetRelative().SetLoops(-1)
@@ -408,7 +408,7 @@ public class BlockCover : MonoBehaviour
                     {
                         if (StaticValues._isSetFirstSwitchPos)
                         {
-                            _overImage.gameObject.SetActive(value: true);
+                            _overImage.gameObject.SetActive(true);
                             _overImage.sprite = MainResources._selectedBlock2;
                             _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
                             _overImage.transform.DOLocalRotate(new Vector3(0f, 0f, -360f), 3f, RotateMode.Fast).SetRelative().SetLoops(-1)
@@ -417,7 +417,7 @@ public class BlockCover : MonoBehaviour
                         }
                         else
                         {
-                            _overImage.gameObject.SetActive(value: true);
+                            _overImage.gameObject.SetActive(true);
                             _overImage.sprite = MainResources._selectedBlock1;
                             _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
                             _overImage.transform.DOLocalRotate(new Vector3(0f, 0f, -360f), 3f, RotateMode.Fast).SetRelative().SetLoops(-1)
@@ -431,34 +431,34 @@ public class BlockCover : MonoBehaviour
                 {
                     // Box, ice, crate, cloud, poison and lava covers are knocked off directly as
                     // an obstacle removal.
-                    bool flag = false;
+                    bool isObstacle = false;
                     if (StaticValues.IsBoxObstacle(_block._blockType))
                     {
-                        flag = true;
+                        isObstacle = true;
                     }
                     else if (StaticValues.IsBoxObstacle2(_block._blockType))
                     {
-                        flag = true;
+                        isObstacle = true;
                     }
                     else if (StaticValues.IsMBoxObstacle3(_block._blockType))
                     {
-                        flag = true;
+                        isObstacle = true;
                     }
                     else if (StaticValues.IsCloudObstacle1(_block._blockType))
                     {
-                        flag = true;
+                        isObstacle = true;
                     }
                     else if (StaticValues.IsCloudObstacle2(_block._blockType))
                     {
-                        flag = true;
+                        isObstacle = true;
                     }
                     else if (StaticValues.IsLavaObstacle1(_block._blockType))
                     {
-                        flag = true;
+                        isObstacle = true;
                     }
                     // _isHammerRemove tells UseHammer that this removal came from the hammer and
                     // not from a match.
-                    if (flag)
+                    if (isObstacle)
                     {
                         StaticValues._isUsingItem = true;
                         HammerAnimator(delegate
@@ -591,7 +591,7 @@ public class BlockCover : MonoBehaviour
         _isFixedHMovable = false;
         _isFixedVMovable = false;
         _overImage.transform.localPosition = new Vector3(0f, 0f, 0f);
-        _overImage.gameObject.SetActive(value: false);
+        _overImage.gameObject.SetActive(false);
         _overImage.GetComponent<Animator>().enabled = false;
         // The inner block is reset last, after the cover state it may read has been cleared.
         _block.Reset();
@@ -819,7 +819,7 @@ public class BlockCover : MonoBehaviour
         _shieldCount = 1;
         _block._isObstacle = true;
         StaticValues._breakObsCount[1]++;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
         _overImage.transform.localPosition = new Vector3(0f, -0.2f, 0f);
         _overImage.sprite = MainResources._chain;
@@ -831,7 +831,7 @@ public class BlockCover : MonoBehaviour
         _shieldCount = 1;
         _block._isObstacle = true;
         StaticValues._breakObsCount[7]++;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(0f, 0f, 0f);
         // Grows in from zero over 0.3s. The bubble animator starts only when the grow ends, so it
         // does not fight the scale tween.
@@ -849,7 +849,7 @@ public class BlockCover : MonoBehaviour
         _shieldCount = 1;
         _block._isObstacle = true;
         StaticValues._breakObsCount[2]++;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(0f, 0f, 0f);
         _overImage.transform.DOScale(new Vector3(1.65f, 1.65f, 1f), 0.3f).SetDelay(delayTime);
         _overImage.sprite = MainResources._cloud;
@@ -864,7 +864,7 @@ public class BlockCover : MonoBehaviour
         _shieldCount = count;
         _block._isObstacle = true;
         StaticValues._breakObsCount[5]++;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(0f, 0f, 0f);
         _overImage.transform.DOScale(new Vector3(1.6f, 1.6f, 1f), 0.3f).SetDelay(delayTime);
         _overImage.sprite = MainResources._poisons[_shieldCount - 1];
@@ -880,7 +880,7 @@ public class BlockCover : MonoBehaviour
         StaticValues._breakObsCount[0]++;
         _block._isObstacle = true;
         _block._blockType = (BlockType)_blockNumber;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
         _overImage.sprite = MainResources._boxs[_shieldCount - 1];
     }
@@ -894,7 +894,7 @@ public class BlockCover : MonoBehaviour
         _shieldCount = 3;
         StaticValues._breakObsCount[4]++;
         _block._isObstacle = true;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
         _overImage.sprite = MainResources._ices[_shieldCount - 1];
     }
@@ -917,9 +917,9 @@ public class BlockCover : MonoBehaviour
             .OnComplete((TweenCallback)delegate
             {
                 _block._spriteRenderer.enabled = false;
-                _overImage.gameObject.SetActive(value: true);
+                _overImage.gameObject.SetActive(true);
                 _overImage.sprite = MainResources._lavas[_shieldCount - 1];
-                _block._face.gameObject.SetActive(value: false);
+                _block._face.gameObject.SetActive(false);
             });
         _overImage.transform.DOScale(new Vector3(1.5f, 1.5f, 1f), 0.3f).SetDelay(delayTime);
     }
@@ -943,7 +943,7 @@ public class BlockCover : MonoBehaviour
         }
         _block._isObstacle = true;
         _block._blockType = (BlockType)(700 + index);
-        _block._face.gameObject.SetActive(value: false);
+        _block._face.gameObject.SetActive(false);
         if (_block._blockType == BlockType.MBoxObstacle1_1)
         {
             _isFixedHMovable = true;
@@ -957,7 +957,7 @@ public class BlockCover : MonoBehaviour
             _isFixedAMovable = true;
         }
         _block._spriteRenderer.enabled = false;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
         _overImage.sprite = MainResources._mboxs[index - 1];
     }
@@ -971,7 +971,7 @@ public class BlockCover : MonoBehaviour
         _block._isObstacle = true;
         _block._blockType = BlockType.Hurricane1_1;
         _block._spriteRenderer.enabled = false;
-        _overImage.gameObject.SetActive(value: true);
+        _overImage.gameObject.SetActive(true);
         _overImage.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
         _overImage.GetComponent<Animator>().runtimeAnimatorController = _hurricaneAni;
         _overImage.GetComponent<Animator>().enabled = true;
@@ -982,7 +982,7 @@ public class BlockCover : MonoBehaviour
         _isFixed = true;
         _block._isObstacle = true;
         _block._blockType = BlockType.Transparent1_1;
-        _block._face.gameObject.SetActive(value: false);
+        _block._face.gameObject.SetActive(false);
         _block._spriteRenderer.enabled = false;
         // The tile view is hidden so the cell appears empty.
         StaticValues._tiles[(int)_transform.position.y][(int)_transform.position.x].SetView(isActive: false);
@@ -1006,7 +1006,7 @@ public class BlockCover : MonoBehaviour
             {
                 if (StaticValues.IsChainObstacle1(_block._blockType))
                 {
-                    _overImage.gameObject.SetActive(value: false);
+                    _overImage.gameObject.SetActive(false);
                 }
                 StaticValues._breakObsCount[1]--;
                 if (!BlockController.Instance._isMapEditor && StaticValues._isBreakObs && StaticValues._saveBreakObsCount[1])
@@ -1039,7 +1039,7 @@ public class BlockCover : MonoBehaviour
                 if (StaticValues.IsBubbleObstacle1(_block._blockType))
                 {
                     _overImage.gameObject.GetComponent<Animator>().enabled = false;
-                    _overImage.gameObject.SetActive(value: false);
+                    _overImage.gameObject.SetActive(false);
                 }
                 StaticValues._breakObsCount[7]--;
                 if (!BlockController.Instance._isMapEditor && StaticValues._isBreakObs && StaticValues._saveBreakObsCount[7])
@@ -1118,7 +1118,7 @@ public class BlockCover : MonoBehaviour
             {
                 if (StaticValues.IsBoxObstacle2(_block._blockType))
                 {
-                    _overImage.gameObject.SetActive(value: false);
+                    _overImage.gameObject.SetActive(false);
                 }
                 StaticValues._breakObsCount[4]--;
                 if (!BlockController.Instance._isMapEditor && StaticValues._isBreakObs && StaticValues._saveBreakObsCount[4])
@@ -1147,7 +1147,7 @@ public class BlockCover : MonoBehaviour
         {
             if (StaticValues.IsBoxObstacle2(_block._blockType))
             {
-                _overImage.gameObject.SetActive(value: false);
+                _overImage.gameObject.SetActive(false);
             }
             StaticValues._breakObsCount[4]--;
             if (!BlockController.Instance._isMapEditor && StaticValues._isBreakObs && StaticValues._saveBreakObsCount[4])
@@ -1198,7 +1198,7 @@ public class BlockCover : MonoBehaviour
             if (_shieldCount <= 0)
             {
                 _overImage.transform.DOScale(new Vector3(0f, 0f, 0f), 0f);
-                _overImage.gameObject.SetActive(value: false);
+                _overImage.gameObject.SetActive(false);
                 StaticValues._breakObsCount[3]--;
                 if (!BlockController.Instance._isMapEditor && StaticValues._isBreakObs && StaticValues._saveBreakObsCount[3])
                 {
@@ -1225,7 +1225,7 @@ public class BlockCover : MonoBehaviour
             {
                 if (StaticValues.IsCloudObstacle1(_block._blockType))
                 {
-                    _overImage.gameObject.SetActive(value: false);
+                    _overImage.gameObject.SetActive(false);
                 }
                 _overImage.transform.DOScale(new Vector3(0f, 0f, 0f), 0f);
                 StaticValues._breakObsCount[2]--;
@@ -1257,7 +1257,7 @@ public class BlockCover : MonoBehaviour
             {
                 if (StaticValues.IsCloudObstacle2(_block._blockType))
                 {
-                    _overImage.gameObject.SetActive(value: false);
+                    _overImage.gameObject.SetActive(false);
                 }
                 _overImage.transform.DOScale(new Vector3(0f, 0f, 0f), 0f);
                 StaticValues._breakObsCount[5]--;
@@ -1287,7 +1287,7 @@ public class BlockCover : MonoBehaviour
         {
             if (StaticValues.IsCloudObstacle2(_block._blockType))
             {
-                _overImage.gameObject.SetActive(value: false);
+                _overImage.gameObject.SetActive(false);
             }
             _overImage.transform.DOScale(new Vector3(0f, 0f, 0f), 0f);
             StaticValues._breakObsCount[5]--;

@@ -34,7 +34,7 @@ public class CarObject : MonoBehaviour
             index = (StaticValues._user.stageNum - 1) % 30;
         }
 
-        Vector3 stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(theme).GetChild(0).GetChild(index)).anchoredPosition;
+        Vector3 stageAnchoredPos = _mapRoad.GetChild(theme).GetChild(0).GetChild(index).rectTransform().anchoredPosition;
         // Scales the screen height into a 768-wide reference. For example, a 1536x2048 screen
         // gives 0.5 * 2048 = 1024 units.
         float height = ( 768f / Screen.width );
@@ -92,7 +92,7 @@ public class CarObject : MonoBehaviour
         {
             int theme1 = ( StaticValues._selectedStageNum - 1 ) / 30;
             int index1 = ( StaticValues._selectedStageNum - 1 ) % 30;
-            Vector3 stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(theme1).GetChild(0).GetChild(index1)).anchoredPosition;
+            Vector3 stageAnchoredPos = _mapRoad.GetChild(theme1).GetChild(0).GetChild(index1).rectTransform().anchoredPosition;
 
             // Only the current area and its two neighbours are kept active with images loaded,
             // which limits how many area textures are held at once.
@@ -153,7 +153,7 @@ public class CarObject : MonoBehaviour
                 // one just played.
                 theme1 = ( StaticValues._selectedStageNum - 1 ) / 30;
                 index1 = ( StaticValues._selectedStageNum - 1 ) % 30;
-                stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(theme1).GetChild(0).GetChild(index1)).anchoredPosition;
+                stageAnchoredPos = _mapRoad.GetChild(theme1).GetChild(0).GetChild(index1).rectTransform().anchoredPosition;
             }
             else if (StaticValues._endGameType == EndGameType.EmptyHeart)
             {
@@ -179,7 +179,7 @@ public class CarObject : MonoBehaviour
 
             _mapArrow.SetParent(_mapRoad.GetChild(posGenerator));
             // The arrow floats 75 units above the stage.
-            ComponentExtensions.rectTransform(_mapArrow).anchoredPosition = new Vector2(stageAnchoredPos.x, textureSize + 75);
+            _mapArrow.rectTransform().anchoredPosition = new Vector2(stageAnchoredPos.x, textureSize + 75);
         }
         else
         {
@@ -203,12 +203,12 @@ public class CarObject : MonoBehaviour
 
             int theme1 = ( StaticValues._user.preStageNum - 1 ) / 30;
             int index1 = ( StaticValues._user.preStageNum - 1 ) % 30;
-            Vector3 stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(theme1).GetChild(0).GetChild(index1)).anchoredPosition;
+            Vector3 stageAnchoredPos = _mapRoad.GetChild(theme1).GetChild(0).GetChild(index1).rectTransform().anchoredPosition;
 
             int theme2 = ( StaticValues._user.stageNum - 1 ) / 30;
             int index2 = ( StaticValues._user.stageNum - 1 ) % 30;
             Transform mapStageTr = _mapRoad.GetChild(theme2).GetChild(0).GetChild(index2);
-            Vector3 stageAnchoredPos2 = ComponentExtensions.rectTransform(mapStageTr).anchoredPosition;
+            Vector3 stageAnchoredPos2 = mapStageTr.rectTransform().anchoredPosition;
 
             // The profile marker goes under the second-last child of this area's guide column. Its
             // y rises by 5 per slot within the area.
@@ -219,7 +219,7 @@ public class CarObject : MonoBehaviour
             facebookM.transform.localScale = new Vector3( 1, 1, 1 );
 
             int mod = ( StaticValues._user.stageNum - 1 ) % 30;
-            ComponentExtensions.rectTransform(facebookM.transform).anchoredPosition = new Vector3( -41, mod * 5 );
+            facebookM.transform.rectTransform().anchoredPosition = new Vector3( -41, mod * 5 );
 
             if( FB.IsLoggedIn && StaticValues.InternetStatus() )
             {
@@ -297,7 +297,7 @@ public class CarObject : MonoBehaviour
             }
 
             _mapArrow.SetParent( _mapRoad.GetChild( posGenerator ) );
-            ComponentExtensions.rectTransform(_mapArrow).anchoredPosition = new Vector2( stageAnchoredPos2.x, textureSize + 75 );
+            _mapArrow.rectTransform().anchoredPosition = new Vector2( stageAnchoredPos2.x, textureSize + 75 );
 
             if( StaticValues._endGameType == EndGameType.Continue )
             {
@@ -310,7 +310,7 @@ public class CarObject : MonoBehaviour
                     // On entering a new area, the last child of that area's lock overlay plays its
                     // disappear animation. After that, every overlay image fades out over 1 s.
                     int locker = parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).childCount;
-                    parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).GetChild(locker - 1).GetComponent<Locker>().Dissapear(delegate
+                    parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).GetChild(locker - 1).GetComponent<Locker>().Disappear(delegate
                     {
                         for (int i = 0; i < parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).childCount; i++)
                         {
@@ -326,7 +326,7 @@ public class CarObject : MonoBehaviour
             {
                 transform.SetParent( _mapRoad.GetChild(theme2) );
                 // The marker sits 73 units right of and 30 units above its stage.
-                ComponentExtensions.rectTransform(transform).anchoredPosition = new Vector3( stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0 );
+                transform.rectTransform().anchoredPosition = new Vector3( stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0 );
 
                 MapUIEvent.Instance.OnShowPanelShop(0);
             }
@@ -335,7 +335,7 @@ public class CarObject : MonoBehaviour
                 _mapRoad.GetChild(theme2).GetChild(0).GetChild(_mapRoad.GetChild(theme2).GetChild(0).childCount - 1).gameObject.SetActive(false);
 
                 transform.SetParent( _mapRoad.GetChild(theme2) );
-                ComponentExtensions.rectTransform(transform).anchoredPosition = new Vector3( stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0 );
+                transform.rectTransform().anchoredPosition = new Vector3( stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0 );
             }
         }
         // Frees unreferenced assets only on the device flagged by _isIpadMini.
@@ -374,12 +374,12 @@ public class CarObject : MonoBehaviour
 
         int theme1 = ( StaticValues._user.preStageNum - 1 ) / 30;
         int index1 = ( StaticValues._user.preStageNum - 1 ) % 30;
-        Vector3 stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(theme1).GetChild(0).GetChild(index1)).anchoredPosition;
+        Vector3 stageAnchoredPos = _mapRoad.GetChild(theme1).GetChild(0).GetChild(index1).rectTransform().anchoredPosition;
 
         int theme2 = ( StaticValues._user.stageNum - 1 ) / 30;
         int index2 = ( StaticValues._user.stageNum - 1 ) % 30;
         Transform mapStageTr = _mapRoad.GetChild(theme2).GetChild(0).GetChild(index2);
-        Vector3 stageAnchoredPos2 = ComponentExtensions.rectTransform(mapStageTr).anchoredPosition;
+        Vector3 stageAnchoredPos2 = mapStageTr.rectTransform().anchoredPosition;
 
         int guideFaceIndex = MapUIObjects.Instance._gridGuideMap.transform.GetChild( theme2 ).childCount - 2;
         Transform parentTr = MapUIObjects.Instance._gridGuideMap.transform.GetChild( theme2 ).GetChild( guideFaceIndex );
@@ -388,7 +388,7 @@ public class CarObject : MonoBehaviour
         facebookM.transform.localScale = new Vector3( 1, 1, 1 );
 
         int mod = ( StaticValues._user.stageNum - 1 ) % 30;
-        ComponentExtensions.rectTransform(facebookM.transform).anchoredPosition = new Vector3( -41, mod * 5 );
+        facebookM.transform.rectTransform().anchoredPosition = new Vector3( -41, mod * 5 );
 
         if( FB.IsLoggedIn && StaticValues.InternetStatus() )
         {
@@ -446,7 +446,7 @@ public class CarObject : MonoBehaviour
             upSideFadeDelay = 0.9f;
 
             int locker = parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).childCount;
-            parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).GetChild(locker - 1).GetComponent<Locker>().Dissapear(delegate
+            parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).GetChild(locker - 1).GetComponent<Locker>().Disappear(delegate
             {
                 for (int i = 0; i < parent.GetChild(0).GetChild(parent.GetChild(0).childCount - 1).childCount; i++)
                 {
@@ -467,14 +467,14 @@ public class CarObject : MonoBehaviour
         {
             // The zero-length tween only adds the delay. Its total of 0.3 + 1.0 + 0.9 = 2.2 s
             // matches the marker's start delay in MoveToNextMap.
-            ComponentExtensions.rectTransform(_mapArrow).DOAnchorPos(new Vector2(stageAnchoredPos2.x, textureSize + 75), 0).SetDelay(.3f + upSideFadeTime + upSideFadeDelay).OnComplete( delegate
+            _mapArrow.rectTransform().DOAnchorPos(new Vector2(stageAnchoredPos2.x, textureSize + 75), 0).SetDelay(.3f + upSideFadeTime + upSideFadeDelay).OnComplete( delegate
             {
                 ScrollPanel.Instance.OnChangeScrollPosY(-movePos);
             } );
         }
         else
         {
-            ComponentExtensions.rectTransform(_mapArrow).anchoredPosition = new Vector2(stageAnchoredPos2.x, textureSize + 75);
+            _mapArrow.rectTransform().anchoredPosition = new Vector2(stageAnchoredPos2.x, textureSize + 75);
             ScrollPanel.Instance.OnChangeScrollPosY(-movePos);
         }
     }
@@ -489,13 +489,13 @@ public class CarObject : MonoBehaviour
 
         int tempTheme = ( preStageNum - 1 ) / 30;
         int tempStage = ( preStageNum - 1 ) % 30;
-        Vector3 stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(tempTheme).GetChild(0).GetChild(tempStage)).anchoredPosition;
+        Vector3 stageAnchoredPos = _mapRoad.GetChild(tempTheme).GetChild(0).GetChild(tempStage).rectTransform().anchoredPosition;
 
         int theme = ( stageNum - 1 ) / 30;
         int index = ( stageNum - 1 ) % 30;
         Transform mapButton = _mapRoad.GetChild(theme).GetChild(0).GetChild(index);
 
-        Vector3 stageAnchoredPos2 = ComponentExtensions.rectTransform(mapButton).anchoredPosition;
+        Vector3 stageAnchoredPos2 = mapButton.rectTransform().anchoredPosition;
         float moveX = 0.0f;
         float moveY = 0.0f;
 
@@ -513,10 +513,10 @@ public class CarObject : MonoBehaviour
             preUpSideFadeDelay = 0.9f;
         }
 
-        ComponentExtensions.rectTransform(transform).anchoredPosition = new Vector3(moveX, moveY, 0);
+        transform.rectTransform().anchoredPosition = new Vector3(moveX, moveY, 0);
         // This checks for no movement by exact float comparison, which only holds when both stages
         // share the same anchored position.
-        if ( ComponentExtensions.rectTransform(transform).anchoredPosition.x == stageAnchoredPos2.x + 73f && ComponentExtensions.rectTransform(transform).anchoredPosition.y == stageAnchoredPos2.y + 30f )
+        if ( transform.rectTransform().anchoredPosition.x == stageAnchoredPos2.x + 73f && transform.rectTransform().anchoredPosition.y == stageAnchoredPos2.y + 30f )
         {
             if( !StaticValues._isOnStartPanel && MapUIObjects.Instance._panelsParent.childCount <= 0 )
             {
@@ -554,7 +554,7 @@ public class CarObject : MonoBehaviour
         }
         else
         {
-            ComponentExtensions.rectTransform(transform).DOAnchorPos(new Vector3(stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0), 2f).SetDelay(0.3f + preUpSideFadeTime + preUpSideFadeDelay).OnComplete(
+            transform.rectTransform().DOAnchorPos(new Vector3(stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0), 2f).SetDelay(0.3f + preUpSideFadeTime + preUpSideFadeDelay).OnComplete(
                 delegate
                 {
                     mapButton.GetComponent<MapButton>().OnShowEffect();
@@ -609,7 +609,7 @@ public class CarObject : MonoBehaviour
             tempIndex = ( StaticValues._user.preStageNum - 1 ) % 30;
         }
 
-        Vector3 stageAnchoredPos = ComponentExtensions.rectTransform(_mapRoad.GetChild(tempTheme).GetChild(0).GetChild(tempIndex)).anchoredPosition;
+        Vector3 stageAnchoredPos = _mapRoad.GetChild(tempTheme).GetChild(0).GetChild(tempIndex).rectTransform().anchoredPosition;
 
         int theme = 0, index = 0;
         if (StaticValues._user != null)
@@ -617,7 +617,7 @@ public class CarObject : MonoBehaviour
             theme = ( StaticValues._user.stageNum - 1 ) / 30;
             index = ( StaticValues._user.stageNum - 1 ) % 30;
         }
-        Vector3 stageAnchoredPos2 = ComponentExtensions.rectTransform(_mapRoad.GetChild(theme).GetChild(0).GetChild(index)).anchoredPosition;
+        Vector3 stageAnchoredPos2 = _mapRoad.GetChild(theme).GetChild(0).GetChild(index).rectTransform().anchoredPosition;
 
         _stagePos = theme * _mapRoad.GetComponent<GridLayoutGroup>().cellSize.y + stageAnchoredPos2.y - scale / 2;
         float movePos = _stagePos;
@@ -693,10 +693,10 @@ public class CarObject : MonoBehaviour
         }
 
         _mapArrow.SetParent( _mapRoad.GetChild(posGenerator) );
-        ComponentExtensions.rectTransform(_mapArrow).anchoredPosition = new Vector2(stageAnchoredPos2.x, textureSize + 75);
+        _mapArrow.rectTransform().anchoredPosition = new Vector2(stageAnchoredPos2.x, textureSize + 75);
 
         transform.SetParent( _mapRoad.GetChild(theme) );
-        ComponentExtensions.rectTransform(transform).anchoredPosition = new Vector3( stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0 );
+        transform.rectTransform().anchoredPosition = new Vector3( stageAnchoredPos2.x + 73f, stageAnchoredPos2.y + 30f, 0 );
 
         if (StaticValues._isIpadMini)
             Resources.UnloadUnusedAssets();

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
@@ -17,7 +18,7 @@ public class DGPopup : MonoBehaviour
 		if (isAnimation)
 		{
 			panel.transform.localScale = Vector3.zero;
-			DG.Tweening.ShortcutExtensions.DOScale(panel.transform, 1f, 0.3f);
+			panel.transform.DOScale(1f, 0.3f);
 		}
 		T popup = panel.GetComponent<T>();
 		return popup != null ? popup : panel.AddComponent<T>();

@@ -94,7 +94,7 @@ public class Game : MonoBehaviour {
 		_blockController.StartGame ();
 	}
 
-	void Suffle()
+	void Shuffle()
 	{
 		// A shuffle request is ignored while one is already in progress.
 		if (!StaticValues._isShuffling) {

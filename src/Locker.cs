@@ -13,7 +13,7 @@ public class Locker : MonoBehaviour
     public Image _lock;
     public GameObject _particle;
 
-    public void Dissapear(Action complete)
+    public void Disappear(Action complete)
     {
         // The Animator is turned off so it cannot overwrite the sprites and scale set by the
         // tweens below.

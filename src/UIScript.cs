@@ -2334,10 +2334,10 @@ public class UIScript : MonoBehaviour
             // This puts the camera at the grid centre. With n columns the formula reduces to (n −
             // 1) / 2: 9 columns gives 4 and 7 columns gives 3. Division by 2.0f keeps odd
             // differences from being truncated.
-            float cameraXPosition = (float)StaticValues._tileChildCount - (5.0f - (9 - StaticValues._tileChildCount) / 2.0f);
+            float cameraXPosition = StaticValues._tileChildCount - (5.0f - (9 - StaticValues._tileChildCount) / 2.0f);
             // This reduces to n / 2 + 0.1, so 9 rows gives 4.6. That is the row centre 4 plus a
             // 0.6 upward shift.
-            float cameraYPosition = (float)StaticValues._blockLineCount - (4.4f - (9 - StaticValues._blockLineCount) / 2.0f);
+            float cameraYPosition = StaticValues._blockLineCount - (4.4f - (9 - StaticValues._blockLineCount) / 2.0f);
 
             // A zero-length tween places the camera at once.
             _blockController._mainCamera.transform.DOMove(new Vector3(cameraXPosition, cameraYPosition, _blockController._mainCamera.transform.position.z), 0);            

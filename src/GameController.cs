@@ -173,16 +173,16 @@ public class GameController : MonoBehaviour
         StaticValues._selectedItemNum = BlockType.None;
 
 
-        JSONNode jSONNode = JSON.Parse(StaticValues._selectedStageData);
-        StaticValues._mapCount = jSONNode["mapCount"].AsInt;
-        StaticValues._gameType = (GameType)jSONNode["gameType"].AsInt; // 게임 종류
-        StaticValues._turnCountLimit = jSONNode["limitTurn"].AsInt; //사용제한 턴수
-        StaticValues._makeScore = (int)jSONNode["needScore"].AsInt; //목표 점수
-        StaticValues._makeScore2 = (int)jSONNode["needScore2"].AsInt; //목표 점수
-        StaticValues._makeScore3 = (int)jSONNode["needScore3"].AsInt; //목표 점수
-        StaticValues._blockCount = jSONNode["blockCount"].AsInt;  //블록 갯수 7x7
-        StaticValues._blockLineCount = jSONNode["lineCount"].AsInt;
-        StaticValues._tileChildCount = jSONNode["childCount"].AsInt;
+        JSONNode mapNode = JSON.Parse(StaticValues._selectedStageData);
+        StaticValues._mapCount = mapNode["mapCount"].AsInt;
+        StaticValues._gameType = (GameType)mapNode["gameType"].AsInt; // 게임 종류
+        StaticValues._turnCountLimit = mapNode["limitTurn"].AsInt; //사용제한 턴수
+        StaticValues._makeScore = mapNode["needScore"].AsInt; //목표 점수
+        StaticValues._makeScore2 = mapNode["needScore2"].AsInt; //목표 점수
+        StaticValues._makeScore3 = mapNode["needScore3"].AsInt; //목표 점수
+        StaticValues._blockCount = mapNode["blockCount"].AsInt;  //블록 갯수 7x7
+        StaticValues._blockLineCount = mapNode["lineCount"].AsInt;
+        StaticValues._tileChildCount = mapNode["childCount"].AsInt;
         // Only sets the flag and never clears it, so a stale true from an earlier stage can
         // remain.
         if (StaticValues._makeScore > 0)
@@ -190,9 +190,9 @@ public class GameController : MonoBehaviour
             StaticValues._isScore = true; //점수 있음
         }
         //미션 읽기
-        for (int i = 0; i < jSONNode["breakObsCount"].AsArray.Count; i++)
+        for (int i = 0; i < mapNode["breakObsCount"].AsArray.Count; i++)
         {
-            StaticValues._saveBreakObsCount[i] = jSONNode["breakObsCount"][i].AsBool; //장애물 갯수
+            StaticValues._saveBreakObsCount[i] = mapNode["breakObsCount"][i].AsBool; //장애물 갯수
             if (StaticValues._saveBreakObsCount[i])
             {
                 StaticValues._isBreakObs = true; // 장애물 있음
@@ -201,10 +201,10 @@ public class GameController : MonoBehaviour
         }
 
         // Both the target and the made counter start at the same value.
-        for (int i = 0; i < jSONNode["ingredientCount"].AsArray.Count; i++)
+        for (int i = 0; i < mapNode["ingredientCount"].AsArray.Count; i++)
         {
-            StaticValues._ingredientCount[i] = jSONNode["ingredientCount"][i].AsInt; //딜리버리 갯수
-            StaticValues._madeIngredientCount[i] = jSONNode["ingredientCount"][i].AsInt; //딜리버리 갯수
+            StaticValues._ingredientCount[i] = mapNode["ingredientCount"][i].AsInt; //딜리버리 갯수
+            StaticValues._madeIngredientCount[i] = mapNode["ingredientCount"][i].AsInt; //딜리버리 갯수
             if (StaticValues._ingredientCount[i] > 0)
             {
                 StaticValues._isDelivery = true; //딜리버리 미션 있음
@@ -212,9 +212,9 @@ public class GameController : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < jSONNode["fillBlockCount"].AsArray.Count; i++)
+        for (int i = 0; i < mapNode["fillBlockCount"].AsArray.Count; i++)
         {
-            StaticValues._fillBlockCount[i] = jSONNode["fillBlockCount"][i].AsInt; //fillblock 갯수
+            StaticValues._fillBlockCount[i] = mapNode["fillBlockCount"][i].AsInt; //fillblock 갯수
             if (StaticValues._fillBlockCount[i] > 0)
             {
                 StaticValues._isFillBlock = true; //fillblock 미션 있음
@@ -257,7 +257,7 @@ public class GameController : MonoBehaviour
                     // Each cell is an array read by position: [1] visible, [2] tile type, [3] warp
                     // number, [4] shield count, [5] empty flag, [6] block type or "n" for no
                     // block.
-                    if (jSONNode["m" + i]["m"][y][x][1].AsInt == 1)
+                    if (mapNode["m" + i]["m"][y][x][1].AsInt == 1)
                     {
                         tile._isVisible = true; //타일 보이기
                     }
@@ -266,7 +266,7 @@ public class GameController : MonoBehaviour
                         tile._isVisible = false; //타일 보이지 않기
                     }
                     tile.GetComponent<SpriteRenderer>().enabled = tile._isVisible; //실제 타일 보이기
-                    tile._shieldCount = jSONNode["m" + i]["m"][y][x][4].AsInt; //타일 쉴드있는지 유무
+                    tile._shieldCount = mapNode["m" + i]["m"][y][x][4].AsInt; //타일 쉴드있는지 유무
                     if (tile._shieldCount > 0)
                     {
                         // The shield counts are summed across all tiles into the snow-mission goal
@@ -274,8 +274,8 @@ public class GameController : MonoBehaviour
                         snowCount += tile._shieldCount;
                     }
 
-                    tile._tileType = (TileType)jSONNode["m" + i]["m"][y][x][2].AsInt; //타일 장애물 종류
-                    tile._warpNum = jSONNode["m" + i]["m"][y][x][3].AsInt; //타일 워프버튼 번호
+                    tile._tileType = (TileType)mapNode["m" + i]["m"][y][x][2].AsInt; //타일 장애물 종류
+                    tile._warpNum = mapNode["m" + i]["m"][y][x][3].AsInt; //타일 워프버튼 번호
                     if (tile._tileType == TileType.Warp1)
                     {
                         StaticValues._warpTile1.Add(tile); //워프 입구 넣기
@@ -284,7 +284,7 @@ public class GameController : MonoBehaviour
                     {
                         StaticValues._warpTile2.Add(tile); //워프 출구 넣기
                     }
-                    if (jSONNode["m" + i]["m"][y][x][5].AsInt == 1)
+                    if (mapNode["m" + i]["m"][y][x][5].AsInt == 1)
                     {
                         tile._isEmpty = true; //타일 비우기
                     }
@@ -299,9 +299,9 @@ public class GameController : MonoBehaviour
 
 
                     // The "n" check must come before AsInt, since "n" marks a cell with no block.
-                    if (jSONNode["m" + i]["m"][y][x][6].Value.CompareTo("n") != 0) //블록이 있으면?
+                    if (mapNode["m" + i]["m"][y][x][6].Value.CompareTo("n") != 0) //블록이 있으면?
                     {
-                        BlockType blockType = (BlockType)jSONNode["m" + i]["m"][y][x][6].AsInt;
+                        BlockType blockType = (BlockType)mapNode["m" + i]["m"][y][x][6].AsInt;
                         // Both branches perform the same steps; every block type takes the first
                         // pooled block, moves it to the tile and removes it from the pool.
                         switch (blockType)
@@ -311,7 +311,7 @@ public class GameController : MonoBehaviour
                             case BlockType.ItemHLine:
                             case BlockType.ItemHammer:
                                 tile._block = GameUIObjects.Instance._blockController._blocks[0]; //블록 참조넘기기
-                                tile._block._block._blockType = (BlockType)jSONNode["m" + i]["m"][y][x][6].AsInt; //블록 타입
+                                tile._block._block._blockType = (BlockType)mapNode["m" + i]["m"][y][x][6].AsInt; //블록 타입
                                 tile._block.tempblockNumber = tile._blockNumber;
                                 tile._block._gameObject.SetActive(true);
                                 tile._block._transform.position = new Vector3(x, y, 0);
@@ -322,7 +322,7 @@ public class GameController : MonoBehaviour
                                 break;
                             default:
                                 tile._block = GameUIObjects.Instance._blockController._blocks[0]; //블록 참조넘기기
-                                tile._block._block._blockType = (BlockType)jSONNode["m" + i]["m"][y][x][6].AsInt; //블록 타입
+                                tile._block._block._blockType = (BlockType)mapNode["m" + i]["m"][y][x][6].AsInt; //블록 타입
                                 tile._block.tempblockNumber = tile._blockNumber;
                                 tile._block._gameObject.SetActive(true);
                                 tile._block._transform.position = new Vector3(x, y, 0);

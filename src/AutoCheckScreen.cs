@@ -10,7 +10,7 @@ public class AutoCheckScreen : MonoBehaviour {
 		if (Screen.height > Screen.width){
 			OnScreenPortrait ();
 		}else {
-			OnScreenLanscape ();
+			OnScreenLandscape ();
 		}
 	}
 
@@ -24,12 +24,12 @@ public class AutoCheckScreen : MonoBehaviour {
 			}
 		} else if (Screen.width >= Screen.height) {
 			if (this.orientation != ScreenOrientation.Landscape) {
-				OnScreenLanscape ();
+				OnScreenLandscape ();
 			}
 		}
 	}
 
-	void OnScreenLanscape()
+	void OnScreenLandscape()
 	{		
 		CanvasScaler canvasScaler = this.gameObject.GetComponent<CanvasScaler> ();
 		canvasScaler.referenceResolution = new Vector2 (768, 768);
@@ -37,17 +37,17 @@ public class AutoCheckScreen : MonoBehaviour {
 		if (_checkCameraSize) {
 		}
 		if (_checkGridSize) {
-			// 1.775 is the height/width ratio that keeps size 682.6; for a 1080x1920 screen, radio
+			// 1.775 is the height/width ratio that keeps size 682.6; for a 1080x1920 screen, ratio
 			// is about 1.0016 and size about 683.7.
-			float radio = ((float)Screen.height/(float)Screen.width) / 1.775f;
+			float ratio = ((float)Screen.height/(float)Screen.width) / 1.775f;
 
-			Camera.main.orthographicSize = 682.6f*radio;
+			Camera.main.orthographicSize = 682.6f*ratio;
 			Vector3 tmp = Camera.main.transform.position;
 			Camera.main.transform.position = new Vector3 (tmp.x,tmp.y,tmp.z);
-			Vector2 positon = this._scrollCanvas.anchoredPosition;
+			Vector2 position = this._scrollCanvas.anchoredPosition;
 			// Shifts the scroll canvas by the growth of the camera size so its top edge keeps its
 			// place; at size 683.7 the y becomes about -1.1.
-			this._scrollCanvas.anchoredPosition = new Vector2 (positon.x,682.6f - Camera.main.orthographicSize);
+			this._scrollCanvas.anchoredPosition = new Vector2 (position.x,682.6f - Camera.main.orthographicSize);
 		}
 	}
 
@@ -59,13 +59,13 @@ public class AutoCheckScreen : MonoBehaviour {
 		if (_checkCameraSize) {
 		}
 		if (_checkGridSize) {
-			float radio = ((float)Screen.height/(float)Screen.width) / 1.775f;
+			float ratio = ((float)Screen.height/(float)Screen.width) / 1.775f;
 
-			Camera.main.orthographicSize = 682.6f*radio;
+			Camera.main.orthographicSize = 682.6f*ratio;
 			Vector3 tmp = Camera.main.transform.position;
 			Camera.main.transform.position = new Vector3 (tmp.x,tmp.y,tmp.z);
-			Vector2 positon = this._scrollCanvas.anchoredPosition;
-			this._scrollCanvas.anchoredPosition = new Vector2 (positon.x,682.6f - Camera.main.orthographicSize);
+			Vector2 position = this._scrollCanvas.anchoredPosition;
+			this._scrollCanvas.anchoredPosition = new Vector2 (position.x,682.6f - Camera.main.orthographicSize);
 		}
 	}
 }

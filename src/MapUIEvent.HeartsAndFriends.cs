@@ -556,11 +556,11 @@ public partial class MapUIEvent : MonoBehaviour
     {
         Transform grid = popup.GetChild(0);
 
-        GooglePlayGames.PlayGamesPlatform.Instance.LoadAchievements((IAchievement[] obj) =>
+        GooglePlayGames.PlayGamesPlatform.Instance.LoadAchievements((IAchievement[] achievements) =>
         {
-            for (int i = 0; i < obj.Length; i++)
+            for (int i = 0; i < achievements.Length; i++)
             {
-                if (obj[i].completed == true)
+                if (achievements[i].completed)
                 {
                     for (int j = 0; j < grid.childCount; j++)
                     {
@@ -568,7 +568,7 @@ public partial class MapUIEvent : MonoBehaviour
                         // The grid children are matched to Define.ACHIEVE_ITEMS by index, so the
                         // grid must have no more children than the array. A completed achievement
                         // turns its reward button on.
-                        if (obj[i].id.CompareTo(Define.ACHIEVE_ITEMS[j].achieveId) == 0)
+                        if (achievements[i].id.CompareTo(Define.ACHIEVE_ITEMS[j].achieveId) == 0)
                         {
                             btn.GetChild(1).GetComponent<Button>().enabled = true;
                             btn.GetChild(1).GetComponent<Button>().image.sprite = MapUIObjects.Instance._shopBuyBtn;
@@ -744,7 +744,7 @@ public partial class MapUIEvent : MonoBehaviour
             // cell travelled, so moving 6 cells takes 2 s. While it runs, further taps are
             // ignored.
             float value = MapUIObjects.Instance._gridMaps.cellSize.y * theme;
-            float offset = (float)(Math.Abs(value - Camera.main.transform.position.y) / MapUIObjects.Instance._gridMaps.cellSize.y);
+            float offset = Math.Abs(value - Camera.main.transform.position.y) / MapUIObjects.Instance._gridMaps.cellSize.y;
             Camera.main.transform.DOMoveY(value, offset / 3f).OnUpdate(() =>
             {
                 ScrollPanel.Instance.ShowImages();

@@ -32,10 +32,10 @@ public partial class MapUIEvent : MonoBehaviour
 		/// stage data
 		StaticValues._selectedStageData = map_data;
 		GameType gameType = (GameType)parsedData ["gameType"].AsInt;
-		int limitTurn = (int)parsedData ["limitTurn"].AsInt;
-		int needScore = (int)parsedData ["needScore"].AsInt;
-		int needScore2 = (int)parsedData ["needScore2"].AsInt;
-		int needScore3 = (int)parsedData ["needScore3"].AsInt;
+		int limitTurn = parsedData ["limitTurn"].AsInt;
+		int needScore = parsedData ["needScore"].AsInt;
+		int needScore2 = parsedData ["needScore2"].AsInt;
+		int needScore3 = parsedData ["needScore3"].AsInt;
 		//score image
 		if (StaticValues._stages.Count >= StaticValues._selectedStageNum) {
 			// Each of the three star images is hidden first and shown only if the saved star count
@@ -50,9 +50,9 @@ public partial class MapUIEvent : MonoBehaviour
 
 		// The JSON key names do not match the local names; the column loop uses "lineCount" and
 		// the inner loop "childCount".
-		int levelRowLineCount = (int)parsedData ["blockCount"].AsInt; 
-		int levelColumnCount = (int)parsedData ["lineCount"].AsInt; 
-		int levelMapCount = (int)parsedData ["childCount"].AsInt; 
+		int levelRowLineCount = parsedData ["blockCount"].AsInt; 
+		int levelColumnCount = parsedData ["lineCount"].AsInt; 
+		int levelMapCount = parsedData ["childCount"].AsInt; 
 
 		bool IsOneThingMission = false;
 		bool IsTwoThingMission = false;
@@ -76,14 +76,14 @@ public partial class MapUIEvent : MonoBehaviour
 		// An ingredient goal is any position whose count is above zero; the position indexes
 		// MainResources._ingredient.
 		for (int i = 0; i < (int)parsedData ["ingredientCount"].AsArray.Count; i++) { 
-			if ((int)parsedData ["ingredientCount"] [i].AsInt > 0) { 
+			if (parsedData ["ingredientCount"] [i].AsInt > 0) { 
 				IsTwoThingMission = true;
 				twoList.Add (i);
 			}
 		}
 		//fillBlock
 		for (int i = 0; i < (int)parsedData ["fillBlockCount"].AsArray.Count; i++) { 
-			if ((int)parsedData ["fillBlockCount"] [i].AsInt > 0) { 
+			if (parsedData ["fillBlockCount"] [i].AsInt > 0) { 
 				IsThreeThingMission = true;
 				threeList.Add (i);
 			}
@@ -97,7 +97,7 @@ public partial class MapUIEvent : MonoBehaviour
 		// block type or "n" for none.
 		for (int i = 0; i < levelColumnCount; i++) {
 			for (int j = 0; j < levelMapCount; j++) {
-				int oneBubbleC = (int)parsedData [string.Format ("m{0}", 0)] ["m"] [i] [j] [4].AsInt;
+				int oneBubbleC = parsedData [string.Format ("m{0}", 0)] ["m"] [i] [j] [4].AsInt;
 				if (oneBubbleC > 0) {
 					bubbleCount1 += oneBubbleC;
 				}
@@ -267,7 +267,7 @@ public partial class MapUIEvent : MonoBehaviour
 				}
 				// Camera tweens are completed and killed before the scene swap so none run against
 				// the unloading map.
-				ShortcutExtensions.DOKill(Camera.main.transform, true);
+				Camera.main.transform.DOKill(true);
 				StaticValues.SaveUserData();
 				MapUIObjects.Instance._panelSceneFade.SetActive(true);
 				MapUIObjects.Instance._panelSceneFade.GetComponent<AnimatorCallback>().Play("FadeInOunt", () =>
@@ -288,7 +288,7 @@ public partial class MapUIEvent : MonoBehaviour
 				if(StaticValues._user.isSound){
 					MapUIObjects.Instance._lobbyBg.Pause ();
 				}
-				ShortcutExtensions.DOKill(Camera.main.transform, true);
+				Camera.main.transform.DOKill(true);
 				StaticValues.SaveUserData();
 				MapUIObjects.Instance._panelSceneFade.SetActive(true);
 				MapUIObjects.Instance._panelSceneFade.GetComponent<AnimatorCallback>().Play("FadeInOunt", () =>
@@ -463,12 +463,12 @@ public partial class MapUIEvent : MonoBehaviour
 							rankList.transform.GetChild(4).gameObject.SetActive(false);
 
 							rankList.transform.GetChild(3).GetComponent<Button>().onClick.AddListener(delegate() {
-								JSONObject obj = new JSONObject(JSONObject.Type.OBJECT);
+								JSONObject ids = new JSONObject(JSONObject.Type.OBJECT);
 								// facebookId is captured per row so each button sends to its own
 								// player.
-								obj.Add(facebookId);
+								ids.Add(facebookId);
 
-								WebManager.Instance.SendHeartToFriends(obj, (sendResult) => {
+								WebManager.Instance.SendHeartToFriends(ids, (sendResult) => {
 									
 									rankList.transform.GetChild(3).gameObject.SetActive(false);
 									rankList.transform.GetChild(4).gameObject.SetActive(true);

@@ -182,7 +182,7 @@ public class ScrollPanel : MonoBehaviour
         // screen width. A 1080-wide screen gives k ≈ 0.712, so a 100-pixel swipe moves the camera
         // 71.2 units.
         float k = (float)Screen.height / (float)Screen.width / 1.775f;
-        k = k * 1365f / (float)Screen.height;
+        k = k * 1365f / Screen.height;
 
         m_downPos = g.position * k;
         m_dragingPos = g.position * k;
@@ -218,7 +218,7 @@ public class ScrollPanel : MonoBehaviour
         }
 
         float k = (float)Screen.height / (float)Screen.width / 1.775f;
-        k = k * 1365f / (float)Screen.height;
+        k = k * 1365f / Screen.height;
 
         m_dragPos = g.position * k;
 
@@ -293,7 +293,7 @@ public class ScrollPanel : MonoBehaviour
         float v = 0;
 
         float k = (float)Screen.height / (float)Screen.width / 1.775f;
-        k = k * 1365f / (float)Screen.height;
+        k = k * 1365f / Screen.height;
 
         // A zero timer leaves v at 0 instead of dividing by zero.
         if (m_startDeltaTime > 0f)

@@ -111,8 +111,8 @@ public class Static {
 
         // The map text is zipped and then Base64-encoded. The whole map_info object is
         // Base64-encoded again below, and SelectMapData undoes the inner two steps.
-        string zippedds = Zipper.ZipString(json.ToString());
-        string encoded = DGMisc.EncodeBase64(zippedds);
+        string zipped = Zipper.ZipString(json.ToString());
+        string encoded = DGMisc.EncodeBase64(zipped);
         _json.AddField("json_data", encoded);
 
         string jsonBody = DGMisc.EncodeBase64(_json.Print(false));
@@ -191,9 +191,9 @@ public class Static {
                         // plain map JSON text.
                         string encoded = mapData["json_data"].str;
                         string decoded = DGMisc.DecodeBase64(encoded);
-                        string zippedds = Zipper.UnzipString(decoded);
+                        string unzipped = Zipper.UnzipString(decoded);
 
-                        Ok(zippedds);
+                        Ok(unzipped);
                     }
                 }
             }
